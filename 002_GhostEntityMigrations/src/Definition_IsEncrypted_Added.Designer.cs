@@ -1,0 +1,28 @@
+namespace Ghost.Entity.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.2.0-61023")]
+    public sealed partial class Definition_IsEncrypted_Added : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(Definition_IsEncrypted_Added));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201908210803349_Definition_IsEncrypted_Added"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

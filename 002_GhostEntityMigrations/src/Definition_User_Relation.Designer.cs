@@ -1,0 +1,23 @@
+namespace Ghost.Entity.Migrations {
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.2.0-61023")]
+    public sealed partial class Definition_User_Relation : IMigrationMetadata {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(Definition_User_Relation));
+        
+        string IMigrationMetadata.Id {
+            get { return "201907080733323_Definition_User_Relation"; }
+        }
+        
+        string IMigrationMetadata.Source {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+namespace Ghost.Entity.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.2.0-61023")]
+    public sealed partial class Mail_Properties_Add_Robot_Entity : DbMigration, IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(Mail_Properties_Add_Robot_Entity));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "202004161038025_Mail_Properties_Add_Robot_Entity"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

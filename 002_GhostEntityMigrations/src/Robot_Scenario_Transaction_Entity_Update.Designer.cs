@@ -1,0 +1,28 @@
+namespace Ghost.Entity.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.2.0-61023")]
+    public sealed partial class Robot_Scenario_Transaction_Entity_Update : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(Robot_Scenario_Transaction_Entity_Update));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201907191058481_Robot_Scenario_Transaction_Entity_Update"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

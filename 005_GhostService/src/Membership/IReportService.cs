@@ -1,0 +1,42 @@
+using Ghost.Core.Attributes;
+using Ghost.Core.Enums;
+using Ghost.Core.Types;
+using Ghost.Model.Common;
+using Ghost.Model.Common.Robot;
+using Ghost.Model.Common.Trigger;
+using System.Collections.Generic;
+using System.Data;
+
+namespace Ghost.Service.Membership
+{
+    public interface IReportService
+    {
+        /// <summary>
+        /// Gives the filter values used to build a report.
+        /// </summary>
+        Result<ReportIndexModel> GetReportFilters();
+
+        [AuditLog]
+        Result<DataTable> CreateReport(ReportIndexModel model);
+        [AuditLog]
+        Result Insert(ReportCreateModel model);
+
+        Result<List<ReportListModel>> GetReports(int pageNumber);
+
+        Result<ReportUpdateModel> Get(int id);
+
+        [AuditLog]
+        Result Update(ReportUpdateModel model);
+
+        [AuditLog]
+        Result Delete(int id);
+
+        Result<Model.Common.Report.FinancialReportModel> GetFinancialReportData(Model.Common.Report.FinancialReportModel model);
+
+        /// <summary>
+        /// Returns the same financial data as a table, chosen by report type.
+        /// </summary>
+        Result<DataTable> GetFinancialReportDataByReportType(Model.Common.Report.FinancialReportModel model);
+
+    }
+}
