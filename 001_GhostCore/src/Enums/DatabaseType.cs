@@ -7,6 +7,7 @@ namespace Ghost.Core.Enums
     {
         MSSQL=1,
         Oracle=2,
-        PostgreSQL=3
+        PostgreSQL=3,
+        GhostOrganization=4
     }
 }

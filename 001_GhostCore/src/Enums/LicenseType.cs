@@ -10,6 +10,7 @@ namespace Ghost.Core.Enums
         RDA = 2,
         Personal = 3,
         Floating = 4,
-        Subscription = 5
+        Subscription = 5,
+        None = 6
     }
 }

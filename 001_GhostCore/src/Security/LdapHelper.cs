@@ -73,7 +73,7 @@ namespace Ghost.Core.Security
 
                     using (System.DirectoryServices.DirectoryEntry entry = new(path, userName, password))
                     {
-                        using (System.DirectoryServices.DirectorySearcher directorySearcher = new(entry, queryString, null, System.DirectoryServices.SearchScope.Subtree))
+                        using (System.DirectoryServices.DirectorySearcher directorySearcher = new(entry, queryString, properties, System.DirectoryServices.SearchScope.Subtree))
                         {
                             System.DirectoryServices.SearchResultCollection hits = directorySearcher.FindAll();
 

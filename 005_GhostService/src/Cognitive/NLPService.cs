@@ -141,8 +141,8 @@ namespace Ghost.Service.Cognitive
             return result;
         }
         /// <summary>
-        /// Each pass overwrites Morphology, so only the best analysis of the last token is kept; a
-        /// sentence with no tokens leaves it empty.
+        /// Appends the best analysis of each token in order; a sentence with no tokens leaves it
+        /// empty.
         /// </summary>
         public Result<List<MorphologyModel>> Morphology(List<string> model)
         {
@@ -162,7 +162,7 @@ namespace Ghost.Service.Cognitive
                     foreach (var token in response.Results)
                     {
                         // Get the most probable analysis.
-                        morphology.Morphology = token.Best.Analysis;
+                        morphology.Morphology += token.Best.Analysis;
                     }
                     
                     result.Data.Add(morphology);

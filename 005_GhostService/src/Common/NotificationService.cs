@@ -53,7 +53,7 @@ namespace Ghost.Service.Common
 
             try
             {
-                if (user == null || robot == null)
+                if (user == null)
                 {
                     result.Data = 0;
                     return result;

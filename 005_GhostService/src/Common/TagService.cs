@@ -7,7 +7,6 @@ using Ghost.Core.Logging;
 using Ghost.Core.Types;
 using Ghost.Entity.Common;
 using Ghost.Model.Common;
-using Ghost.Service.Common.Tag;
 using Ghost.Model.Common.Notification;
 using Ghost.Model.Membership;
 using Ghost.Model.Robotic;

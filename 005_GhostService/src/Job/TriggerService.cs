@@ -518,6 +518,7 @@ namespace Ghost.Service.Job
 
                         StopAfterMaxIntervalMinutes = trigger.StopAfterMaxIntervalMinutes,
 
+                        TriggerTime = trigger.TriggerTime,
                         IsActive = trigger.IsActive
                     };
                 }

@@ -74,7 +74,7 @@ namespace Ghost.Service.Membership
                     _robotScenarioTransactionRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false));
 
                 var reportsQuery =
-                    _reportRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Path == ReportPath.Dashboard);
+                    _reportRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Path == Core.Enums.PathType.Portal);
 
                 DateTime startDate = DateTime.Now.AddMonths(-1);
                 DateTime endDate = DateTime.Now;

@@ -64,7 +64,7 @@ namespace Ghost.Service.Membership
                     Definition definition = new Definition()
                     {
                         Name = model.Name,
-                        Value = _cryptography.Encrypt(model.Value),
+                        Value = model.IsEncrypted ? _cryptography.Encrypt(model.Value) : model.Value,
                         IsActive = model.IsActive,
                         IsEncrypted = model.IsEncrypted,
                         Tags = tags

@@ -2,8 +2,6 @@ using Ghost.Core.Attributes;
 using Ghost.Core.Enums;
 using Ghost.Core.Types;
 using Ghost.Model.Common;
-using Ghost.Model.Common.Robot;
-using Ghost.Model.Common.Trigger;
 using System.Collections.Generic;
 using System.Data;
 

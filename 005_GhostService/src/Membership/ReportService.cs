@@ -12,7 +12,7 @@ using Ghost.Model.Common.Report;
 using Ghost.Model.Robotic;
 using Ghost.Repository.Common;
 using Ghost.Repository.Robotic;
-using Model.Common.Enum;
+using Ghost.Core.Enums;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -200,7 +200,7 @@ namespace Ghost.Service.Membership
             {
                 var robots = _robotRepository.GetQueryable().Where(p => p.IsDeleted == false);
                 var scenario = _scenarioRepository.GetQueryable().Where(p => p.IsDeleted == false);
-                var report = _reportRepository.GetQueryable().Where(p => p.IsDeleted == false && p.Path == ReportDefinationType.Standart).Select(p => new ReportListModel
+                var report = _reportRepository.GetQueryable().Where(p => p.IsDeleted == false && p.Path == PathType.Api).Select(p => new ReportListModel
                 {
                     Id = p.Id,
                     Name = p.Name,
@@ -353,7 +353,7 @@ namespace Ghost.Service.Membership
 
             try
             {
-                List<ReportListModel> report = _reportRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Path == ReportDefinationType.Panel).Select((report) => new ReportListModel
+                List<ReportListModel> report = _reportRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Path == PathType.Portal).Select((report) => new ReportListModel
                 {
                     Id = report.Id,
                     Name = report.Name,
@@ -764,7 +764,7 @@ namespace Ghost.Service.Membership
 
             DataTable dataTable = new DataTable();
 
-            var reportList = _reportRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Path == ReportDefinationType.Panel);
+            var reportList = _reportRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Path == PathType.Portal);
 
             DateTime? startdate = DateTime.Now.AddDays(-30);
 

@@ -358,7 +358,7 @@ namespace Ghost.Service.Membership
                             Assets.SmtpAdress,
                             Assets.SmtpPort,
                             true,
-                            email: model.EmailAddress,
+                            model.EmailAddress,
                             "",
                             CultureHelper.GetCurrentCultureResourceValueByName("UserInvitation") ?? "",
                             url,

@@ -1,5 +1,6 @@
 using Ghost.Core.Attributes;
 using Ghost.Core.Types;
+using Ghost.Model.Common.Message;
 using Ghost.Model.Common.Message.Bip;
 using System.Collections.Generic;
 

@@ -12,7 +12,6 @@ using Ghost.Entity.Membership;
 using Ghost.Entity.Robotic;
 using Ghost.Model.Common;
 using Ghost.Model.Common.Notification;
-using Ghost.Model.Machine;
 using Ghost.Model.Membership;
 using Ghost.Model.Robot;
 using Ghost.Model.Robotic;
@@ -23,7 +22,6 @@ using Ghost.Repository.Robotic;
 using Ghost.Service.Common;
 using Ghost.Service.Robotic;
 using Ghost.Service.Infrastructure;
-using Ghost.Service.Infrastructure.QueueServices;
 using Newtonsoft.Json;
 using StackExchange.Redis;
 using System;
@@ -33,7 +31,6 @@ using System.Data.Entity;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Linq.Expressions;
-using Ghost.Model.Configuration;
 using NCrontab;
 
 namespace Ghost.Service.Robotic
@@ -881,14 +878,14 @@ namespace Ghost.Service.Robotic
                         result.Message =
                             string.Format(
                                 CultureHelper.GetCurrentCultureResourceValueByName("SuccessRobotStopped"),
-                                CultureHelper.GetCurrentCultureResourceValueByName(robot.Name));
+                                robot.Name);
                     }
                     else
                     {
                         result.Success = true;
                         result.Message = string.Format(
                             CultureHelper.GetCurrentCultureResourceValueByName("ErrorRobotStopped"),
-                            CultureHelper.GetCurrentCultureResourceValueByName(robot.Name));
+                            robot.Name);
                     }
                 }
                 else
@@ -1181,7 +1178,7 @@ namespace Ghost.Service.Robotic
                 if (!String.IsNullOrEmpty(scenarioEntity.InfoMailSendTo) && model.Type != "Error")
                 {
                     //mail gönder
-                    var sendEmailForScenario = this._emailSender.Send(Assets.MailFrom, Assets.MailPassword, "RPA", Assets.SmtpAdress, Assets.SmtpPort, false,
+                    this._emailSender.Send(Assets.MailFrom, Assets.MailPassword, "RPA", Assets.SmtpAdress, Assets.SmtpPort, false,
                                              scenarioEntity.InfoMailSendTo, "", model.Title + " - " + scenarioEntity.Description,
                                              DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss") + " - " + model.Description, Priority.Normal);
                     return result;
@@ -1189,7 +1186,7 @@ namespace Ghost.Service.Robotic
                 else if (!String.IsNullOrEmpty(scenarioEntity.ErrorMailSendTo) && model.Type == "Error")
                 {
 
-                    var sendEmailForScenario = this._emailSender.Send(Assets.MailFrom, Assets.MailPassword, "RPA", Assets.SmtpAdress, Assets.SmtpPort, false,
+                    this._emailSender.Send(Assets.MailFrom, Assets.MailPassword, "RPA", Assets.SmtpAdress, Assets.SmtpPort, false,
                                              scenarioEntity.ErrorMailSendTo, "", model.Title + " - " + scenarioEntity.Description,
                                              DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss") + " - " + model.Description, Priority.Normal);
                     return result;
@@ -1420,7 +1417,7 @@ namespace Ghost.Service.Robotic
                 _unitOfWork.Commit();
 
                 var scenarioList = updateEntity.Scenarios.ToList();
-                string userListAsHtml = $" {updateEntity.Name} robotunun senaryoları aşağıdaki gibi güncellendi {Environment.NewLine} {string.Join(Environment.NewLine, scenarioList)}";
+                string userListAsHtml = $" {updateEntity.Name} robotunun senaryoları aşağıdaki gibi güncellendi {Environment.NewLine} {string.Join(Environment.NewLine, scenarioList.Select(s => s.Name))}";
 
                 var owners = updateEntity.Owners.ToList();
                 foreach (var owner in owners)

@@ -27,7 +27,6 @@ using Ghost.Repository.Membership;
 using Ghost.Repository.Robotic;
 using Ghost.Service.Common;
 using System.Data.Entity;
-using Ghost.Model.Robotic.Orchestrator;
 using Ghost.Model.Robotic.Scenario;
 
 namespace Ghost.Service.Robotic

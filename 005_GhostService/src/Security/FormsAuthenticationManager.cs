@@ -12,10 +12,8 @@ using Ghost.Core.Paging;
 using Ghost.Service.Membership;
 using Ghost.Service.Infrastructure;
 using Ghost.Core;
-using Ghost.Model.Common.Setting;
 using Ghost.Core.Logging;
 using Ghost.Repository.Infrastructure;
-using Ghost.Model.General;
 
 namespace Ghost.Service.Security
 {

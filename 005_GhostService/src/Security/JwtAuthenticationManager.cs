@@ -5,7 +5,6 @@ using Ghost.Core.Paging;
 using Ghost.Core.Security;
 using Ghost.Core.Types;
 using Ghost.Entity.Membership;
-using Ghost.Model.Common.Setting;
 using Ghost.Repository.Membership;
 using Ghost.Service.Infrastructure;
 using Ghost.Service.Membership;
@@ -15,7 +14,6 @@ using System.Linq;
 using System.Web;
 using Ghost.Core.Logging;
 using Ghost.Repository.Infrastructure;
-using Ghost.Model.General;
 
 namespace Ghost.Service.Security
 {

@@ -5,7 +5,6 @@ using Ghost.Core.Helpers;
 using Ghost.Core.Security;
 using Ghost.Core.Types;
 using Ghost.Entity.Membership;
-using Ghost.Model.Common.Menu;
 using Ghost.Repository.Infrastructure;
 using Ghost.Repository.Membership;
 using Ghost.Service.Infrastructure;

@@ -35,7 +35,7 @@ namespace Ghost.Service.Subscription
                 // for the same organization are ignored; NOLOCK means the read does not wait on
                 // writers.
                 var sql = "SELECT TOP 1 * FROM Subscriptions WITH(NOLOCK) WHERE Organization = @TenantName ORDER BY InsertedDate DESC";
-                SqlDataReader reader = _subscriptionAdoHelper.ExecDataReader(sql, "@TenantName", tenantName);
+                var reader = _subscriptionAdoHelper.ExecDataReader(sql, "@TenantName", tenantName);
                 var subscriptionModel = new SubscriptionListModel();
 
                 while (reader.Read())

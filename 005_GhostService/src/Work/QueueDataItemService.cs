@@ -103,9 +103,8 @@ namespace Ghost.Service.Work
                 update.Status = queueDataItem.Status;
                 update.ColumnValue = queueDataItem.ColumnValues;
 
-                // The queue is found by checking whether its first item has this id. An item that
-                // is not first in its queue finds no queue, and the call then fails on .Id.
-                update.QueueID = _queueDataRepository.GetAll().Where(x => x.QueueDataItems != null && x.QueueDataItems.Count() != 0 && x.QueueDataItems.FirstOrDefault().Id == queueItemId && !x.IsDeleted && x.IsActive)
+                // The queue is the active one that holds an item with this id.
+                update.QueueID = _queueDataRepository.GetAll().Where(x => x.QueueDataItems != null && x.QueueDataItems.Count() != 0 && x.QueueDataItems.Any(y => y.Id == queueItemId) && !x.IsDeleted && x.IsActive)
                                                         .FirstOrDefault().Id;
 
                 result.Data = update;
@@ -178,9 +177,9 @@ namespace Ghost.Service.Work
 
                 _unitOfWork.Commit();
 
-                // The owning queue is found the same way as in Get, through its first item. Once
-                // the item is saved, RemainingItems is recounted to match the edited status.
-                var queueData = _queueDataRepository.GetAll().Where(x => x.QueueDataItems != null && x.QueueDataItems.Count() != 0 && x.QueueDataItems.FirstOrDefault().Id == model.ID && !x.IsDeleted && x.IsActive)
+                // The owning queue is found the same way as in Get. Once the item is saved,
+                // RemainingItems is recounted to match the edited status.
+                var queueData = _queueDataRepository.GetAll().Where(x => x.QueueDataItems != null && x.QueueDataItems.Count() != 0 && x.QueueDataItems.Any(y => y.Id == model.ID) && !x.IsDeleted && x.IsActive)
                                                         .FirstOrDefault();
                 queueData.RemainingItems = queueData.QueueDataItems.Where(y => y.Status == QueueDataStatus.New).Count();
                 _queueDataRepository.Update(queueData);
@@ -691,7 +690,7 @@ namespace Ghost.Service.Work
                 // The item's new status is committed before the retry copy is built. A failure
                 // while building the retry therefore does not undo the Fail status.
                 _unitOfWork.Commit();
-                
+                result.Success = true;
                 if (status == QueueDataStatus.Fail.ToString())
                 {
                     #region AutoRetry
@@ -759,10 +758,10 @@ namespace Ghost.Service.Work
 
             try
             {
-                // Items in Delete or Fail status are left as they are. Every other item is
+                // Items in Deleted or Fail status are left as they are. Every other item is
                 // soft-deleted and set to Deleted.
                 List<QueueDataItem> queueItemList = _queueDataRepository.GetAll().Where(x => x.Id == queueId
-                                            && x.IsActive && !x.IsDeleted).FirstOrDefault().QueueDataItems.Where(y => y.Status != QueueDataStatus.Delete
+                                            && x.IsActive && !x.IsDeleted).FirstOrDefault().QueueDataItems.Where(y => y.Status != QueueDataStatus.Deleted
                                                                                                             && y.Status != QueueDataStatus.Fail).ToList();
                 var user = _userRepository.GetAll().Where(x => x.Id == _workContext.CurrentUser.UserId).FirstOrDefault();
                 foreach (var item in queueItemList)

@@ -74,8 +74,8 @@ namespace Ghost.Service.Work
                     Description = x.Description,
                     TradedItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.Traded).Count(),
                     ComplatedItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.Success || y.Status == QueueDataStatus.PartialSuccess).Count(),
-                    RemainingItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.Temp).Count(),
-                    ErrorItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.Error).Count()
+                    RemainingItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.New).Count(),
+                    ErrorItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.Fail).Count()
                 });
                 result.Data = data.ToList();
                 result.Message = $"Kuyruk verilerinin tümü başarıyla alındı";
@@ -117,8 +117,8 @@ namespace Ghost.Service.Work
                     Description = x.Description,
                     TradedItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.Traded).Count(),
                     ComplatedItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.Success || y.Status == QueueDataStatus.PartialSuccess).Count(),
-                    RemainingItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.Temp).Count(),
-                    ErrorItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.Error).Count()
+                    RemainingItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.New).Count(),
+                    ErrorItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.Fail).Count()
                 }).OrderBy(p => p.ID).ToList();
 
                 var response = new PageableModel<QueueDataListModel>();

@@ -2,12 +2,14 @@ using Ghost.Core;
 using Ghost.Core.Caching;
 using Ghost.Core.Communication;
 using Ghost.Core.Data;
+using Ghost.Core.Enums;
 using Ghost.Core.Logging;
 using Ghost.Core.Types;
 using Ghost.Model.Common;
 using Ghost.Model.Common.Notification;
 using RestSharp.Deserializers;
 using System;
+using System.Collections.Generic;
 
 namespace Ghost.Service.Api.Message
 {
@@ -49,6 +51,28 @@ namespace Ghost.Service.Api.Message
             request.AddJsonBody(model);
             var response = Get<Result>(request);
             // If the call returns nothing, the caller gets a default Result rather than null.
+            if (response != null)
+                result = response;
+
+            return result;
+        }
+
+        /// <summary>
+        /// Asks for the user's notifications in the given status; no reply gives an empty Result.
+        /// </summary>
+        public Result<List<NotificationListModel>> GetUserNotifications(int userID, NotificationStatusType status)
+        {
+            var result = new Result<List<NotificationListModel>>();
+
+            var request = new RestSharp.RestRequest("notification/get_user_notifications", RestSharp.Method.GET);
+            request.AddQueryParameter("api-version", Assets.DefaultApiVersion);
+            request.AddQueryParameter("userID", userID.ToString());
+            request.AddQueryParameter("status", status.ToString());
+
+            if (_workContext.CurrentUser != null)
+                request.AddHeader("Authorization", "bearer " + _workContext.CurrentUser.Token);
+
+            var response = Get<Result<List<NotificationListModel>>>(request);
             if (response != null)
                 result = response;
 

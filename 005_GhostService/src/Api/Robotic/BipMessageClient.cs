@@ -5,6 +5,7 @@ using Ghost.Core.Data;
 using Ghost.Core.Logging;
 using Ghost.Core.Types;
 using Ghost.Model.Common;
+using Ghost.Model.Common.Message;
 using Ghost.Model.Common.Message.Bip;
 using Newtonsoft.Json;
 using RestSharp;

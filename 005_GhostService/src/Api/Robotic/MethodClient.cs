@@ -169,7 +169,7 @@ namespace Ghost.Service.Api.Robotic
             try
             {
                 var remotePath = System.IO.Path.Combine(_clientConfigurations.FindOne(p => p.ApiAddress != "").ApiAddress.Replace("/api", ""), "Captures/");
-                var localPath = Assets.LocalMethodCapturePath + "\\";
+                var localPath = Assets.LocalMethodCapturePath + "/";
 
                 using (var client = new WebClient())
                 {

@@ -242,7 +242,7 @@ namespace Ghost.Service.Api.Robotic
             var responseToken = _securityClient.GetToken(robotName, robotPass);
             // The robot token is attached only when some user is logged in. With no current user,
             // the request goes out unauthenticated even though a token was just fetched.
-            if (_workContext.CurrentUser != null)
+            if (responseToken.Success)
                 request.AddHeader("Authorization", string.Format("bearer {0}", responseToken.Data));
 
             var getResult = Get<Result<List<WindowsServiceRobotModel>>>(request);

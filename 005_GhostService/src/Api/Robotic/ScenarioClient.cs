@@ -9,7 +9,6 @@ using Ghost.Core.Types;
 using Ghost.Model.Common;
 using Ghost.Model.Robotic;
 using Ghost.Model.Robotic.Scenario;
-using Ghost.Model.Work.Step;
 using RestSharp;
 using RestSharp.Deserializers;
 using System;
@@ -172,7 +171,7 @@ namespace Ghost.Service.Api.Robotic
             {
                 var apiAddress = _clientConfigurations.FindOne(p => p.ApiAddress != "").ApiAddress.Replace("/api","");
                 var remotePath = Path.Combine(apiAddress, "Captures/");
-                var localPath = Assets.LocalCapturePath + "\\";
+                var localPath = Assets.LocalCapturePath + "/";
 
                 using (WebClient wc = new WebClient())
                 {

@@ -327,15 +327,4 @@ namespace Ghost.Service.Api.Work
             return result;
         }
     }
-
-    public interface IQueueDataClient
-    {
-        Result AddDataItem(QueueDataItemCreateModel model);
-        Result CollectionAddQueueItems(List<QueueDataItemListModel> model);
-        Result DeleteDataItem(QueueDataItemDeleteModel model);
-        Result<int> GetQueueInfo(string queueName, string columnName);
-        Result<DataTable> GetQueueItems(string name, string status, string priority);
-        Result<DataTable> GetTransactionItem(string queueName);
-        Result SetTransactionStatus(string queueName, string queueNameRowNumber, string status, string errorMessage, int processingRobotId);
-    }
 }

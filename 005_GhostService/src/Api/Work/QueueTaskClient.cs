@@ -134,12 +134,4 @@ namespace Ghost.Service.Api.Work
             return result;
         }
     }
-
-    public interface IQueueTaskClient
-    {
-        Result Create(string name, string message, int robotId);
-        Result Delete(int id);
-        Result<DataTable> Get(int robotId);
-        Result Update(int taskId, int status);
-    }
 }

@@ -1,0 +1,9 @@
+using Ghost.Core.Data;
+using Ghost.Entity.Job;
+
+namespace Ghost.Repository.Common
+{
+    public interface ITriggerRepository : IReadOnlyRepository<Trigger>, IPersistRepository<Trigger>
+    {
+    }
+}

@@ -1,0 +1,236 @@
+using Autofac;
+using Ghost.Core;
+using Ghost.Core.Enums;
+using Ghost.Core.Security;
+using Ghost.Core.Types;
+using Ghost.Entity.Common;
+using Ghost.Entity.Job;
+using Ghost.Entity.Robotic;
+using Ghost.Entity.Work;
+using Ghost.IoC;
+using Ghost.Model.Common.Message.Bip;
+using Ghost.Model.Common.Notification;
+using Ghost.Model.Common.Organization;
+using Ghost.Model.Licensing;
+using Ghost.Model.Membership;
+using Ghost.Model.Robotic;
+using Ghost.Model.Robotic.RobotScenarioTransaction;
+using Ghost.Model.Robotic.Scenario;
+using Ghost.Model.Work;
+using Ghost.Service.Api.Cognitive;
+using Ghost.Service.Api.Common;
+using Ghost.Service.Api.License;
+using Ghost.Service.Api.Membership;
+using Ghost.Service.Api.Message;
+using Ghost.Service.Api.Organization;
+using Ghost.Service.Api.Robotic;
+using Ghost.Service.Api.Work;
+using Ghost.Service.Messaging;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Ghost.Tests.Api
+{
+    /// <summary>
+    /// Each client group against the API stand-in: the request goes over HTTP, the stand-in hands
+    /// it to the service, and the value checked is the one the service answered.
+    /// </summary>
+    [Collection("Api")]
+    public class ClientTests
+    {
+        private readonly ApiFixture _fixture;
+
+        public ClientTests(ApiFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        [Fact]
+        public void Robot_WindowsServiceRobotList_WorksWithTheRobotUsersCredentialsAlone()
+        {
+            _fixture.Add(new Robot { Name = "WS robot", NtUser = "svc-ws", IsActive = true, RpaServiceUser = new RpaServiceUser { MachineName = "WS-01", IsActive = true } });
+            // As in the Windows service: no signed-in user, only the stored robot credentials.
+            using (var scope = AutofacBootstrapper.BeginScope(_fixture.TenantName))
+            {
+                var robots = scope.Resolve<IRobotClient>().GetWindowsServiceRobotList("WS-01", "robot", ApiFixture.Password);
+                Assert.True(robots.Success, robots.Message);
+                Assert.Equal("svc-ws", robots.Data.Single().NtUser);
+            }
+        }
+
+        [Fact]
+        public void Security_WrongPasswordGetsNoToken_TokenTellsTheIdentity()
+        {
+            using (var scope = AutofacBootstrapper.BeginScope(_fixture.TenantName))
+            {
+                var securityClient = scope.Resolve<ISecurityClient>();
+                Assert.Equal("Password is Invalid!", securityClient.GetToken("robot", "wrong").Message);
+                var identity = securityClient.IsTokenValid(securityClient.GetToken("robot", ApiFixture.Password).Data).Data;
+                Assert.Equal(("robot", _fixture.TenantName, "Robot"), (identity.Name, identity.TenantName, identity.Roles.Single()));
+            }
+        }
+
+        [Fact]
+        public void RefusedToken_ReachesNoService()
+        {
+            string token;
+            using (var scope = _fixture.SignIn("admin"))
+            {
+                token = scope.Resolve<IWorkContext>().CurrentUser.Token;
+            }
+            // The admin's token with a signature that does not match.
+            var forged = new CustomIdentity { Name = "admin", Token = token.Substring(0, token.LastIndexOf('.') + 1) + "AAAA" };
+            using (var scope = AutofacBootstrapper.BeginScope(_fixture.TenantName, forged))
+            {
+                var scenarios = scope.Resolve<IScenarioClient>().GetAll();
+                Assert.Equal((false, "Token geçersiz veya süresi dolmuş."), (scenarios.Success, scenarios.Message));
+            }
+        }
+
+        [Fact]
+        public void ScenarioAndMethod_PublishedByTheUser_AreReadBackByName()
+        {
+            using (var scope = _fixture.SignIn("robot"))
+            {
+                var scenarioClient = scope.Resolve<IScenarioClient>();
+                Assert.Equal("New scenario published!", scenarioClient.Create(new ScenarioCreateModel { Name = "Invoices", Content = "<flow/>", IsLocalScenario = true }).Message);
+                Assert.Equal("<flow/>", scenarioClient.GetScenarioByName("Invoices").Data);
+                var methodClient = scope.Resolve<IMethodClient>();
+                Assert.True(methodClient.Create(new MethodCreateModel { Name = "Login", Content = "<method/>", IsNewMethod = true }).Success);
+                Assert.Equal("<method/>", methodClient.GetMethodByName("Login").Data);
+            }
+        }
+
+        [Fact]
+        public void Definition_EncryptedValue_ComesBackDecrypted()
+        {
+            _fixture.Add(new Definition { Name = "ErpPassword", Value = AutofacBootstrapper.Resolve<ICryptography>().Encrypt("s3cret"), IsEncrypted = true, IsActive = true });
+            using (var scope = _fixture.SignIn("admin"))
+            {
+                Assert.Equal("s3cret", scope.Resolve<IDefinitionClient>().GetDefinitionByName("ErpPassword").Data.Value);
+            }
+        }
+
+        [Fact]
+        public void RunRecord_CountsTheSuccessfulItemsOfTheRun()
+        {
+            var robot = _fixture.Add(new Robot { Name = "Runner", IsActive = true, Scenarios = { new Scenario { Name = "Payroll", IsActive = true } } });
+            int scenarioId = robot.Scenarios.Single().Id;
+            using (var scope = _fixture.SignIn("robot"))
+            {
+                var runs = scope.Resolve<IRobotScenarioTransactionClient>();
+                int runId = runs.Create(new RobotScenarioTransactionCreateModel { RobotId = robot.Id, ScenarioId = scenarioId }).Data;
+                Assert.True(runs.UpdateSuccessProcessCount(robot.Id, scenarioId, runId).Success);
+                Assert.Equal(1, runs.GetSuccessProcessCount(robot.Id, scenarioId, runId).Data);
+            }
+        }
+
+        [Fact]
+        public void QueueAndTask_ItemsAndTasksComeBackAsTables()
+        {
+            var robot = _fixture.Add(new Robot { Name = "Mailer", IsActive = true });
+            _fixture.Add(new QueueData { Name = "Bills", IsActive = true });
+            using (var scope = _fixture.SignIn("admin"))
+            {
+                var queueClient = scope.Resolve<IQueueDataClient>();
+                Assert.True(queueClient.AddDataItem(new QueueDataItemCreateModel { QueueName = "Bills", ColumnName = "No;Amount", ColumnValues = "7;120" }).Success);
+                Assert.Equal("120", queueClient.GetQueueItems("Bills", "New", "All").Data.Rows[0]["Amount"]);
+                var taskClient = scope.Resolve<IQueueTaskClient>();
+                Assert.True(taskClient.Create("Mail", "to:ali;subject:hi", robot.Id).Success);
+                Assert.Equal("ali", taskClient.Get(robot.Id).Data.Select("Key = 'to'").Single()["Value"]);
+            }
+        }
+
+        [Fact]
+        public void Trigger_NextTriggerOfTheRobot()
+        {
+            var trigger = _fixture.Add(new Trigger { Name = "Nightly", Cron = "0 2 * * *", TriggerTime = DateTime.Now.AddHours(1), IsActive = true, Scenario = new Scenario { Name = "Night run" }, Robots = { new Robot { Name = "Night robot", IsActive = true } } });
+            using (var scope = _fixture.SignIn("robot"))
+            {
+                Assert.Equal("Nightly", scope.Resolve<ITriggerClient>().GetNext(trigger.Robots.Single().Id).Data.Name);
+            }
+        }
+
+        [Fact]
+        public void UserActionAndNotification_AreStoredForTheUser()
+        {
+            var robot = _fixture.Add(new Robot { Name = "Notifier", IsActive = true });
+            using (var scope = _fixture.SignIn("admin"))
+            {
+                int userId = scope.Resolve<IWorkContext>().CurrentUser.UserId;
+                Assert.True(scope.Resolve<IUserActionClient>().Create(new UserActionCreateModel { UserId = userId, ActivityType = "Run Scenario", ActivityTitle = "Run" }).Result.Success);
+                var notificationClient = scope.Resolve<INotificationClient>();
+                Assert.True(notificationClient.CreateNotification(new NotificationCreateUpdateModel { Title = "Robot durdu", Description = "Notifier durdu", UserId = userId, RobotId = robot.Id }).Success);
+                Assert.Equal("Notifier durdu", notificationClient.GetUserNotifications(userId, NotificationStatusType.NewNotification).Data.Single().Description);
+            }
+        }
+
+        [Fact]
+        public void LicenseAndOrganization_RegisteredAndReadBack()
+        {
+            string computerId = Guid.NewGuid().ToString("N");
+            var code = Guid.NewGuid();
+            using (var scope = AutofacBootstrapper.BeginScope(_fixture.TenantName))
+            {
+                var licenseClient = scope.Resolve<ILicenseClient>();
+                Assert.True(licenseClient.RegisterLicense(new LicenseCreateModel { ComputerId = computerId, Product = "Studio", LicenseType = LicenseType.Trial, ExpiredDate = new DateTime(2030, 1, 2), PrivateKey = "private", PublickKey = "public", LicenseKey = "key" }).Success);
+                Assert.Equal(new DateTime(2030, 1, 2), licenseClient.GetExpiredDate(computerId, "Studio").Data);
+                var organizationClient = scope.Resolve<IOrganizationClient>();
+                Assert.Equal("Organizasyon kayıt işlemi başarılı!", organizationClient.Insert(new OrganizationCreateModel { Name = "Acme " + code, Email = "it@acme.test", Password = "Acme.123", RegistrationCode = code }).Message);
+                Assert.True(organizationClient.TenantValidation(code).Success);
+            }
+        }
+
+        [Fact]
+        public void Nlp_TokensAndLanguageComeFromTheService()
+        {
+            using (var scope = _fixture.SignIn("robot"))
+            {
+                var nlpClient = scope.Resolve<INLPClient>();
+                Assert.Equal(new[] { "Merhaba", "dünya" }, nlpClient.Tokenize(new List<string> { "Merhaba dünya" }).Data.Single().Tokens.Select(t => t.Word));
+                Assert.Equal("tr", nlpClient.LangId("Bu bir deneme").Data);
+            }
+        }
+
+        [Fact]
+        public void FilesAndCaptures_UploadedAndDownloadedAgain()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(folder, "report.txt"), "Rapor 1");
+            using (var scope = _fixture.SignIn("robot"))
+            {
+                var fileClient = scope.Resolve<IFileClient>();
+                Assert.True(fileClient.UploadFiles(new List<string> { Path.Combine(folder, "report.txt") }).Success);
+                string copy = Path.Combine(Directory.CreateDirectory(Path.Combine(folder, "copy")).FullName, "report.txt");
+                Assert.True(fileClient.DownloadFiles(new List<string> { copy }).Success);
+                Assert.Equal("Rapor 1", File.ReadAllText(copy));
+
+                var scenarioClient = scope.Resolve<IScenarioClient>();
+                Assert.True(scenarioClient.UploadScenarioCaptures(new List<ScenarioCaptureModel> { new ScenarioCaptureModel { Name = "step1", Fullname = "step1.png", Capture = new byte[] { 137, 80, 78, 71, 0, 255 }, MimeType = "image/png" } }).Success);
+                Directory.CreateDirectory(Assets.LocalCapturePath);
+                Assert.True(scenarioClient.DownloadScenarioCaptures(new List<string> { "step1.png" }).Success);
+                Assert.Equal(new byte[] { 137, 80, 78, 71, 0, 255 }, File.ReadAllBytes(Path.Combine(Assets.LocalCapturePath, "step1.png")));
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void Bip_MessageSentWithItsTransactionId_HistoryFromTheService()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                scope.Resolve<IBipMessagingService>().Create(new BipMessageCallbackModel { Sender = "905551112233", Content = "Merhaba", Ctype = "Text", Msgid = 5 }, "svc-1");
+            }
+            using (var scope = _fixture.SignIn("robot"))
+            {
+                var bipClient = scope.Resolve<IBipMessageClient>();
+                var message = new BipSendMessageModel { Txnid = 4711, Receiver = new Receiver { Type = 2, Address = "905551112233" }, Composition = new Composition { List = new List<BipMessage> { new BipMessage { Type = 0, Message = "Selam" } } } };
+                Assert.Equal(4711, ((Result<BipSendMessageResponseModel>)bipClient.SendMessage(message, "bip-user", "bip-pass")).Data.Txnid);
+                Assert.Equal("Merhaba", bipClient.GetGetMessagesByPhoneNumber("905551112233", "svc-1", null, true).Data.Single().MessageContent);
+            }
+        }
+    }
+}

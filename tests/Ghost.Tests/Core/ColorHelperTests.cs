@@ -1,0 +1,16 @@
+using System.Drawing;
+using Ghost.Core.Helpers;
+using Xunit;
+
+namespace Ghost.Tests.Core
+{
+    public class ColorHelperTests
+    {
+        [Fact]
+        public void GetColorName_GivesNearestName_FirstOnTie()
+        {
+            Assert.Equal("Snow", Color.FromArgb(250, 250, 250).GetColorName());
+            Assert.Equal("Aqua", Color.FromArgb(0, 255, 255).GetColorName());
+        }
+    }
+}

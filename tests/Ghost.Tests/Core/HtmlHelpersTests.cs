@@ -1,0 +1,37 @@
+using Ghost.Core.Helpers;
+using Xunit;
+
+namespace Ghost.Tests.Core
+{
+    public class HtmlHelpersTests
+    {
+        [Fact]
+        public void ConvertToPlainText_DropsScriptAndComments_BreaksOnParagraphs()
+        {
+            string text = HtmlHelpers.ConvertToPlainText("<div>Merhaba<!-- not --><script>var a;</script><p>dünya &amp; robot</p>son<br/>satır</div>");
+
+            Assert.Equal("Merhaba\r\ndünya & robotson\r\nsatır", text);
+        }
+
+        [Fact]
+        public void TableToDataTable_UsesThAsColumns()
+        {
+            var dt = HtmlHelpers.TableToDataTable("<table><tr><th>Ad</th><th>Yaş</th></tr><tr><td> Ali </td><td>30</td></tr><tr><td>Ayşe</td><td>25</td></tr></table>", true);
+
+            Assert.Equal(new[] { "Ad", "Yaş" }, new[] { dt.Columns[0].ColumnName, dt.Columns[1].ColumnName });
+            Assert.Equal(2, dt.Rows.Count);
+            Assert.Equal("Ali", dt.Rows[0]["Ad"]);
+            Assert.Equal("25", dt.Rows[1]["Yaş"]);
+        }
+
+        [Fact]
+        public void TableToDataTable_WithoutTh_TakesTheadCells()
+        {
+            var dt = HtmlHelpers.TableToDataTable("<table><thead><tr><td>Kod</td></tr></thead><tbody><tr><td>A1</td></tr></tbody></table>");
+
+            Assert.Equal("Kod", dt.Columns[0].ColumnName);
+            Assert.Single(dt.Rows);
+            Assert.Equal("A1", dt.Rows[0][0]);
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System.Data;
+using System.Data.Odbc;
+using Ghost.Core.Data;
+using Xunit;
+
+namespace Ghost.Tests.Core
+{
+    /// <summary>Through unixODBC and odbc-postgresql to the PostgreSQL of .ci/servers.sh.</summary>
+    public class OdbcHelperTests
+    {
+        private const string ConnectionString = "DSN=GhostTest;UID=ghosttest;PWD=ghosttest";
+
+        [Fact]
+        public void QueriesNonQueriesAndTransaction_RunOnPostgreSql()
+        {
+            using (var odbc = new ODBCHelper(ConnectionString))
+            {
+                odbc.ExecNonQuery("CREATE TEMP TABLE robots (name varchar(50))");
+                Assert.Equal(1, odbc.ExecNonQuery("INSERT INTO robots VALUES (?)", "@name", "r1"));
+                odbc.BeginTransaction();
+                odbc.ExecNonQuery("INSERT INTO robots VALUES (?)", "@name", "r2");
+                odbc.Rollback();
+                odbc.BeginTransaction();
+                odbc.ExecNonQuery("INSERT INTO robots VALUES (?)", "@name", "r3");
+                odbc.Commit();
+
+                Assert.Equal(2L, odbc.ExecScalar("SELECT COUNT(*) FROM robots"));
+                DataTable table = odbc.ExecDataSet("SELECT name FROM robots WHERE name <> ?", "@name", "r1").Tables[0];
+                Assert.Equal("r3", ((DataRow)Assert.Single(table.Rows))["name"]);
+            }
+        }
+
+        [Fact]
+        public void WrongPassword_IsRefused()
+        {
+            Assert.Throws<OdbcException>(() => ODBCHelper.ConnectDb("DSN=GhostTest;UID=ghosttest;PWD=wrong"));
+        }
+    }
+}

@@ -1,0 +1,123 @@
+using Autofac;
+using Ghost.Core.Data;
+using Ghost.Entity.Common;
+using Ghost.Entity.Robotic;
+using Ghost.Model.Common.Tag;
+using Ghost.Repository.Common;
+using Ghost.Repository.Robotic;
+using Ghost.Service.Common;
+using Ghost.Tests.Service;
+using System.Linq;
+using Xunit;
+
+namespace Ghost.Tests.Robotic
+{
+    public class TagServiceTests : IClassFixture<ServiceFixture>
+    {
+        private readonly ServiceFixture _fixture;
+
+        public TagServiceTests(ServiceFixture fixture)
+        {
+            _fixture = fixture;
+            RoboticData.Admin(fixture);
+        }
+
+        private static int Insert(ITagService tags, string name, int mainTagId = 0)
+        {
+            Assert.True(tags.Insert(new TagCreateModel { Name = name, IsActive = true, MainTagId = mainTagId }).Success);
+            return tags.GetTags(1).Data.Single(t => t.Name == name).Id;
+        }
+
+        [Fact]
+        public void Tree_ChildHangsUnderItsParent_AndAMovedChildUnderTheRoot()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var tags = scope.Resolve<ITagService>();
+                int parent = Insert(tags, "Finance");
+                int child = Insert(tags, "Payables", parent);
+
+                var listed = tags.GetTags(1, "All").Data.ToList();
+                Assert.Equal(parent, listed.Single(t => t.Id == child).MainTag.Id);
+                Assert.Equal((0, "All"), (listed.Single(t => t.Id == parent).MainTag.Id, listed.Last().Name));
+                Assert.Equal(parent, tags.GetTag(child).Data.MainTagId);
+
+                Assert.True(tags.Update(new TagUpdateModel { Id = child, Name = "Payables2", IsActive = true, MainTagId = 0 }).Success);
+                Assert.Equal(0, tags.GetTag(child).Data.MainTagId);
+                Assert.Equal("Payables2", tags.GetTagsDictionary().Data[child.ToString()]);
+            }
+        }
+
+        [Fact]
+        public void Relations_LinkRobotsScenariosAndDefinitions()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var tags = scope.Resolve<ITagService>();
+                int id = Insert(tags, "Ops");
+                var robot = RoboticData.AddRobot(scope, "OpsBot");
+                var scenario = new Scenario { Name = "OpsFlow" };
+                var definition = new Definition { Name = "OpsUrl", Value = "x" };
+                scope.Resolve<IScenarioRepository>().Add(scenario);
+                scope.Resolve<IDefinitionRepository>().Add(definition);
+                scope.Resolve<IUnitOfWork>().Commit();
+
+                Assert.True(tags.UpdateRelatedRobots(id, new[] { robot.Id }).Success);
+                Assert.True(tags.UpdateRelatedScenarios(id, new[] { scenario.Id, 0 }).Success);
+                Assert.True(tags.UpdateDefinitions(id, new[] { definition.Id }).Success);
+
+                var robots = tags.GetRobotsList(id).Data;
+                Assert.Equal(robot.Id, robots.RelatedRobots.Single().Id);
+                Assert.DoesNotContain(robots.Robots, r => r.Id == robot.Id);
+                Assert.Equal("OpsFlow", tags.GetScenariosList(id).Data.RelatedScenarios.Single().Name);
+                Assert.Equal("OpsUrl", tags.GetDefinitionList(id).Data.RelatedDefinitions.Single().Name);
+                Assert.Equal(robot.Id + ",", tags.GetTag(id).Data.RobotIds);
+            }
+        }
+
+        [Fact]
+        public void Owners_AreCopiedToTheTagsRobots_AndDroppedOwnersLeaveRobotsAndScenarios()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var tags = scope.Resolve<ITagService>();
+                int id = Insert(tags, "Team");
+                var first = RoboticData.AddUser(scope, "teamfirst");
+                var second = RoboticData.AddUser(scope, "teamsecond");
+                var robot = RoboticData.AddRobot(scope, "TeamBot");
+                var scenario = new Scenario { Name = "TeamFlow" };
+                scenario.Owners.Add(first);
+                scope.Resolve<IScenarioRepository>().Add(scenario);
+                scope.Resolve<IUnitOfWork>().Commit();
+                Assert.True(tags.UpdateRelatedRobots(id, new[] { robot.Id }).Success);
+                Assert.True(tags.UpdateRelatedScenarios(id, new[] { scenario.Id }).Success);
+
+                Assert.True(tags.UpdateOwners(id, new[] { first.Id }, "").Success);
+                Assert.Contains(first, robot.Owners);
+                Assert.True(tags.UpdateOwners(id, new[] { second.Id }, "").Success);
+
+                Assert.Equal(second.Id, tags.GetOwnerList(id).Data.Owners.Single().Id);
+                Assert.Equal(new[] { second }, robot.Owners.ToArray());
+                Assert.Empty(scenario.Owners);
+            }
+        }
+
+        [Fact]
+        public void Delete_IsRefusedWhileALiveChildExists()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var tags = scope.Resolve<ITagService>();
+                int parent = Insert(tags, "Parent");
+                int child = Insert(tags, "Child", parent);
+
+                var refused = tags.Delete(parent);
+
+                Assert.Equal((false, "Alt etiketi olan bir etiket silinemez."), (refused.Success, refused.Message));
+                Assert.False(scope.Resolve<ITagRepository>().First(t => t.Id == parent).IsDeleted);
+                Assert.True(tags.Delete(child).Success);
+                Assert.True(tags.Delete(parent).Success);
+            }
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using Autofac;
+using Ghost.Service.Cognitive;
+using Ghost.Tests.Service;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace Ghost.Tests.Work
+{
+    /// <summary>
+    /// The Zemberek stand-in on 127.0.0.1:6789, the fixed address NLPService calls, for this class.
+    /// </summary>
+    public class ZemberekServer : IDisposable
+    {
+        private readonly Grpc.Core.Server _server = Zemberek.StandIn.Program.Start(6789);
+
+        public void Dispose()
+        {
+            _server.ShutdownAsync().Wait();
+        }
+    }
+
+    public class NLPServiceTests : IClassFixture<ServiceFixture>, IClassFixture<ZemberekServer>
+    {
+        private readonly ServiceFixture _fixture;
+
+        public NLPServiceTests(ServiceFixture fixture, ZemberekServer server)
+        {
+            _fixture = fixture;
+        }
+
+        private T Run<T>(Func<INLPService, Ghost.Core.Types.Result<T>> call)
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var result = call(scope.Resolve<INLPService>());
+                Assert.True(result.Success, result.Message);
+                return result.Data;
+            }
+        }
+
+        [Fact]
+        public void Normalize_ReturnsEachSentenceNormalized()
+        {
+            var data = Run(s => s.Normalize(new List<string> { "  Bu  ÇOK güzel ", "Hello   World" }));
+            Assert.Equal(new[] { ("  Bu  ÇOK güzel ", "bu çok güzel"), ("Hello   World", "hello world") }, data.Select(n => (n.Sentence, n.NormalizedSentence)));
+        }
+
+        [Fact]
+        public void Tokenize_ReturnsWordsWithTypeAndStart()
+        {
+            var tokens = Run(s => s.Tokenize(new List<string> { "Saat 10.30, geldim." })).Single().Tokens;
+            Assert.Equal(new[] { ("Saat", "Word", 0), ("10.30", "Number", 5), (",", "Punctuation", 10), ("geldim", "Word", 12), (".", "Punctuation", 18) }, tokens.Select(t => (t.Word, t.Type, t.Start)));
+        }
+
+        [Fact]
+        public void Lemma_JoinsTheLemmasOfTheSentence()
+        {
+            Assert.Equal("Ali eve geldi", Run(s => s.Lemma(new List<string> { "Ali eve geldi" })).Single().Lemmas);
+        }
+
+        [Fact]
+        public void Morphology_KeepsTheAnalysisOfEveryToken()
+        {
+            Assert.Equal("[Ali:Word][geldi:Word][.:Punctuation]", Run(s => s.Morphology(new List<string> { "Ali geldi." })).Single().Morphology);
+        }
+
+        [Fact]
+        public void LangId_TellsTurkishFromEnglish()
+        {
+            Assert.Equal(("tr", "en"), (Run(s => s.LangId("Bu bir deneme")), Run(s => s.LangId("This is a test"))));
+        }
+    }
+}

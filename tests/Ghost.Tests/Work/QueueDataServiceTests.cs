@@ -1,0 +1,95 @@
+using Autofac;
+using Ghost.Model.Work;
+using Ghost.Service.Work;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace Ghost.Tests.Work
+{
+    public class QueueDataServiceTests : IClassFixture<WorkFixture>
+    {
+        private readonly WorkFixture _fixture;
+
+        public QueueDataServiceTests(WorkFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        private int NewQueue(IQueueDataService service, string name)
+        {
+            Assert.True(service.Create(new QueueDataCreateModel { QueueName = name, ColumnName = "No;Amount", AutoRetry = true, MaxAttemptNumber = 2, TagId = _fixture.TagId }).Success);
+            return service.GetQueueInfo(name, "No;Amount").Data;
+        }
+
+        [Fact]
+        public void Queue_IsCreatedFoundUpdatedAndDeleted()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var service = scope.Resolve<IQueueDataService>();
+                int id = NewQueue(service, "Invoices");
+                Assert.Equal(id, service.GetQueue("Invoices").Data.ID);
+                Assert.Contains(service.GetAll().Data, q => q.ID == id);
+
+                var model = service.Get(id).Data;
+                Assert.Equal((_fixture.TagId, 2, true), (model.TagId, model.MaxAttemptNumber, model.AutoRetry));
+                model.Description = "Monthly";
+                Assert.True(service.Update(model).Success);
+                Assert.Equal("Monthly", service.GetAllWithPagination(1, 10, null).Data.Items.Single(q => q.ID == id).Description);
+
+                Assert.True(service.Delete(id).Success);
+                Assert.False(service.GetQueue("Invoices").Success);
+                Assert.DoesNotContain(service.GetAll().Data, q => q.ID == id);
+            }
+        }
+
+        [Fact]
+        public void Create_IsRefused_WithoutTag_ForATagTheUserLacks_AndForATakenName()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var service = scope.Resolve<IQueueDataService>();
+                NewQueue(service, "Taken");
+                Assert.False(service.Create(new QueueDataCreateModel { QueueName = "A", TagId = 0 }).Success);
+                Assert.False(service.Create(new QueueDataCreateModel { QueueName = "B", TagId = _fixture.TagId + 1 }).Success);
+                Assert.False(service.Create(new QueueDataCreateModel { QueueName = "Taken", TagId = _fixture.TagId }).Success);
+                Assert.Single(service.GetAll().Data, q => q.Name == "Taken");
+                Assert.False(service.GetQueue("A").Success || service.GetQueue("B").Success);
+            }
+        }
+
+        [Fact]
+        public void Files_AreAttachedListedAndFound()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var service = scope.Resolve<IQueueDataService>();
+                int id = NewQueue(service, "Scans");
+                var fileId = Guid.NewGuid();
+                Assert.True(service.CreateQueueDataFile(id, new List<QueueDataFileListModel> { new QueueDataFileListModel { FileId = fileId, FileName = "a.xlsx", FilePath = "files/a.xlsx" } }).Success);
+                Assert.Equal(fileId, service.GetQueueDataFiles(id).Data.Single().FileId);
+                var details = service.GetFileDetails(fileId);
+                Assert.True(details.Success, details.Message);
+                Assert.Equal("files/a.xlsx", details.Data.FilePath);
+            }
+        }
+
+        [Fact]
+        public void RobotsOfTheQueueTag_AreReplaced_AndOwnersAreTheTagUsers()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var service = scope.Resolve<IQueueDataService>();
+                int id = NewQueue(service, "Robots");
+                Assert.True(service.UpdateRelatedRobots(id, new[] { _fixture.RobotId }).Success);
+
+                var robots = service.GetRobotList(id).Data;
+                Assert.Equal(new[] { "R1" }, robots.RelatedRobots.Select(r => r.Name));
+                Assert.Equal(new[] { "R2" }, robots.Robots.Select(r => r.Name));
+                Assert.Equal("admin", service.GetOwnerList(id).Data.Owners.Single().UserName);
+            }
+        }
+    }
+}
