@@ -35,8 +35,8 @@ namespace Ghost.WindowsService
         }
 
         /// <summary>
-        /// Starts the robot app (Assets.ServiceAppName, next to the service) in the session of each
-        /// robot's NtUser that has no robot app running yet.
+        /// Starts the robot app (command line Assets.ServiceAppName + ".exe", in the service's folder) in
+        /// the session of each robot's NtUser that has no robot app running yet.
         /// </summary>
         public static void StartProcessAsCurrentUserRobots(List<WindowsServiceRobotModel> robots, List<UserProfile> userProfiles)
         {

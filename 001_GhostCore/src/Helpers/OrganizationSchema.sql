@@ -12,7 +12,7 @@ CREATE TABLE Licenses (
     Product nvarchar,
     ExpiredDate datetime,
     Attributes nvarchar,
-    HasUpdate bit,
+    HasUpdate bit NOT NULL DEFAULT 0,
     Organization nvarchar,
     IsActive bit,
     IsDeleted bit,

@@ -272,7 +272,7 @@ namespace Ghost.Service.Common
                 var query = _notificationRepository.GetQueryable()
                     .Include(p => p.User)
                     .Include(p => p.Robot)
-                    .Where(p => p.Status == NotificationStatusType.NewNotification && p.User.Id == userID)
+                    .Where(p => p.Status == status && p.User.Id == userID)
                     .OrderByDescending(p => p.InsertedDate);
 
                 result.Data = query.Select(notification => new NotificationListModel

@@ -153,6 +153,7 @@ namespace Ghost.Service.Robotic
                 RpaServiceUser rpaServiceUser = _rpaServiceUserRepository.Single(x => x.Id == id && x.IsDeleted == false && x.IsActive == true);
                 if (rpaServiceUser is not null)
                 {
+                    rpaServiceUserUpdateModel.Id = rpaServiceUser.Id;
                     rpaServiceUserUpdateModel.IsActive = rpaServiceUser.IsActive;
                     rpaServiceUserUpdateModel.MachineName = rpaServiceUser.MachineName;
                     rpaServiceUserUpdateModel.SelectedRobotIds = rpaServiceUser.Robots.Count > 0 ? rpaServiceUser.Robots.Select(x => x.Id).ToArray() : new int[1];

@@ -126,6 +126,7 @@ namespace Ghost.Service.Robotic
                         }
                     }
                 }
+                result.Success = true;
             }
             catch (Exception e)
             {

@@ -4,8 +4,6 @@ using Ghost.Model.Membership.User;
 using Ghost.Service.Membership;
 using Ghost.Tests.Service;
 using System;
-using System.Configuration;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -51,9 +49,7 @@ namespace Ghost.Tests.Membership
                 Assert.Equal(new[] { 2 }, users.Get(id).Data.SelectedRoleIds);
                 Assert.Equal(5, users.GetUserAccount(id).Data.SelectedNotificationCategoryIds.Length);
             }
-            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["MailFolder"]);
-            string eml = Directory.GetFiles(folder, "*.eml").Select(File.ReadAllText).Single(t => t.Contains("To: " + model.EmailAddress));
-            Assert.Contains("Security/NewPassword?tenantName=" + _fixture.TenantName, eml);
+            Assert.Contains("https://ghost.test/Security/NewPassword?tenantName=" + _fixture.TenantName, Mails.To(model.EmailAddress).Single());
         }
 
         [Fact]

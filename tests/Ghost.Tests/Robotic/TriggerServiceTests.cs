@@ -50,14 +50,14 @@ namespace Ghost.Tests.Robotic
                 Assert.True(triggers.Update(model).Success);
                 Assert.True(triggers.ChangeIsActive(id).Success);
 
-                var listed = triggers.GetTriggers(new TriggerListFilterModel { StartDate = DateTime.Today, EndDate = DateTime.Today }).Data.Single();
+                var listed = triggers.GetTriggers(new TriggerListFilterModel { StartDate = DateTime.Today, EndDate = DateTime.Today }).Data.Single(t => t.Id == id);
                 Assert.Equal(("Nightly2", "NightlyBot", "NightlyFlow", false, "-"), (listed.Name, listed.RobotNames, listed.ScenarioName, listed.IsActive, listed.LastStatus));
                 Assert.Equal("Her 15 dakikada bir", listed.CronDetail);
                 Assert.Equal(listed.CronDetail, triggers.GetTriggersWithPagination(new TriggerListWithPaginationFilterModel { StartDate = new DateTime(1900, 1, 1) }, 1, 10, "nightly2").Data.Items.Single().CronDetail);
                 Assert.Equal(new DateTime(2030, 1, 2), scope.Resolve<ITriggerRepository>().First(t => t.Id == id).ExcludedDays.Single().Date);
 
                 Assert.True(triggers.Delete(id).Success);
-                Assert.Empty(triggers.GetTriggers(new TriggerListFilterModel { StartDate = DateTime.Today, EndDate = DateTime.Today }).Data);
+                Assert.DoesNotContain(triggers.GetTriggers(new TriggerListFilterModel { StartDate = DateTime.Today, EndDate = DateTime.Today }).Data, t => t.Id == id);
             }
         }
 

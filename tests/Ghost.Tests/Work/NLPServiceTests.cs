@@ -9,7 +9,7 @@ using Xunit;
 namespace Ghost.Tests.Work
 {
     /// <summary>
-    /// The Zemberek stand-in on 127.0.0.1:6789, the fixed address NLPService calls, for this class.
+    /// The Zemberek stand-in on 127.0.0.1:6789, the fixed address NLPService calls, shared by the "Api" collection.
     /// </summary>
     public class ZemberekServer : IDisposable
     {
@@ -21,7 +21,8 @@ namespace Ghost.Tests.Work
         }
     }
 
-    public class NLPServiceTests : IClassFixture<ServiceFixture>, IClassFixture<ZemberekServer>
+    [Collection("Api")] // shares the collection's one Zemberek stand-in
+    public class NLPServiceTests : IClassFixture<ServiceFixture>
     {
         private readonly ServiceFixture _fixture;
 

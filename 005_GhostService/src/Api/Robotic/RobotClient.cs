@@ -240,8 +240,7 @@ namespace Ghost.Service.Api.Robotic
             // The token is requested with the robot's own credentials on every call, not taken
             // from the logged-in user.
             var responseToken = _securityClient.GetToken(robotName, robotPass);
-            // The robot token is attached only when some user is logged in. With no current user,
-            // the request goes out unauthenticated even though a token was just fetched.
+            // The robot token is attached whenever it was granted.
             if (responseToken.Success)
                 request.AddHeader("Authorization", string.Format("bearer {0}", responseToken.Data));
 

@@ -1,0 +1,91 @@
+using Autofac;
+using Castle.DynamicProxy;
+using Ghost.Core;
+using Ghost.Core.Enums;
+using Ghost.Model.Common;
+using Ghost.Service.Membership;
+using Ghost.Tests.Service;
+using System.Linq;
+using Xunit;
+
+namespace Ghost.Tests.Robotic
+{
+    public class ReportServiceTests : IClassFixture<ServiceFixture>
+    {
+        private readonly ServiceFixture _fixture;
+
+        public ReportServiceTests(ServiceFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        private static int Insert(IReportService reports, string name, DatabaseType dbType, string query, string requiredProperties)
+        {
+            Assert.True(reports.Insert(new ReportCreateModel { Name = name, DbType = dbType, Query = query, RequiredProperties = requiredProperties, Path = PathType.Api, IsActive = true }).Success);
+            return reports.GetReports(1).Data.Single(r => r.Name == name).Id;
+        }
+
+        [Fact]
+        public void ReportDefinitions_AreInsertedReadUpdatedListedAndDeleted()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var reports = scope.Resolve<IReportService>();
+                int id = Insert(reports, "Robot list", DatabaseType.MSSQL, "SELECT Name FROM Robots", "RobotId");
+
+                var model = reports.Get(id).Data;
+                Assert.Equal(("SELECT Name FROM Robots", DatabaseType.MSSQL, "RobotId"), (model.Query, model.DbType, model.RequiredProperties));
+                model.Name = "Robot names";
+                model.DbType = DatabaseType.PostgreSQL;
+                Assert.True(reports.Update(model).Success);
+                Assert.Equal(DatabaseType.PostgreSQL, reports.Get(id).Data.DbType);
+                Assert.Contains(reports.GetReportFilters().Data.ReportListModel, r => r.Name == "Robot names");
+
+                Assert.True(reports.Delete(id).Success);
+                Assert.DoesNotContain(reports.GetReports(1).Data, r => r.Id == id);
+            }
+        }
+
+        [Fact]
+        public void PostgreSqlReport_RunsWithItsParameter_AndPreviewKeeps50Rows()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                int id = Insert(scope.Resolve<IReportService>(), "Series", DatabaseType.PostgreSQL, "SELECT g AS n, @RobotId AS robot FROM generate_series(1, 60) g", "RobotId");
+                // The reports of tenant ghost_pg run on its PostgreSQL database (App.config); this
+                // scope's GhostContext stays on the SQLite file it was opened on. The audit proxy is
+                // passed by: its row would go to a GhostContext opened on ghost_pg's connection string.
+                scope.Resolve<ITenantManager>().SetTenantName("ghost_pg");
+                var reports = (IReportService)((IProxyTargetAccessor)scope.Resolve<IReportService>()).DynProxyGetTarget();
+
+                var full = reports.CreateReport(new ReportIndexModel { ReportId = id, RobotId = 7 }).Data;
+                var preview = reports.CreateReport(new ReportIndexModel { ReportId = id, RobotId = 7, ReportType = "preview" }).Data;
+
+                Assert.Equal((60, "7"), (full.Rows.Count, full.Rows[59]["robot"]));
+                Assert.Equal(50, preview.Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void ReportFilters_GiveAStrangerOnlyHisRobotsAndNoStudioActionReport()
+        {
+            int strangerId, ownedId;
+            using (var scope = _fixture.BeginScope())
+            {
+                var stranger = RoboticData.AddUser(scope, "reportstranger");
+                var owned = RoboticData.AddRobot(scope, "OwnedReportBot");
+                owned.Owners.Add(stranger);
+                RoboticData.AddRobot(scope, "OtherReportBot");
+                (strangerId, ownedId) = (stranger.Id, owned.Id);
+            }
+            using (var scope = RoboticData.StrangerScope(_fixture, strangerId))
+            {
+                var filters = scope.Resolve<IReportService>().GetReportFilters().Data;
+
+                Assert.Equal(ownedId, filters.RobotListModel.Single().Id);
+                Assert.DoesNotContain(filters.ReportListModel, r => r.Name == "Studio Kullanıcı Aksiyonları Raporu");
+                Assert.Contains(filters.ReportListModel, r => r.Name == "Robotlar Detay Raporu");
+            }
+        }
+    }
+}
