@@ -110,6 +110,18 @@ static void charindex(sqlite3_context *ctx, int argc, sqlite3_value **argv)
     sqlite3_result_int(ctx, pos);
 }
 
+/* TruncateTime(date): the date's day at midnight (the EF6 provider's SQL for DbFunctions.TruncateTime). */
+static void truncate_time(sqlite3_context *ctx, int argc, sqlite3_value **argv)
+{
+    const char *date = (const char *)sqlite3_value_text(argv[0]);
+    char day[20];
+    if (!date || strlen(date) < 10)
+        return;
+    memcpy(day, date, 10);
+    strcpy(day + 10, " 00:00:00");
+    sqlite3_result_text(ctx, day, -1, SQLITE_TRANSIENT);
+}
+
 /* extFuncs bit 1: register the extension functions (cleared by the NoExtensionFunctions connection flag). */
 static int open_db(const char *fileName, const char *vfs, int flags, int extFuncs, sqlite3 **db, int utf16)
 {
@@ -121,6 +133,7 @@ static int open_db(const char *fileName, const char *vfs, int flags, int extFunc
         sqlite3_create_function(*db, "last_rows_affected", 0, SQLITE_UTF8, 0, last_rows_affected, 0, 0);
         sqlite3_create_function(*db, "charindex", 2, SQLITE_UTF8 | SQLITE_DETERMINISTIC, 0, charindex, 0, 0);
         sqlite3_create_function(*db, "charindex", 3, SQLITE_UTF8 | SQLITE_DETERMINISTIC, 0, charindex, 0, 0);
+        sqlite3_create_function(*db, "TruncateTime", 1, SQLITE_UTF8 | SQLITE_DETERMINISTIC, 0, truncate_time, 0, 0);
     }
     if (rc != SQLITE_OK)
     {

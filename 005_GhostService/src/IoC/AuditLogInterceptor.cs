@@ -1,7 +1,7 @@
 using Castle.DynamicProxy;
 using Ghost.Core;
 using Ghost.Core.Attributes;
-using Ghost.Core.Helpers;
+using Ghost.Core.Data;
 using Ghost.Entity;
 using Ghost.Entity.Logging;
 using Newtonsoft.Json;
@@ -14,10 +14,11 @@ namespace Ghost.IoC
 {
     /// <summary>
     /// After each call of an interface member marked [AuditLog] writes one AuditLog row into the
-    /// tenant database: service, method, the id the call is about (an int first argument or the Id
-    /// of the first argument) and the arguments as JSON without password fields. The row gets the
-    /// current user and date from GhostContext.SaveChanges; it is saved with a context of its own,
-    /// so nothing the service left unsaved is saved with it. Unmarked members pass straight through.
+    /// scope's database (that of its GhostContext): service, method, the id the call is about (an
+    /// int first argument or the Id of the first argument) and the arguments as JSON without password
+    /// fields. The row gets the current user and date from GhostContext.SaveChanges; it is saved with
+    /// a context of its own, so nothing the service left unsaved is saved with it. Unmarked members
+    /// pass straight through.
     /// </summary>
     public class AuditLogInterceptor : IInterceptor
     {
@@ -27,12 +28,12 @@ namespace Ghost.IoC
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore
         };
 
-        private readonly ITenantManager _tenantManager;
+        private readonly IGhostContext _ghostContext;
         private readonly IWorkContext _workContext;
 
-        public AuditLogInterceptor(ITenantManager tenantManager, IWorkContext workContext)
+        public AuditLogInterceptor(IGhostContext ghostContext, IWorkContext workContext)
         {
-            _tenantManager = tenantManager;
+            _ghostContext = ghostContext;
             _workContext = workContext;
         }
 
@@ -43,7 +44,7 @@ namespace Ghost.IoC
                 return;
 
             var first = invocation.Arguments.FirstOrDefault();
-            using (var context = new GhostContext(ConnectionStringHelper.GetForTenantDatabaseIfExist(_tenantManager.GetTenantName()), _workContext))
+            using (var context = new GhostContext(_ghostContext.Context.Database.Connection.ConnectionString, _workContext))
             {
                 context.Set<AuditLog>().Add(new AuditLog
                 {

@@ -59,7 +59,7 @@ namespace Ghost.IoC
                     var interfaces = e.Instance.GetType().GetInterfaces().Where(i => i.Namespace.StartsWith("Ghost.Service")).ToArray();
                     if (interfaces.Any(i => i.GetMethods().Any(m => m.IsDefined(typeof(AuditLogAttribute), false))))
                         e.ReplaceInstance(ProxyGenerator.CreateInterfaceProxyWithTarget(interfaces[0], interfaces.Skip(1).ToArray(), e.Instance,
-                            new AuditLogInterceptor(e.Context.Resolve<ITenantManager>(), e.Context.Resolve<IWorkContext>())));
+                            new AuditLogInterceptor(e.Context.Resolve<IGhostContext>(), e.Context.Resolve<IWorkContext>())));
                 });
             // Of the two sign-in managers the token one answers IAuthenticationService.
             builder.RegisterType<JwtAuthenticationManager>().As<IAuthenticationService>().InstancePerLifetimeScope();

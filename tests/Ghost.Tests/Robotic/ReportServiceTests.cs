@@ -1,7 +1,8 @@
 using Autofac;
-using Castle.DynamicProxy;
 using Ghost.Core;
+using Ghost.Core.Data;
 using Ghost.Core.Enums;
+using Ghost.Entity.Logging;
 using Ghost.Model.Common;
 using Ghost.Service.Membership;
 using Ghost.Tests.Service;
@@ -53,16 +54,16 @@ namespace Ghost.Tests.Robotic
             {
                 int id = Insert(scope.Resolve<IReportService>(), "Series", DatabaseType.PostgreSQL, "SELECT g AS n, @RobotId AS robot FROM generate_series(1, 60) g", "RobotId");
                 // The reports of tenant ghost_pg run on its PostgreSQL database (App.config); this
-                // scope's GhostContext stays on the SQLite file it was opened on. The audit proxy is
-                // passed by: its row would go to a GhostContext opened on ghost_pg's connection string.
+                // scope's GhostContext, and with it the audit rows, stay on the SQLite file.
                 scope.Resolve<ITenantManager>().SetTenantName("ghost_pg");
-                var reports = (IReportService)((IProxyTargetAccessor)scope.Resolve<IReportService>()).DynProxyGetTarget();
+                var reports = scope.Resolve<IReportService>();
 
                 var full = reports.CreateReport(new ReportIndexModel { ReportId = id, RobotId = 7 }).Data;
                 var preview = reports.CreateReport(new ReportIndexModel { ReportId = id, RobotId = 7, ReportType = "preview" }).Data;
 
                 Assert.Equal((60, "7"), (full.Rows.Count, full.Rows[59]["robot"]));
                 Assert.Equal(50, preview.Rows.Count);
+                Assert.Equal(2, scope.Resolve<IGhostContext>().Context.Set<AuditLog>().Count(a => a.MethodName == "CreateReport"));
             }
         }
 
