@@ -12,7 +12,6 @@ using Ghost.Entity.Work;
 using System;
 using System.Data.Entity;
 using System.Data.SQLite;
-using System.IO;
 using System.Reflection;
 
 namespace Ghost.Entity
@@ -144,29 +143,17 @@ namespace Ghost.Entity
         /// </summary>
         private void CreateSchemaIfEmpty()
         {
-            var connection = Database.Connection;
-            connection.Open();
-            try
+            string connectionString = Database.Connection.ConnectionString;
+            using (var adoHelper = new AdoHelper(connectionString))
             {
-                var command = connection.CreateCommand();
-                command.CommandText = "SELECT COUNT(*) FROM sqlite_master WHERE type = 'table'";
-                if (Convert.ToInt32(command.ExecuteScalar()) > 0)
+                if (!adoHelper.RunIfEmpty(typeof(GhostContext).Assembly.GetManifestResourceStream("Ghost.Entity.Schema.sql")))
                 {
                     return;
                 }
-                using (var reader = new StreamReader(typeof(GhostContext).Assembly.GetManifestResourceStream("Ghost.Entity.Schema.sql")))
-                {
-                    command.CommandText = reader.ReadToEnd();
-                }
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                connection.Close();
             }
             // Seed is protected in the internal sealed migrations Configuration; it fills the new
             // database through a context of its own.
-            using (var context = new GhostContext(connection.ConnectionString))
+            using (var context = new GhostContext(connectionString))
             {
                 typeof(Migrations.Configuration).GetMethod("Seed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new Migrations.Configuration(), new object[] { context });
             }

@@ -13,7 +13,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Claims;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Web;
@@ -155,12 +154,6 @@ namespace Ghost.OrchestratorApi
         /// </summary>
         public static CustomIdentity ReadToken(string token)
         {
-            byte[] key;
-            using (var sha = SHA256.Create())
-            {
-                key = sha.ComputeHash(Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["CryptographyKey"]));
-            }
-
             ClaimsPrincipal principal;
             try
             {
@@ -168,7 +161,7 @@ namespace Ghost.OrchestratorApi
                 {
                     ValidateIssuer = false,
                     ValidateAudience = false,
-                    IssuerSigningKey = new SymmetricSecurityKey(key)
+                    IssuerSigningKey = new SymmetricSecurityKey(JwtManager.SigningKey)
                 }, out _);
             }
             catch (Exception)

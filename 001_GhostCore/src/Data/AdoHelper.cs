@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SQLite;
+using System.IO;
 
 namespace Ghost.Core.Data
 {
@@ -160,6 +161,23 @@ namespace Ghost.Core.Data
                 adapter.Fill(ds);
                 return ds;
             }
+        }
+
+        /// <summary>
+        /// Runs the SQL script when the database has no tables yet (a new file).
+        /// </summary>
+        /// <param name="script">The script, e.g. an embedded resource.</param>
+        /// <returns>Whether the script was run.</returns>
+        public bool RunIfEmpty(Stream script)
+        {
+            if (Convert.ToInt32(ExecScalar("SELECT COUNT(*) FROM sqlite_master WHERE type = 'table'")) > 0)
+                return false;
+
+            using (var reader = new StreamReader(script))
+            {
+                ExecNonQuery(reader.ReadToEnd());
+            }
+            return true;
         }
 
         #endregion

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
@@ -10,16 +9,15 @@ namespace Ghost.Core.Data
 {
     /// <summary>
     /// LiteDB store in one .db file, one collection per entity type (named after the type). The
-    /// file is the appSetting LocalStoragePath, or GhostLocal.db next to the program, until
-    /// ChangeLocalStorage points the instance elsewhere; register it as a single instance so
-    /// that every user sees the change. The file is opened for each call only.
+    /// file is GhostLocal.db next to the program until ChangeLocalStorage points the instance
+    /// elsewhere; register it as a single instance so that every user sees the change. The file
+    /// is opened for each call only.
     /// </summary>
     public class LocalStorage<T> : ILocalStorage<T> where T : class
     {
         private static readonly object Sync = new object();
 
-        private string _path = ConfigurationManager.AppSettings["LocalStoragePath"]
-            ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GhostLocal.db");
+        private string _path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GhostLocal.db");
 
         public void Add(T entity)
         {

@@ -21,13 +21,7 @@ namespace Ghost.Core.Helpers
             string connectionString = GetConnectionString("Ghost_Organization");
             using (AdoHelper adoHelper = new AdoHelper(connectionString))
             {
-                if (Convert.ToInt32(adoHelper.ExecScalar("SELECT COUNT(*) FROM sqlite_master WHERE type = 'table'")) == 0)
-                {
-                    using (var reader = new StreamReader(typeof(ConnectionStringHelper).Assembly.GetManifestResourceStream("Ghost.Core.Helpers.OrganizationSchema.sql")))
-                    {
-                        adoHelper.ExecNonQuery(reader.ReadToEnd());
-                    }
-                }
+                adoHelper.RunIfEmpty(typeof(ConnectionStringHelper).Assembly.GetManifestResourceStream("Ghost.Core.Helpers.OrganizationSchema.sql"));
             }
             return connectionString;
         }

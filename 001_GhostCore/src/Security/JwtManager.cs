@@ -10,23 +10,30 @@ using Microsoft.IdentityModel.Tokens;
 namespace Ghost.Core.Security
 {
     /// <summary>
-    /// Issues the JSON Web Token of a signed-in user, signed with HMAC-SHA256. The signing key is
-    /// the SHA-256 hash of the appSetting CryptographyKey.
+    /// Issues the JSON Web Token of a signed-in user, signed with HMAC-SHA256.
     /// </summary>
     public static class JwtManager
     {
+        /// <summary>
+        /// The signing key: the SHA-256 hash of the appSetting CryptographyKey.
+        /// </summary>
+        public static byte[] SigningKey
+        {
+            get
+            {
+                using (var sha = SHA256.Create())
+                {
+                    return sha.ComputeHash(Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["CryptographyKey"]));
+                }
+            }
+        }
+
         /// <summary>
         /// The token carries the user id, user name, e-mail, tenant and roles, and expires after
         /// the given number of minutes.
         /// </summary>
         public static string GenerateToken(CustomIdentity identity, int minutes)
         {
-            byte[] key;
-            using (var sha = SHA256.Create())
-            {
-                key = sha.ComputeHash(Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["CryptographyKey"]));
-            }
-
             var claims = new List<Claim>
             {
                 new Claim(ClaimTypes.NameIdentifier, identity.UserId.ToString()),
@@ -43,7 +50,7 @@ namespace Ghost.Core.Security
             {
                 Subject = new ClaimsIdentity(claims),
                 Expires = DateTime.UtcNow.AddMinutes(minutes),
-                SigningCredentials = new SigningCredentials(new SymmetricSecurityKey(key), SecurityAlgorithms.HmacSha256Signature)
+                SigningCredentials = new SigningCredentials(new SymmetricSecurityKey(SigningKey), SecurityAlgorithms.HmacSha256Signature)
             };
 
             var handler = new JwtSecurityTokenHandler();

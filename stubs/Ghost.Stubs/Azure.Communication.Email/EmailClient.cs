@@ -10,14 +10,11 @@ namespace Azure.Communication.Email
 {
     public class EmailClient
     {
-        private readonly string _connectionString;
-
         /// <summary>
-        /// The connection string is kept but not used: nothing leaves the machine.
+        /// The connection string is not used: nothing leaves the machine.
         /// </summary>
         public EmailClient(string connectionString)
         {
-            _connectionString = connectionString;
         }
 
         /// <summary>

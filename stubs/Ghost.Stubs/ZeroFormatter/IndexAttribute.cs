@@ -9,9 +9,6 @@ namespace ZeroFormatter
     {
         public IndexAttribute(int index)
         {
-            Index = index;
         }
-
-        public int Index { get; private set; }
     }
 }

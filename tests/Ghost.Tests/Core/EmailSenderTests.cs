@@ -1,10 +1,9 @@
 using System;
-using System.Configuration;
-using System.IO;
 using System.Linq;
 using Ghost.Core.Communication;
 using Ghost.Core.Enums;
 using Ghost.Core.Logging;
+using Ghost.Tests.Membership;
 using Xunit;
 
 namespace Ghost.Tests.Core
@@ -14,13 +13,12 @@ namespace Ghost.Tests.Core
         [Fact]
         public void Send_WritesEmlIntoMailFolder()
         {
-            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["MailFolder"]);
             string subject = "Test " + Guid.NewGuid().ToString("N");
 
             new EmailSender(new LogManager()).Send("robot@ghost.test", "", "RPA", "127.0.0.1", 25, true,
                 "a@ghost.test;;b@ghost.test;", "c@ghost.test", subject, "<b>Merhaba</b>", Priority.Normal, null, true);
 
-            string eml = Directory.GetFiles(folder, "*.eml").Select(File.ReadAllText).Single(t => t.Contains(subject));
+            string eml = Mails.All().Single(t => t.Contains(subject));
             Assert.Contains("DoNotReply@sender.example", eml);
             Assert.Contains("a@ghost.test, b@ghost.test", eml);
             Assert.Contains("c@ghost.test", eml);

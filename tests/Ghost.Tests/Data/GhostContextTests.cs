@@ -18,11 +18,6 @@ namespace Ghost.Tests.Data
 
         private string ConnectionString => "Data Source=" + _file;
 
-        private class TestWorkContext : IWorkContext
-        {
-            public CustomIdentity CurrentUser { get; set; }
-        }
-
         [Fact]
         public void NewTenantDatabase_GetsSchemaAndSeed_OnlyOnce()
         {
@@ -42,7 +37,7 @@ namespace Ghost.Tests.Data
         [Fact]
         public void Commit_SavesLinksAndAuditFields_ReadBackLazily()
         {
-            var workContext = new TestWorkContext { CurrentUser = new CustomIdentity { UserId = 7, Name = "jdoe", FirstName = "Jane", LastName = "Doe" } };
+            var workContext = new WorkContext { CurrentUser = new CustomIdentity { UserId = 7, Name = "jdoe", FirstName = "Jane", LastName = "Doe" } };
             using (var context = new GhostContext(ConnectionString, workContext))
             {
                 var robot = new Robot { Name = "R1" };

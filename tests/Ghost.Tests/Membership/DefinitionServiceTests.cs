@@ -4,7 +4,6 @@ using Ghost.Core.Security;
 using Ghost.IoC;
 using Ghost.Model.Common;
 using Ghost.Model.Common.Tag;
-using Ghost.Model.Membership;
 using Ghost.Repository.Common;
 using Ghost.Service.Common;
 using Ghost.Service.Membership;
@@ -111,10 +110,7 @@ namespace Ghost.Tests.Membership
             int id, userId;
             using (var scope = _fixture.BeginScope())
             {
-                var users = scope.Resolve<IUserService>();
-                string userName = "o" + Guid.NewGuid().ToString("N").Substring(0, 8);
-                Assert.True(users.Create(new UserCreateModel { FirstName = "Olga", LastName = "Owner", UserName = userName, EmailAddress = userName + "@ghost.test", Password = "x", SendInvitation = false, SelectedRoleIds = new[] { 3 } }).Success);
-                userId = users.GetByName(userName).Data.Id;
+                userId = UserServiceTests.Create(scope.Resolve<IUserService>(), UserServiceTests.NewUser("o"));
                 id = Create(scope, NewName(), "x");
 
                 Assert.True(scope.Resolve<IDefinitionService>().UpdateOwners(id, new[] { userId }, "").Success);

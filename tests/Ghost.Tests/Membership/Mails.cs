@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -7,14 +8,25 @@ using System.Text;
 namespace Ghost.Tests.Membership
 {
     /// <summary>
-    /// Reads what the e-mail stand-in wrote into MailFolder: the decoded bodies (base64) of the messages to an address.
+    /// Reads what the e-mail stand-in wrote into MailFolder.
     /// </summary>
     internal static class Mails
     {
-        public static string[] To(string address)
+        /// <summary>
+        /// The text of every .eml file.
+        /// </summary>
+        public static IEnumerable<string> All()
         {
             string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["MailFolder"]);
-            return Directory.GetFiles(folder, "*.eml").Select(File.ReadAllText).Where(eml => eml.Contains("\r\nTo: " + address + "\r\n"))
+            return Directory.GetFiles(folder, "*.eml").Select(File.ReadAllText);
+        }
+
+        /// <summary>
+        /// The decoded bodies (base64) of the messages to an address.
+        /// </summary>
+        public static string[] To(string address)
+        {
+            return All().Where(eml => eml.Contains("\r\nTo: " + address + "\r\n"))
                 .Select(eml => Encoding.UTF8.GetString(Convert.FromBase64String(eml.Substring(eml.IndexOf("\r\n\r\n") + 4)))).ToArray();
         }
     }

@@ -33,25 +33,14 @@ namespace Ghost.Tests.Membership
         }
 
         [Fact]
-        public void Insert_AddsAnActiveRole()
+        public void Insert_ThenUpdate_RenamesAndDeactivates()
         {
             using (var scope = _fixture.BeginScope())
             {
                 var roles = scope.Resolve<IRoleService>();
-                string name = NewName("Auditor");
+                string name = NewName("Clerk");
                 int id = InsertRole(roles, name);
-
                 Assert.Equal(name, roles.GetRolesDictionary().Data[id.ToString()]);
-            }
-        }
-
-        [Fact]
-        public void Update_RenamesAndDeactivates()
-        {
-            using (var scope = _fixture.BeginScope())
-            {
-                var roles = scope.Resolve<IRoleService>();
-                int id = InsertRole(roles, NewName("Clerk"));
 
                 Assert.True(roles.Update(new RoleUpdateModel { Id = id, Name = "Senior Clerk", IsActive = false }).Success);
                 var role = roles.GetRole(id).Data;

@@ -18,7 +18,7 @@ namespace Ghost.Tests.Membership
             _fixture = fixture;
         }
 
-        private static UserCreateModel NewUser(string prefix = "u")
+        internal static UserCreateModel NewUser(string prefix = "u")
         {
             string userName = prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
             return new UserCreateModel
@@ -28,7 +28,7 @@ namespace Ghost.Tests.Membership
             };
         }
 
-        private static int Create(IUserService users, UserCreateModel model)
+        internal static int Create(IUserService users, UserCreateModel model)
         {
             Assert.True(users.Create(model).Success);
             return users.GetByName(model.UserName).Data.Id;

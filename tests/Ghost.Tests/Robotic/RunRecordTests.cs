@@ -8,10 +8,9 @@ using Ghost.Repository.Membership;
 using Ghost.Repository.Robotic;
 using Ghost.Service.Membership;
 using Ghost.Service.Robotic;
+using Ghost.Tests.Membership;
 using Ghost.Tests.Service;
 using System;
-using System.Configuration;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -117,8 +116,7 @@ namespace Ghost.Tests.Robotic
                 var alarmUser = RoboticData.AddUser(scope, "alarm" + Guid.NewGuid().ToString("N"));
                 alarmUser.SendAlarmMail = true;
                 scope.Resolve<IUnitOfWork>().Commit();
-                string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["MailFolder"]);
-                Func<int> alarms = () => Directory.GetFiles(folder, "*.eml").Count(f => File.ReadAllText(f).Contains(alarmUser.EmailAddress));
+                Func<int> alarms = () => Mails.All().Count(t => t.Contains(alarmUser.EmailAddress));
 
                 for (int run = 1; run <= 3; run++)
                 {

@@ -4,10 +4,10 @@ using Ghost.Core.Enums;
 using Ghost.Core.Security;
 using Ghost.Model.Robotic;
 using Ghost.Service.Robotic;
+using Ghost.Tests.Membership;
 using Ghost.Tests.Service;
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -47,14 +47,6 @@ namespace Ghost.Tests.Robotic
             return scenarios.GetScenarioNames().Data.Single(s => s.Name == name).Id;
         }
 
-        private static ScenarioUpdateModel Activate(IScenarioService scenarios, int id)
-        {
-            var model = scenarios.Get(id).Data;
-            model.IsActive = true;
-            Assert.True(scenarios.Update(model).Success);
-            return model;
-        }
-
         [Fact]
         public void Publish_NewScenario_IsAnInactiveFirstVersionOwnedByThePublisher()
         {
@@ -89,8 +81,7 @@ namespace Ghost.Tests.Robotic
                 var archived = scenarios.GetArchivedScenarios(1, id).Data.Single();
                 Assert.Equal((1, 1, "v1"), (archived.Version, archived.ActiveVersion, archived.Description));
                 Assert.Equal((2, "v2"), (scenarios.Get(id).Data.Version, scenarios.Get(id).Data.Description));
-                string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["MailFolder"]);
-                Assert.Contains("Senaryo Versiyon Bilgilendirme", Directory.GetFiles(folder, "*.eml").Select(File.ReadAllText).Single(t => t.Contains(mailTo)));
+                Assert.Contains("Senaryo Versiyon Bilgilendirme", Mails.All().Single(t => t.Contains(mailTo)));
             }
         }
 
@@ -152,7 +143,9 @@ namespace Ghost.Tests.Robotic
             {
                 var scenarios = scope.Resolve<IScenarioService>();
                 int id = Publish(scope, "Shipping");
-                Activate(scenarios, id);
+                var model = scenarios.Get(id).Data;
+                model.IsActive = true;
+                Assert.True(scenarios.Update(model).Success);
                 var owner = RoboticData.AddUser(scope, "shipper");
                 var robot = RoboticData.AddRobot(scope, "ShipBot");
 

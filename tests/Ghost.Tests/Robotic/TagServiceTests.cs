@@ -117,6 +117,8 @@ namespace Ghost.Tests.Robotic
                 Assert.False(scope.Resolve<ITagRepository>().First(t => t.Id == parent).IsDeleted);
                 Assert.True(tags.Delete(child).Success);
                 Assert.True(tags.Delete(parent).Success);
+                Assert.DoesNotContain(tags.GetTags(1).Data, t => t.Id == parent);
+                Assert.True(scope.Resolve<ITagRepository>().First(t => t.Id == parent).IsDeleted);
             }
         }
     }

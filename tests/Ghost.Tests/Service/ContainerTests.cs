@@ -3,10 +3,7 @@ using Ghost.Core.Data;
 using Ghost.Entity.Logging;
 using Ghost.Entity.Robotic;
 using Ghost.IoC;
-using Ghost.Model.Common.Tag;
-using Ghost.Repository.Common;
 using Ghost.Repository.Robotic;
-using Ghost.Service.Common;
 using Ghost.Service.Membership;
 using Ghost.Service.Robotic;
 using System.Linq;
@@ -35,26 +32,6 @@ namespace Ghost.Tests.Service
             }
             // 28 service interfaces (both IPermissionService among them) and 18 client interfaces.
             Assert.Equal(46, interfaces.Count);
-        }
-
-        [Fact]
-        public void Tag_IsCreatedListedAndSoftDeleted()
-        {
-            int id;
-            using (var scope = _fixture.BeginScope())
-            {
-                var tagService = scope.Resolve<ITagService>();
-                Assert.True(tagService.Insert(new TagCreateModel { Name = "Finance", IsActive = true }).Success);
-                var tag = tagService.GetTags(1).Data.Single(t => t.Name == "Finance");
-                Assert.Equal(0, tag.MainTag.Id);
-                id = tag.Id;
-                Assert.True(tagService.Delete(id).Success);
-            }
-            using (var scope = _fixture.BeginScope())
-            {
-                Assert.DoesNotContain(scope.Resolve<ITagService>().GetTags(1).Data, t => t.Name == "Finance");
-                Assert.True(scope.Resolve<ITagRepository>().First(t => t.Id == id).IsDeleted);
-            }
         }
 
         [Fact]

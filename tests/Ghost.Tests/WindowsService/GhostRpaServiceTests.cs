@@ -133,8 +133,7 @@ namespace Ghost.Tests.WindowsService
         /// </summary>
         private static int Mails(string uid)
         {
-            string mailFolder = Path.Combine(BaseFolder, ConfigurationManager.AppSettings["MailFolder"]);
-            return Directory.GetFiles(mailFolder, "*.eml").Count(f => File.ReadAllText(f).Contains(uid + "-" + Run + "@ghost.test"));
+            return Membership.Mails.All().Count(t => t.Contains(uid + "-" + Run + "@ghost.test"));
         }
 
         /// <summary>

@@ -19,13 +19,6 @@ namespace Ghost.Tests.Work
 
         private string Robot => "Robot-" + _fixture.RobotId + "-R1";
 
-        private int NewQueue(ILifetimeScope scope, string name, string columns = "No;Amount", int retries = 0)
-        {
-            var service = scope.Resolve<IQueueDataService>();
-            Assert.True(service.Create(new QueueDataCreateModel { QueueName = name, ColumnName = columns, AutoRetry = retries > 0, MaxAttemptNumber = retries, TagId = _fixture.TagId }).Success);
-            return service.GetQueue(name).Data.ID;
-        }
-
         private void Add(IQueueDataItemService items, string queue, string values, Priority priority = Priority.Low)
         {
             Assert.True(items.AddDataItem(new QueueDataItemCreateModel { QueueName = queue, ColumnName = "No;Amount", ColumnValues = values, Priority = priority, ProcessingRobotId = _fixture.RobotId }).Success);
@@ -36,7 +29,7 @@ namespace Ghost.Tests.Work
         {
             using (var scope = _fixture.BeginScope())
             {
-                int queueId = NewQueue(scope, "Orders");
+                int queueId = _fixture.NewQueue(scope, "Orders");
                 var items = scope.Resolve<IQueueDataItemService>();
                 Assert.True(items.CreateQueueDataItem(new List<QueueDataItemCreateModel>
                 {
@@ -62,7 +55,7 @@ namespace Ghost.Tests.Work
         {
             using (var scope = _fixture.BeginScope())
             {
-                NewQueue(scope, "Payments", columns: null);
+                _fixture.NewQueue(scope, "Payments", columns: null);
                 var items = scope.Resolve<IQueueDataItemService>();
                 Assert.True(items.AddDataItem(new QueueDataItemCreateModel { QueueName = "Payments", ColumnName = "A;B;C", ColumnValues = "1;2;3" }).Success);
                 Assert.True(items.AddDataItem(new QueueDataItemCreateModel { QueueName = "Payments", ColumnName = "C;A", ColumnValues = "3;1" }).Success);
@@ -77,7 +70,7 @@ namespace Ghost.Tests.Work
         {
             using (var scope = _fixture.BeginScope())
             {
-                int queueId = NewQueue(scope, "Batch");
+                int queueId = _fixture.NewQueue(scope, "Batch");
                 var items = scope.Resolve<IQueueDataItemService>();
                 Assert.True(items.CollectionAddQueueItem(new List<QueueDataItemListModel>
                 {
@@ -95,7 +88,7 @@ namespace Ghost.Tests.Work
         {
             using (var scope = _fixture.BeginScope())
             {
-                NewQueue(scope, "Reads");
+                _fixture.NewQueue(scope, "Reads");
                 var items = scope.Resolve<IQueueDataItemService>();
                 Add(items, "Reads", "1;10");
                 Add(items, "Reads", "2;20", Priority.High);
@@ -112,7 +105,7 @@ namespace Ghost.Tests.Work
         {
             using (var scope = _fixture.BeginScope())
             {
-                NewQueue(scope, "Jobs");
+                _fixture.NewQueue(scope, "Jobs");
                 var items = scope.Resolve<IQueueDataItemService>();
                 Add(items, "Jobs", "1;low");
                 Add(items, "Jobs", "2;high", Priority.High);
@@ -129,7 +122,7 @@ namespace Ghost.Tests.Work
         {
             using (var scope = _fixture.BeginScope())
             {
-                int queueId = NewQueue(scope, "Mail");
+                int queueId = _fixture.NewQueue(scope, "Mail");
                 var items = scope.Resolve<IQueueDataItemService>();
                 Add(items, "Mail", "1;10");
                 Add(items, "Mail", "2;20");
@@ -148,7 +141,7 @@ namespace Ghost.Tests.Work
         {
             using (var scope = _fixture.BeginScope())
             {
-                int queueId = NewQueue(scope, "Retry", retries: 1);
+                int queueId = _fixture.NewQueue(scope, "Retry", retries: 1);
                 var items = scope.Resolve<IQueueDataItemService>();
                 Add(items, "Retry", "1;10", Priority.High);
 
@@ -169,7 +162,7 @@ namespace Ghost.Tests.Work
         {
             using (var scope = _fixture.BeginScope())
             {
-                int queueId = NewQueue(scope, "Cleanup");
+                int queueId = _fixture.NewQueue(scope, "Cleanup");
                 var items = scope.Resolve<IQueueDataItemService>();
                 for (int i = 1; i <= 4; i++)
                 {

@@ -17,20 +17,14 @@ namespace Ghost.Tests.Work
             _fixture = fixture;
         }
 
-        private int NewQueue(IQueueDataService service, string name)
-        {
-            Assert.True(service.Create(new QueueDataCreateModel { QueueName = name, ColumnName = "No;Amount", AutoRetry = true, MaxAttemptNumber = 2, TagId = _fixture.TagId }).Success);
-            return service.GetQueueInfo(name, "No;Amount").Data;
-        }
-
         [Fact]
         public void Queue_IsCreatedFoundUpdatedAndDeleted()
         {
             using (var scope = _fixture.BeginScope())
             {
                 var service = scope.Resolve<IQueueDataService>();
-                int id = NewQueue(service, "Invoices");
-                Assert.Equal(id, service.GetQueue("Invoices").Data.ID);
+                int id = _fixture.NewQueue(scope, "Invoices", retries: 2);
+                Assert.Equal(id, service.GetQueueInfo("Invoices", "No;Amount").Data);
                 Assert.Contains(service.GetAll().Data, q => q.ID == id);
 
                 var model = service.Get(id).Data;
@@ -51,7 +45,7 @@ namespace Ghost.Tests.Work
             using (var scope = _fixture.BeginScope())
             {
                 var service = scope.Resolve<IQueueDataService>();
-                NewQueue(service, "Taken");
+                _fixture.NewQueue(scope, "Taken");
                 Assert.False(service.Create(new QueueDataCreateModel { QueueName = "A", TagId = 0 }).Success);
                 Assert.False(service.Create(new QueueDataCreateModel { QueueName = "B", TagId = _fixture.TagId + 1 }).Success);
                 Assert.False(service.Create(new QueueDataCreateModel { QueueName = "Taken", TagId = _fixture.TagId }).Success);
@@ -66,7 +60,7 @@ namespace Ghost.Tests.Work
             using (var scope = _fixture.BeginScope())
             {
                 var service = scope.Resolve<IQueueDataService>();
-                int id = NewQueue(service, "Scans");
+                int id = _fixture.NewQueue(scope, "Scans");
                 var fileId = Guid.NewGuid();
                 Assert.True(service.CreateQueueDataFile(id, new List<QueueDataFileListModel> { new QueueDataFileListModel { FileId = fileId, FileName = "a.xlsx", FilePath = "files/a.xlsx" } }).Success);
                 Assert.Equal(fileId, service.GetQueueDataFiles(id).Data.Single().FileId);
@@ -82,7 +76,7 @@ namespace Ghost.Tests.Work
             using (var scope = _fixture.BeginScope())
             {
                 var service = scope.Resolve<IQueueDataService>();
-                int id = NewQueue(service, "Robots");
+                int id = _fixture.NewQueue(scope, "Robots");
                 Assert.True(service.UpdateRelatedRobots(id, new[] { _fixture.RobotId }).Success);
 
                 var robots = service.GetRobotList(id).Data;

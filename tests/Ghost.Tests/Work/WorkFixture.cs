@@ -3,9 +3,12 @@ using Ghost.Core.Data;
 using Ghost.Entity.Common;
 using Ghost.Entity.Membership;
 using Ghost.Entity.Robotic;
+using Ghost.Model.Work;
 using Ghost.Repository.Common;
 using Ghost.Repository.Robotic;
+using Ghost.Service.Work;
 using Ghost.Tests.Service;
+using Xunit;
 
 namespace Ghost.Tests.Work
 {
@@ -32,6 +35,16 @@ namespace Ghost.Tests.Work
                 TagId = tag.Id;
                 RobotId = robot.Id;
             }
+        }
+
+        /// <summary>
+        /// Creates a queue in tag "Ops" and returns its id.
+        /// </summary>
+        public int NewQueue(ILifetimeScope scope, string name, string columns = "No;Amount", int retries = 0)
+        {
+            var service = scope.Resolve<IQueueDataService>();
+            Assert.True(service.Create(new QueueDataCreateModel { QueueName = name, ColumnName = columns, AutoRetry = retries > 0, MaxAttemptNumber = retries, TagId = TagId }).Success);
+            return service.GetQueue(name).Data.ID;
         }
     }
 }
