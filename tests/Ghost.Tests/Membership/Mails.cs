@@ -13,12 +13,12 @@ namespace Ghost.Tests.Membership
     internal static class Mails
     {
         /// <summary>
-        /// The text of every .eml file.
+        /// The text of every .eml file (none before the first mail creates the folder).
         /// </summary>
         public static IEnumerable<string> All()
         {
             string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["MailFolder"]);
-            return Directory.GetFiles(folder, "*.eml").Select(File.ReadAllText);
+            return Directory.Exists(folder) ? Directory.GetFiles(folder, "*.eml").Select(File.ReadAllText) : new string[0];
         }
 
         /// <summary>
