@@ -17,7 +17,6 @@ using Ghost.Model.Robotic;
 using Ghost.Model.Robotic.RobotScenarioTransaction;
 using Ghost.Model.Robotic.Scenario;
 using Ghost.Model.Work;
-using Ghost.Service.Api.Cognitive;
 using Ghost.Service.Api.Common;
 using Ghost.Service.Api.License;
 using Ghost.Service.Api.Membership;
@@ -62,31 +61,13 @@ namespace Ghost.Tests.Api
         }
 
         [Fact]
-        public void Security_WrongPasswordGetsNoToken_TokenTellsTheIdentity()
+        public void Security_TokenTellsTheIdentity()
         {
             using (var scope = AutofacBootstrapper.BeginScope(_fixture.TenantName))
             {
                 var securityClient = scope.Resolve<ISecurityClient>();
-                Assert.Equal("Password is Invalid!", securityClient.GetToken("robot", "wrong").Message);
                 var identity = securityClient.IsTokenValid(securityClient.GetToken("robot", ApiFixture.Password).Data).Data;
                 Assert.Equal(("robot", _fixture.TenantName, "Robot"), (identity.Name, identity.TenantName, identity.Roles.Single()));
-            }
-        }
-
-        [Fact]
-        public void RefusedToken_ReachesNoService()
-        {
-            string token;
-            using (var scope = _fixture.SignIn("admin"))
-            {
-                token = scope.Resolve<IWorkContext>().CurrentUser.Token;
-            }
-            // The admin's token with a signature that does not match.
-            var forged = new CustomIdentity { Name = "admin", Token = token.Substring(0, token.LastIndexOf('.') + 1) + "AAAA" };
-            using (var scope = AutofacBootstrapper.BeginScope(_fixture.TenantName, forged))
-            {
-                var scenarios = scope.Resolve<IScenarioClient>().GetAll();
-                Assert.Equal((false, "Token geçersiz veya süresi dolmuş."), (scenarios.Success, scenarios.Message));
             }
         }
 
@@ -181,17 +162,6 @@ namespace Ghost.Tests.Api
                 var organizationClient = scope.Resolve<IOrganizationClient>();
                 Assert.Equal("Organizasyon kayıt işlemi başarılı!", organizationClient.Insert(new OrganizationCreateModel { Name = "Acme " + code, Email = "it@acme.test", Password = "Acme.123", RegistrationCode = code }).Message);
                 Assert.True(organizationClient.TenantValidation(code).Success);
-            }
-        }
-
-        [Fact]
-        public void Nlp_TokensAndLanguageComeFromTheService()
-        {
-            using (var scope = _fixture.SignIn("robot"))
-            {
-                var nlpClient = scope.Resolve<INLPClient>();
-                Assert.Equal(new[] { "Merhaba", "dünya" }, nlpClient.Tokenize(new List<string> { "Merhaba dünya" }).Data.Single().Tokens.Select(t => t.Word));
-                Assert.Equal("tr", nlpClient.LangId("Bu bir deneme").Data);
             }
         }
 

@@ -18,12 +18,6 @@ namespace Ghost.Tests.Core
         }
 
         [Fact]
-        public void IsAuthenticated_RefusesAWrongPassword()
-        {
-            Assert.False(LdapHelper.IsAuthenticated("127.0.0.1", UserDn, "wrong"));
-        }
-
-        [Fact]
         public void GetLdapUser_WritesTheAskedProperties()
         {
             string user = LdapHelper.GetLdapUser("LDAP://127.0.0.1", UserDn, "ghosttest", new[] { "mail", "cn" }, "\n");

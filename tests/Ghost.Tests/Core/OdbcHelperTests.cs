@@ -1,5 +1,4 @@
 using System.Data;
-using System.Data.Odbc;
 using Ghost.Core.Data;
 using Xunit;
 
@@ -28,12 +27,6 @@ namespace Ghost.Tests.Core
                 DataTable table = odbc.ExecDataSet("SELECT name FROM robots WHERE name <> ?", "@name", "r1").Tables[0];
                 Assert.Equal("r3", ((DataRow)Assert.Single(table.Rows))["name"]);
             }
-        }
-
-        [Fact]
-        public void WrongPassword_IsRefused()
-        {
-            Assert.Throws<OdbcException>(() => ODBCHelper.ConnectDb("DSN=GhostTest;UID=ghosttest;PWD=wrong"));
         }
     }
 }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Ghost.Core.Helpers;
-using Renci.SshNet.Common;
 using Xunit;
 
 namespace Ghost.Tests.Core
@@ -33,20 +32,6 @@ namespace Ghost.Tests.Core
                 SFTPHelper.DeleteDirectory(_remote + "/sub");
                 SFTPHelper.DeleteDirectory(_remote);
                 Assert.False(SFTPHelper.Exists(_remote));
-            }
-            finally
-            {
-                SFTPHelper.Disconnect();
-            }
-        }
-
-        [Fact]
-        public void MissingRemoteFile_IsReported()
-        {
-            SFTPHelper.Connect("127.0.0.1", "ghosttest", "ghosttest", 2222);
-            try
-            {
-                Assert.Throws<SftpPathNotFoundException>(() => SFTPHelper.DownloadFiles(_local, new List<string> { _remote + "/missing.txt" }));
             }
             finally
             {

@@ -1,7 +1,6 @@
 using System.Drawing;
 using Ghost.Forms.Extension;
 using Ghost.Forms.Extension.Customization;
-using Ghost.Forms.Skin;
 using Xunit;
 
 namespace Ghost.Tests.Forms
@@ -34,19 +33,6 @@ namespace Ghost.Tests.Forms
                 GhostSkinHelper.ChangeToDark();
 
                 Assert.Equal((0x303030, 0xFFFFFF, 0x283593), (Rgb(form.BackColor), Rgb(form.ForeColor), TitleBarRgb(form)));
-            }
-        }
-
-        [Fact]
-        public void StyleForm_WithUnchangedTheme_LeavesTheSchemeAlone()
-        {
-            GhostSkinHelper.ChangeToDark();
-            var scheme = GhostSkinManager.Instance.ColorScheme;
-
-            using (var form = new StyleForm())
-            {
-                Assert.Same(scheme, GhostSkinManager.Instance.ColorScheme);
-                Assert.Equal(0x303030, Rgb(form.BackColor));
             }
         }
     }

@@ -27,32 +27,25 @@ namespace Ghost.Tests.Membership
         }
 
         [Fact]
-        public void Configuration_GetByNameAndSet()
+        public void Configuration_SetByNameAndUpdateById_AreSaved()
         {
             using (var scope = _fixture.BeginScope())
             {
                 var configuration = scope.Resolve<IConfigurationService>();
                 var pageSize = configuration.Get("PageSize").Data;
                 Assert.Equal("15", pageSize.Value);
+                Assert.False(configuration.Get("NoSuchSetting").Success);
 
                 Assert.True(configuration.Set(new NameValueModel { Id = pageSize.Id, Value = "25" }).Success);
-                Assert.Equal("25", configuration.Get("PageSize").Data.Value);
-                Assert.False(configuration.Get("NoSuchSetting").Success);
+                var ldap = configuration.GetAll().Data.Single(c => c.Name == "LdapAddress");
+                Assert.True(configuration.Update(new ConfigurationListModel { Id = ldap.Id, Value = "127.0.0.1", IsActive = false }).Success);
             }
-        }
-
-        [Fact]
-        public void Configuration_GetByIdAndUpdate()
-        {
             using (var scope = _fixture.BeginScope())
             {
                 var configuration = scope.Resolve<IConfigurationService>();
-                var ldap = configuration.GetAll().Data.Single(c => c.Name == "LdapAddress");
-
-                Assert.True(configuration.Update(new ConfigurationListModel { Id = ldap.Id, Value = "127.0.0.1", IsActive = false }).Success);
-                var saved = configuration.Get(ldap.Id).Data;
-                Assert.Equal("127.0.0.1", saved.Value);
-                Assert.False(saved.IsActive);
+                Assert.Equal("25", configuration.Get("PageSize").Data.Value);
+                var saved = configuration.GetAll().Data.Single(c => c.Name == "LdapAddress");
+                Assert.Equal(("127.0.0.1", false), (configuration.Get(saved.Id).Data.Value, configuration.Get(saved.Id).Data.IsActive));
             }
         }
 

@@ -61,30 +61,37 @@ namespace Ghost.Tests.Robotic
 
                 handshake.Version = "1.1";
                 Assert.Equal(created.Id, robots.Register(handshake).Data.Id);
-                Assert.Equal("1.1", scope.Resolve<IRobotRepository>().First(r => r.Id == created.Id).Version);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                Assert.Equal("1.1", scope.Resolve<IRobotRepository>().First(r => r.Name == "hs" && r.Machine == "HS-PC").Version);
             }
         }
 
         [Fact]
         public void LastRuntime_NeedsAnActiveRobot_AndProductKeyIsSetOnlyOnce()
         {
+            var handshake = new HandshakeModel { Name = "RT-PC", Domain = "GHOST", NtUser = "rt" };
+            int id;
             using (var scope = _fixture.BeginScope())
             {
                 var robots = scope.Resolve<IRobotService>();
-                var handshake = new HandshakeModel { Name = "RT-PC", Domain = "GHOST", NtUser = "rt" };
-                int id = robots.Register(handshake).Data.Id;
-                var robot = scope.Resolve<IRobotRepository>().First(r => r.Id == id);
+                id = robots.Register(handshake).Data.Id;
 
                 Assert.False(robots.UpdateLastRuntime(handshake).Success);
-                robot.IsActive = true;
+                scope.Resolve<IRobotRepository>().First(r => r.Id == id).IsActive = true;
                 scope.Resolve<IUnitOfWork>().Commit();
                 Assert.True(robots.UpdateLastRuntime(handshake).Success);
-                Assert.NotNull(robot.LastRunTime);
 
                 handshake.LicenseKey = "KEY-1";
                 Assert.True(robots.UpdateProductKeyIfNull(handshake).Success);
                 handshake.LicenseKey = "KEY-2";
                 Assert.True(robots.UpdateProductKeyIfNull(handshake).Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                var robot = scope.Resolve<IRobotRepository>().First(r => r.Id == id);
+                Assert.NotNull(robot.LastRunTime);
                 Assert.Equal("KEY-1", robot.LicenseKey);
             }
         }
@@ -336,18 +343,22 @@ namespace Ghost.Tests.Robotic
         [Fact]
         public void RobotStatus_IsStoredOnceAndOverwritten()
         {
+            int robotId, statusId;
             using (var scope = _fixture.BeginScope())
             {
-                var statuses = scope.Resolve<IRobotStatusService>();
-                var robot = RoboticData.AddRobot(scope, "StatusRowBot");
-
-                Assert.True(statuses.SetRobotStatus(robot.Id, "Ready").Success);
-                var row = robot.RobotStatus;
-                Assert.True(statuses.SetRobotStatus(robot.Id, "Paused").Success);
-
-                Assert.Same(row, robot.RobotStatus);
-                Assert.Equal("Paused", row.Status);
-                Assert.Contains(statuses.GetRobotsIds().Data, r => r.Name == "StatusRowBot");
+                robotId = RoboticData.AddRobot(scope, "StatusRowBot").Id;
+                Assert.True(scope.Resolve<IRobotStatusService>().SetRobotStatus(robotId, "Ready").Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                statusId = scope.Resolve<IRobotRepository>().First(r => r.Id == robotId).RobotStatus.Id;
+                Assert.True(scope.Resolve<IRobotStatusService>().SetRobotStatus(robotId, "Paused").Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                var status = scope.Resolve<IRobotRepository>().First(r => r.Id == robotId).RobotStatus;
+                Assert.Equal((statusId, "Paused"), (status.Id, status.Status));
+                Assert.Contains(scope.Resolve<IRobotStatusService>().GetRobotsIds().Data, r => r.Name == "StatusRowBot");
             }
         }
     }

@@ -42,12 +42,14 @@ namespace Ghost.Tests.Robotic
         [Fact]
         public void Run_IsStartedCountedAndEnded_AndANewRunClosesTheOpenOne()
         {
+            RobotScenarioTransactionManipulationModel ids;
+            int first;
             using (var scope = _fixture.BeginScope())
             {
                 var runs = scope.Resolve<IRobotScenarioTransactionService>();
-                var ids = RobotAndScenario(scope, "Run");
+                ids = RobotAndScenario(scope, "Run");
                 var create = new RobotScenarioTransactionCreateModel { RobotId = ids.RobotId, ScenarioId = ids.ScenarioId };
-                int first = runs.Create(create).Data;
+                first = runs.Create(create).Data;
                 ids.TransactionId = runs.Create(create).Data;
 
                 Assert.Equal(new[] { ids.TransactionId }, runs.GetNotEndTransactions().Data.Where(t => t.RobotId == ids.RobotId).Select(t => t.Id));
@@ -58,6 +60,10 @@ namespace Ghost.Tests.Robotic
                 Assert.Equal(("RunBot", "RunFlow", 30), (working.RobotName, working.ScenarioName, working.WorkingThreshold));
 
                 Assert.True(runs.Update(new RobotScenarioTransactionUpdateModel { Id = ids.TransactionId, Message = "done" }).Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                var runs = scope.Resolve<IRobotScenarioTransactionService>();
                 Assert.DoesNotContain(runs.GetNotEndTransactions().Data, t => t.RobotId == ids.RobotId);
                 var all = runs.GetAll().Data.Where(t => t.RobotId == ids.RobotId).ToList();
                 Assert.Equal(new[] { first, ids.TransactionId }, all.Select(t => t.Id).OrderBy(i => i));
@@ -69,15 +75,18 @@ namespace Ghost.Tests.Robotic
         [Fact]
         public void Run_MarkedAsError_IsEnded()
         {
+            RobotScenarioTransactionManipulationModel ids;
             using (var scope = _fixture.BeginScope())
             {
                 var runs = scope.Resolve<IRobotScenarioTransactionService>();
-                var ids = RobotAndScenario(scope, "Broken");
+                ids = RobotAndScenario(scope, "Broken");
                 ids.TransactionId = runs.Create(new RobotScenarioTransactionCreateModel { RobotId = ids.RobotId, ScenarioId = ids.ScenarioId }).Data;
 
                 Assert.True(runs.UpdateErrorStatus(ids).Success);
-
-                var run = runs.GetAll().Data.Single(t => t.Id == ids.TransactionId);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                var run = scope.Resolve<IRobotScenarioTransactionService>().GetAll().Data.Single(t => t.Id == ids.TransactionId);
                 Assert.True(run.IsError);
                 Assert.NotNull(run.EndDate);
             }

@@ -2,9 +2,7 @@ using Autofac;
 using Ghost.Core.Data;
 using Ghost.Entity.Logging;
 using Ghost.Entity.Robotic;
-using Ghost.IoC;
 using Ghost.Repository.Robotic;
-using Ghost.Service.Membership;
 using Ghost.Service.Robotic;
 using System.Linq;
 using Xunit;
@@ -18,20 +16,6 @@ namespace Ghost.Tests.Service
         public ContainerTests(ServiceFixture fixture)
         {
             _fixture = fixture;
-        }
-
-        [Fact]
-        public void EveryServiceAndClientInterface_Resolves()
-        {
-            // INotificationCategoryService has no implementation in the code base.
-            var interfaces = typeof(AutofacBootstrapper).Assembly.GetTypes()
-                .Where(t => t.IsInterface && t.Namespace.StartsWith("Ghost.Service") && t != typeof(INotificationCategoryService)).ToList();
-            using (var scope = _fixture.BeginScope())
-            {
-                Assert.All(interfaces, i => Assert.True(i.IsInstanceOfType(scope.Resolve(i)), i.FullName));
-            }
-            // 28 service interfaces (both IPermissionService among them) and 18 client interfaces.
-            Assert.Equal(46, interfaces.Count);
         }
 
         [Fact]

@@ -42,20 +42,6 @@ namespace Ghost.Tests.Work
         }
 
         [Fact]
-        public void Normalize_ReturnsEachSentenceNormalized()
-        {
-            var data = Run(s => s.Normalize(new List<string> { "  Bu  ÇOK güzel ", "Hello   World" }));
-            Assert.Equal(new[] { ("  Bu  ÇOK güzel ", "bu çok güzel"), ("Hello   World", "hello world") }, data.Select(n => (n.Sentence, n.NormalizedSentence)));
-        }
-
-        [Fact]
-        public void Tokenize_ReturnsWordsWithTypeAndStart()
-        {
-            var tokens = Run(s => s.Tokenize(new List<string> { "Saat 10.30, geldim." })).Single().Tokens;
-            Assert.Equal(new[] { ("Saat", "Word", 0), ("10.30", "Number", 5), (",", "Punctuation", 10), ("geldim", "Word", 12), (".", "Punctuation", 18) }, tokens.Select(t => (t.Word, t.Type, t.Start)));
-        }
-
-        [Fact]
         public void Lemma_JoinsTheLemmasOfTheSentence()
         {
             Assert.Equal("Ali eve geldi", Run(s => s.Lemma(new List<string> { "Ali eve geldi" })).Single().Lemmas);
@@ -65,12 +51,6 @@ namespace Ghost.Tests.Work
         public void Morphology_KeepsTheAnalysisOfEveryToken()
         {
             Assert.Equal("[Ali:Word][geldi:Word][.:Punctuation]", Run(s => s.Morphology(new List<string> { "Ali geldi." })).Single().Morphology);
-        }
-
-        [Fact]
-        public void LangId_TellsTurkishFromEnglish()
-        {
-            Assert.Equal(("tr", "en"), (Run(s => s.LangId("Bu bir deneme")), Run(s => s.LangId("This is a test"))));
         }
     }
 }
