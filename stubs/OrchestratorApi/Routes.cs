@@ -24,11 +24,13 @@ using Ghost.Service.Robotic;
 using Ghost.Service.Security;
 using Ghost.Service.Work;
 using Newtonsoft.Json;
+using OfficeOpenXml;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using UglyToad.PdfPig;
 
 namespace Ghost.OrchestratorApi
 {
@@ -155,7 +157,7 @@ namespace Ghost.OrchestratorApi
                     File.Delete(Path.Combine(FileFolder, "Documents", FileName(part.FileName)));
                 return new Result { Success = true, Message = "Dosya(lar) silindi." };
             });
-            Add("GET file/convert_pdf_to_excel", r => Unavailable("PDF'ten Excel'e dönüştürme"));
+            Add("GET file/convert_pdf_to_excel", r => PdfToExcel(r.Query("pdfFileName"), r.Query("excelFileName"), r.Int("startPage"), r.Int("endPage")));
             Add("GET Captures/{name}", r => Serve("Captures", r.Args[0]), anonymous: true);
             Add("GET Documents/{name}", r => Serve("Documents", r.Args[0]), anonymous: true);
 
@@ -222,6 +224,48 @@ namespace Ghost.OrchestratorApi
             foreach (var file in files)
                 Record(folder, FileName(file.FileName), file.Content);
             return new Result { Success = true, Message = files.Count + " dosya yüklendi." };
+        }
+
+        /// <summary>
+        /// Writes the pages startPage..endPage of an uploaded PDF into a worksheet each: a row for
+        /// each line of words on one baseline, a new cell where the gap before a word is wider than
+        /// its font size, so a table keeps its columns. The workbook is kept as an upload under
+        /// excelFileName.
+        /// </summary>
+        private static Result PdfToExcel(string pdfFileName, string excelFileName, int startPage, int endPage)
+        {
+            string pdf = Path.Combine(FileFolder, "Documents", FileName(pdfFileName));
+            if (!File.Exists(pdf))
+                return new Result { Success = false, Message = FileName(pdfFileName) + " dosyası bulunamadı." };
+            using (var document = PdfDocument.Open(pdf))
+            using (var package = new ExcelPackage())
+            {
+                if (startPage < 1 || endPage < startPage || endPage > document.NumberOfPages)
+                    return new Result { Success = false, Message = startPage + "-" + endPage + " sayfaları belgede yok (" + document.NumberOfPages + " sayfa)." };
+                for (int number = startPage; number <= endPage; number++)
+                {
+                    var sheet = package.Workbook.Worksheets.Add("Sayfa " + number);
+                    int row = 0;
+                    foreach (var line in document.GetPage(number).GetWords().GroupBy(w => Math.Round(w.Letters[0].StartBaseLine.Y)).OrderByDescending(l => l.Key))
+                    {
+                        var cells = new List<string>();
+                        double right = double.NegativeInfinity;
+                        foreach (var word in line.OrderBy(w => w.BoundingBox.Left))
+                        {
+                            if (word.BoundingBox.Left - right > word.Letters[0].PointSize)
+                                cells.Add(word.Text);
+                            else
+                                cells[cells.Count - 1] += " " + word.Text;
+                            right = word.BoundingBox.Right;
+                        }
+                        row++;
+                        for (int column = 0; column < cells.Count; column++)
+                            sheet.Cells[row, column + 1].Value = cells[column];
+                    }
+                }
+                Record("Documents", FileName(excelFileName), package.GetAsByteArray());
+            }
+            return new Result { Success = true, Message = FileName(excelFileName) + " oluşturuldu." };
         }
 
         private static object Serve(string folder, string name)

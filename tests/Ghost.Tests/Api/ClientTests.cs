@@ -26,10 +26,15 @@ using Ghost.Service.Api.Organization;
 using Ghost.Service.Api.Robotic;
 using Ghost.Service.Api.Work;
 using Ghost.Service.Messaging;
+using OfficeOpenXml;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using UglyToad.PdfPig.Content;
+using UglyToad.PdfPig.Core;
+using UglyToad.PdfPig.Fonts.Standard14Fonts;
+using UglyToad.PdfPig.Writer;
 using Xunit;
 
 namespace Ghost.Tests.Api
@@ -231,6 +236,38 @@ namespace Ghost.Tests.Api
                 Assert.Equal(4711, ((Result<BipSendMessageResponseModel>)bipClient.SendMessage(message, "bip-user", "bip-pass")).Data.Txnid);
                 Assert.Equal("Merhaba", bipClient.GetGetMessagesByPhoneNumber("905551112233", "svc-1", null, true).Data.Single().MessageContent);
             }
+        }
+
+        [Fact]
+        public void File_PdfPageConvertedToExcel_TableRowsOfThatPageInCells()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            var table = new[] { new[] { "No", "Customer", "Amount" }, new[] { "1", "Ada Lovelace", "120.50" }, new[] { "2", "Alan Turing", "80" }, new[] { "3", "Grace Hopper", "45" } };
+            var builder = new PdfDocumentBuilder();
+            var font = builder.AddStandard14Font(Standard14Font.Helvetica);
+            for (int page = 0; page < 2; page++)
+            {
+                var pageBuilder = builder.AddPage(PageSize.A4);
+                for (int row = 0; row < 2; row++)
+                    for (int column = 0; column < 3; column++)
+                        pageBuilder.AddText(table[page * 2 + row][column], 12, new PdfPoint(50 + 150 * column, 700 - 20 * row), font);
+            }
+            File.WriteAllBytes(Path.Combine(folder, "invoices.pdf"), builder.Build());
+            using (var scope = _fixture.SignIn("robot"))
+            {
+                var fileClient = scope.Resolve<IFileClient>();
+                Assert.True(fileClient.UploadFiles(new List<string> { Path.Combine(folder, "invoices.pdf") }).Success);
+                var converted = fileClient.ConvertPdfToExcel("invoices.pdf", "invoices.xlsx", 2, 2);
+                Assert.True(converted.Success, converted.Message);
+                Assert.True(fileClient.DownloadFiles(new List<string> { Path.Combine(folder, "invoices.xlsx") }).Success);
+            }
+            using (var package = new ExcelPackage(new FileInfo(Path.Combine(folder, "invoices.xlsx"))))
+            {
+                var sheet = package.Workbook.Worksheets.Single();
+                Assert.Equal("A1:C2", sheet.Dimension.Address);
+                Assert.Equal(table[2].Concat(table[3]), sheet.Cells["A1:C2"].Select(c => c.Text));
+            }
+            Directory.Delete(folder, true);
         }
     }
 }
