@@ -27,12 +27,12 @@ namespace Ghost.Core.Helpers
         }
 
         /// <summary>
-        /// A connection string named after the tenant in the config, if there is one, wins over the
-        /// tenant's SQLite file (e.g. a tenant whose reports run on PostgreSQL).
+        /// The tenant's SQLite file; a connection string named after the tenant in the config serves
+        /// GenericQueryHelper's PostgreSQL reports only.
         /// </summary>
         public static string GetForTenantDatabaseIfExist(string tenant)
         {
-            return ConfigurationManager.ConnectionStrings[tenant]?.ConnectionString ?? GetConnectionString(tenant);
+            return GetConnectionString(tenant);
         }
 
         private static string GetConnectionString(string databaseName)

@@ -77,7 +77,7 @@ namespace Ghost.Core.Helpers
                 }
                 else
                 {
-                    connectionString = ConnectionStringHelper.GetForTenantDatabaseIfExist(tenant);
+                    connectionString = ConfigurationManager.ConnectionStrings[tenant].ConnectionString;
                 }
                 // Unlike the Oracle branch, requiredParams must not be null here; an empty array
                 // runs the query with no parameters.

@@ -482,7 +482,7 @@ namespace Ghost.Service.Job
                 var trigger = _triggerRepository.Find(p => p.Robots.Any(q=>q.Id==robotId) && p.IsActive==true && p.IsDeleted==false && 
                 (p.LastStatus==null || p.LastStatus=="")
                 && (p.TriggerTime!=null && p.TriggerTime>DateTime.Now && p.TriggerTime<nextDay)).Include(p => p.ExcludedDays)
-                    .OrderByDescending(p=>p.TriggerTime)
+                    .OrderBy(p=>p.TriggerTime)
                     .FirstOrDefault();
                 result.Data = new TriggerUpdateModel();
                 if (trigger != null)

@@ -121,6 +121,13 @@ namespace Ghost.Service.Work
                     ErrorItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.Fail).Count()
                 }).OrderBy(p => p.ID).ToList();
 
+                if (!string.IsNullOrEmpty(searchText))
+                {
+                    data = data.Where(p => p.ID.ToString().Contains(searchText)
+                    || p.Name.ToLower().Contains(searchText.ToLower())
+                    || (p.Description ?? "").ToLower().Contains(searchText.ToLower())).ToList();
+                }
+
                 var response = new PageableModel<QueueDataListModel>();
                 var pagination = new PagedList<QueueDataListModel>(data, pageNumber - 1, pageSize);
                 response.LoadPagedList(pagination);
@@ -306,9 +313,9 @@ namespace Ghost.Service.Work
 
                 foreach (var robot in processingRobots)
                 {
-                    if (!relatedRobots.Any(x => x.Machine.Equals(robot)))
+                    if (!relatedRobots.Any(x => ("Robot-" + x.Id + "-" + x.Name).Equals(robot)))
                     {
-                        var rob = _robotRepository.GetAll().Where(x => x.Machine.Equals(robot) && !x.IsDeleted && x.IsActive).Select(y => new RobotListModel
+                        var rob = _robotRepository.GetAll().Where(x => ("Robot-" + x.Id + "-" + x.Name).Equals(robot) && !x.IsDeleted && x.IsActive).Select(y => new RobotListModel
                         {
                             Id = y.Id,
                             Machine = y.Machine,
@@ -440,7 +447,33 @@ namespace Ghost.Service.Work
 
         public Result UpdateOwners(int id, int[] selectedIds)
         {
-            return new Result();
+            var result = new Result();
+            try
+            {
+                var tag = _queueDataRepository.GetAll().Where(x => x.Id == id && x.IsActive && !x.IsDeleted).FirstOrDefault().Tags
+                    .Where(x => !x.IsDeleted).FirstOrDefault();
+
+                tag.Users.Clear();
+
+                _unitOfWork.Commit();
+
+                foreach (var ownerId in selectedIds)
+                {
+                    tag.Users.Add(_userRepository.Single(p => p.Id == ownerId));
+                }
+
+                _unitOfWork.Commit();
+
+                result.Success = true;
+                result.Message = string.Format(CultureHelper.GetCurrentCultureResourceValueByName("UpdateSuccess"), CultureHelper.GetCurrentCultureResourceValueByName("TagUserAuth"));
+            }
+            catch (Exception e)
+            {
+                result.Success = false;
+                result.Message = e.Message;
+                _logManager.Error("Kuyruk kullanıcı yetkisi güncellenirken bir hata alındı.", e, "");
+            }
+            return result;
         }
 
         public Result<int> GetQueueInfo(string name, string columnName)

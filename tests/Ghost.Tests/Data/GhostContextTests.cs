@@ -62,15 +62,6 @@ namespace Ghost.Tests.Data
             }
         }
 
-        [Fact]
-        public void First_ReturnsNull_WhenNothingMatches()
-        {
-            using (var context = new GhostContext(ConnectionString))
-            {
-                Assert.Null(new RoleRepository(context).First(p => p.Name == "missing"));
-            }
-        }
-
         public void Dispose()
         {
             SQLiteConnection.ClearAllPools();

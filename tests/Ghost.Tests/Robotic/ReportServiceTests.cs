@@ -47,23 +47,33 @@ namespace Ghost.Tests.Robotic
             }
         }
 
+        /// <summary>
+        /// Tenant ghost_pg has its own PostgreSQL connection string (App.config): its scope opens
+        /// its SQLite file, where the report and the audit rows are, and the report runs on PostgreSQL.
+        /// </summary>
         [Fact]
         public void PostgreSqlReport_RunsWithItsParameter_AndPreviewKeeps50Rows()
         {
-            using (var scope = _fixture.BeginScope())
+            string file = new System.Data.SQLite.SQLiteConnectionStringBuilder(Ghost.Core.Helpers.ConnectionStringHelper.GetForTenantDatabaseIfExist("ghost_pg")).DataSource;
+            try
             {
-                int id = Insert(scope.Resolve<IReportService>(), "Series", DatabaseType.PostgreSQL, "SELECT g AS n, @RobotId AS robot FROM generate_series(1, 60) g", "RobotId");
-                // The reports of tenant ghost_pg run on its PostgreSQL database (App.config); this
-                // scope's GhostContext, and with it the audit rows, stay on the SQLite file.
-                scope.Resolve<ITenantManager>().SetTenantName("ghost_pg");
-                var reports = scope.Resolve<IReportService>();
+                using (var scope = Ghost.IoC.AutofacBootstrapper.BeginScope("ghost_pg", _fixture.User))
+                {
+                    var reports = scope.Resolve<IReportService>();
+                    int id = Insert(reports, "Series", DatabaseType.PostgreSQL, "SELECT g AS n, @RobotId AS robot FROM generate_series(1, 60) g", "RobotId");
 
-                var full = reports.CreateReport(new ReportIndexModel { ReportId = id, RobotId = 7 }).Data;
-                var preview = reports.CreateReport(new ReportIndexModel { ReportId = id, RobotId = 7, ReportType = "preview" }).Data;
+                    var full = reports.CreateReport(new ReportIndexModel { ReportId = id, RobotId = 7 }).Data;
+                    var preview = reports.CreateReport(new ReportIndexModel { ReportId = id, RobotId = 7, ReportType = "preview" }).Data;
 
-                Assert.Equal((60, "7"), (full.Rows.Count, full.Rows[59]["robot"]));
-                Assert.Equal(50, preview.Rows.Count);
-                Assert.Equal(2, scope.Resolve<IGhostContext>().Context.Set<AuditLog>().Count(a => a.MethodName == "CreateReport"));
+                    Assert.Equal((60, "7"), (full.Rows.Count, full.Rows[59]["robot"]));
+                    Assert.Equal(50, preview.Rows.Count);
+                    Assert.Equal(2, scope.Resolve<IGhostContext>().Context.Set<AuditLog>().Count(a => a.MethodName == "CreateReport"));
+                }
+            }
+            finally
+            {
+                System.Data.SQLite.SQLiteConnection.ClearAllPools();
+                System.IO.File.Delete(file);
             }
         }
 

@@ -23,7 +23,7 @@ namespace Ghost.Tests.Robotic
         {
             using (var scope = fixture.BeginScope())
             {
-                return scope.Resolve<IUserRepository>().First(u => u.Id == 1) ?? AddUser(scope, "admin");
+                return scope.Resolve<IUserRepository>().Find(u => u.Id == 1).FirstOrDefault() ?? AddUser(scope, "admin");
             }
         }
 

@@ -78,46 +78,60 @@ namespace Ghost.Tests.Robotic
         [Fact]
         public void Owners_AreCopiedToTheTagsRobots_AndDroppedOwnersLeaveRobotsAndScenarios()
         {
+            int id, firstId, secondId, robotId, scenarioId;
             using (var scope = _fixture.BeginScope())
             {
                 var tags = scope.Resolve<ITagService>();
-                int id = Insert(tags, "Team");
+                id = Insert(tags, "Team");
                 var first = RoboticData.AddUser(scope, "teamfirst");
-                var second = RoboticData.AddUser(scope, "teamsecond");
-                var robot = RoboticData.AddRobot(scope, "TeamBot");
+                secondId = RoboticData.AddUser(scope, "teamsecond").Id;
+                robotId = RoboticData.AddRobot(scope, "TeamBot").Id;
                 var scenario = new Scenario { Name = "TeamFlow" };
                 scenario.Owners.Add(first);
                 scope.Resolve<IScenarioRepository>().Add(scenario);
                 scope.Resolve<IUnitOfWork>().Commit();
-                Assert.True(tags.UpdateRelatedRobots(id, new[] { robot.Id }).Success);
-                Assert.True(tags.UpdateRelatedScenarios(id, new[] { scenario.Id }).Success);
-
-                Assert.True(tags.UpdateOwners(id, new[] { first.Id }, "").Success);
-                Assert.Contains(first, robot.Owners);
-                Assert.True(tags.UpdateOwners(id, new[] { second.Id }, "").Success);
-
-                Assert.Equal(second.Id, tags.GetOwnerList(id).Data.Owners.Single().Id);
-                Assert.Equal(new[] { second }, robot.Owners.ToArray());
-                Assert.Empty(scenario.Owners);
+                (firstId, scenarioId) = (first.Id, scenario.Id);
+                Assert.True(tags.UpdateRelatedRobots(id, new[] { robotId }).Success);
+                Assert.True(tags.UpdateRelatedScenarios(id, new[] { scenarioId }).Success);
+                Assert.True(tags.UpdateOwners(id, new[] { firstId }, "").Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                Assert.Equal(new[] { firstId }, scope.Resolve<IRobotRepository>().First(r => r.Id == robotId).Owners.Select(u => u.Id));
+                Assert.True(scope.Resolve<ITagService>().UpdateOwners(id, new[] { secondId }, "").Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                Assert.Equal(secondId, scope.Resolve<ITagService>().GetOwnerList(id).Data.Owners.Single().Id);
+                Assert.Equal(new[] { secondId }, scope.Resolve<IRobotRepository>().First(r => r.Id == robotId).Owners.Select(u => u.Id));
+                Assert.Empty(scope.Resolve<IScenarioRepository>().First(s => s.Id == scenarioId).Owners);
             }
         }
 
         [Fact]
         public void Delete_IsRefusedWhileALiveChildExists()
         {
+            int parent, child;
             using (var scope = _fixture.BeginScope())
             {
                 var tags = scope.Resolve<ITagService>();
-                int parent = Insert(tags, "Parent");
-                int child = Insert(tags, "Child", parent);
+                parent = Insert(tags, "Parent");
+                child = Insert(tags, "Child", parent);
 
                 var refused = tags.Delete(parent);
 
                 Assert.Equal((false, "Alt etiketi olan bir etiket silinemez."), (refused.Success, refused.Message));
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                var tags = scope.Resolve<ITagService>();
                 Assert.False(scope.Resolve<ITagRepository>().First(t => t.Id == parent).IsDeleted);
                 Assert.True(tags.Delete(child).Success);
                 Assert.True(tags.Delete(parent).Success);
-                Assert.DoesNotContain(tags.GetTags(1).Data, t => t.Id == parent);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                Assert.DoesNotContain(scope.Resolve<ITagService>().GetTags(1).Data, t => t.Id == parent);
                 Assert.True(scope.Resolve<ITagRepository>().First(t => t.Id == parent).IsDeleted);
             }
         }

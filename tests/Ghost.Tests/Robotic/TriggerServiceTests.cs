@@ -34,12 +34,13 @@ namespace Ghost.Tests.Robotic
         [Fact]
         public void Trigger_IsInsertedUpdatedToggledListedAndDeleted()
         {
+            int id;
             using (var scope = _fixture.BeginScope())
             {
                 var triggers = scope.Resolve<ITriggerService>();
                 var create = NewTrigger(scope, "Nightly");
                 create.ExcludedDays = "2030-01-01";
-                int id = triggers.Insert(create).Data;
+                id = triggers.Insert(create).Data;
                 Assert.True(triggers.IsTriggerExistByName(0, "Nightly").Data);
                 Assert.False(triggers.IsTriggerExistByName(id, "Nightly").Data);
 
@@ -54,31 +55,60 @@ namespace Ghost.Tests.Robotic
                 Assert.Equal(("Nightly2", "NightlyBot", "NightlyFlow", false, "-"), (listed.Name, listed.RobotNames, listed.ScenarioName, listed.IsActive, listed.LastStatus));
                 Assert.Equal("Her 15 dakikada bir", listed.CronDetail);
                 Assert.Equal(listed.CronDetail, triggers.GetTriggersWithPagination(new TriggerListWithPaginationFilterModel { StartDate = new DateTime(1900, 1, 1) }, 1, 10, "nightly2").Data.Items.Single().CronDetail);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
                 Assert.Equal(new DateTime(2030, 1, 2), scope.Resolve<ITriggerRepository>().First(t => t.Id == id).ExcludedDays.Single().Date);
-
-                Assert.True(triggers.Delete(id).Success);
-                Assert.DoesNotContain(triggers.GetTriggers(new TriggerListFilterModel { StartDate = DateTime.Today, EndDate = DateTime.Today }).Data, t => t.Id == id);
+                Assert.True(scope.Resolve<ITriggerService>().Delete(id).Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                Assert.DoesNotContain(scope.Resolve<ITriggerService>().GetTriggers(new TriggerListFilterModel { StartDate = DateTime.Today, EndDate = DateTime.Today }).Data, t => t.Id == id);
             }
         }
 
         [Fact]
-        public void NextTrigger_IsTheRobotsUnstartedTriggerOfTheNextDay_UntilTheRobotReportsIt()
+        public void Insert_IsRefused_ForAnUnknownScenario()
         {
+            using (var scope = _fixture.BeginScope())
+            {
+                var create = NewTrigger(scope, "Orphan");
+                create.ScenarioId = -1;
+                Assert.False(scope.Resolve<ITriggerService>().Insert(create).Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                Assert.False(scope.Resolve<ITriggerService>().IsTriggerExistByName(0, "Orphan").Data);
+            }
+        }
+
+        [Fact]
+        public void NextTrigger_IsTheRobotsEarliestUnstartedTriggerOfTheNextDay_UntilTheRobotReportsIt()
+        {
+            int id, laterId, robotId;
+            var started = DateTime.Now;
             using (var scope = _fixture.BeginScope())
             {
                 var triggers = scope.Resolve<ITriggerService>();
                 var create = NewTrigger(scope, "Soon");
-                create.TriggerTime = DateTime.Now.AddHours(2);
-                int id = triggers.Insert(create).Data;
-                int robotId = create.RobotIds[0];
+                var soon = DateTime.Now.AddHours(2);
+                create.TriggerTime = soon;
+                id = triggers.Insert(create).Data;
+                robotId = create.RobotIds[0];
+                create.Name = "Later";
+                create.TriggerTime = soon.AddHours(1);
+                laterId = triggers.Insert(create).Data;
 
                 Assert.True(triggers.UpdateByRobot(new TriggerRobotUpdateModel { Id = id, Status = "" }).Success);
+                Assert.True(triggers.UpdateByRobot(new TriggerRobotUpdateModel { Id = laterId, Status = "" }).Success);
                 var next = triggers.GetNextTriggerForRobot(robotId).Data;
-                Assert.Equal((id, "SoonFlow", create.TriggerTime), (next.Id, next.ScenarioName, next.TriggerTime));
+                Assert.Equal((id, "SoonFlow", soon), (next.Id, next.ScenarioName, next.TriggerTime.Value));
 
-                var started = DateTime.Now;
                 Assert.True(triggers.UpdateByRobot(new TriggerRobotUpdateModel { Id = id, Status = "Running", LastStartDate = started }).Success);
-                Assert.Null(triggers.GetNextTriggerForRobot(robotId).Data);
+                Assert.Equal(laterId, triggers.GetNextTriggerForRobot(robotId).Data.Id);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
                 Assert.Equal(started, scope.Resolve<ITriggerRepository>().First(t => t.Id == id).LastStartDate);
             }
         }

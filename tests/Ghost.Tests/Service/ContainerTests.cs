@@ -4,7 +4,6 @@ using Ghost.Entity.Logging;
 using Ghost.Entity.Robotic;
 using Ghost.IoC;
 using Ghost.Repository.Robotic;
-using Ghost.Service.Membership;
 using Ghost.Service.Robotic;
 using System.Linq;
 using Xunit;
@@ -23,15 +22,14 @@ namespace Ghost.Tests.Service
         [Fact]
         public void EveryServiceAndClientInterface_Resolves()
         {
-            // INotificationCategoryService has no implementation in the code base.
             var interfaces = typeof(AutofacBootstrapper).Assembly.GetTypes()
-                .Where(t => t.IsInterface && t.Namespace.StartsWith("Ghost.Service") && t != typeof(INotificationCategoryService)).ToList();
+                .Where(t => t.IsInterface && t.Namespace.StartsWith("Ghost.Service")).ToList();
             using (var scope = _fixture.BeginScope())
             {
                 Assert.All(interfaces, i => Assert.True(i.IsInstanceOfType(scope.Resolve(i)), i.FullName));
             }
-            // 28 service interfaces (both IPermissionService among them) and 18 client interfaces.
-            Assert.Equal(46, interfaces.Count);
+            // 29 service interfaces (both IPermissionService among them) and 18 client interfaces.
+            Assert.Equal(47, interfaces.Count);
         }
 
         [Fact]

@@ -1,5 +1,9 @@
 using Autofac;
+using Ghost.Core.Data;
+using Ghost.Entity.Membership;
 using Ghost.Model.Work;
+using Ghost.Repository.Membership;
+using Ghost.Repository.Robotic;
 using Ghost.Service.Work;
 using System;
 using System.Collections.Generic;
@@ -71,18 +75,57 @@ namespace Ghost.Tests.Work
         }
 
         [Fact]
-        public void RobotsOfTheQueueTag_AreReplaced_AndOwnersAreTheTagUsers()
+        public void RobotsAndOwnersOfTheQueueTag_AreReplaced()
         {
+            int id;
             using (var scope = _fixture.BeginScope())
             {
                 var service = scope.Resolve<IQueueDataService>();
-                int id = _fixture.NewQueue(scope, "Robots");
+                id = _fixture.NewQueue(scope, "Robots");
                 Assert.True(service.UpdateRelatedRobots(id, new[] { _fixture.RobotId }).Success);
 
                 var robots = service.GetRobotList(id).Data;
                 Assert.Equal(new[] { "R1" }, robots.RelatedRobots.Select(r => r.Name));
                 Assert.Equal(new[] { "R2" }, robots.Robots.Select(r => r.Name));
                 Assert.Equal("admin", service.GetOwnerList(id).Data.Owners.Single().UserName);
+                var clerk = new User { UserName = "clerk", FirstName = "Cem", LastName = "Clerk", EmailAddress = "cem@ghost.test", IsActive = true };
+                scope.Resolve<IUserRepository>().Add(clerk);
+                scope.Resolve<IUnitOfWork>().Commit();
+                Assert.True(service.UpdateOwners(id, new[] { 1, clerk.Id }).Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                var owners = scope.Resolve<IQueueDataService>().GetOwnerList(id).Data;
+                Assert.Equal(new[] { "admin", "clerk" }, owners.Owners.Select(u => u.UserName).OrderBy(n => n));
+                Assert.DoesNotContain(owners.Users, u => u.UserName == "clerk");
+            }
+        }
+
+        [Fact]
+        public void RobotList_CountsTheRobotsThatProcessedTheQueuesItems()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                int id = _fixture.NewQueue(scope, "Processed");
+                int r2 = scope.Resolve<IRobotRepository>().First(r => r.Name == "R2").Id;
+                Assert.True(scope.Resolve<IQueueDataItemService>().AddDataItem(new QueueDataItemCreateModel { QueueName = "Processed", ColumnName = "No;Amount", ColumnValues = "1;10", ProcessingRobotId = r2 }).Success);
+
+                var robots = scope.Resolve<IQueueDataService>().GetRobotList(id).Data;
+                Assert.Contains(robots.RelatedRobots, r => r.Id == r2);
+                Assert.DoesNotContain(robots.Robots, r => r.Id == r2);
+            }
+        }
+
+        [Fact]
+        public void Pagination_ListsOnlyTheQueuesMatchingTheSearchText()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                _fixture.NewQueue(scope, "Receipts");
+                _fixture.NewQueue(scope, "Refunds");
+
+                var page = scope.Resolve<IQueueDataService>().GetAllWithPagination(1, 10, "RECEIPT").Data;
+                Assert.Equal(new[] { "Receipts" }, page.Items.Select(q => q.Name));
             }
         }
     }

@@ -47,19 +47,19 @@ namespace Ghost.Repository.Base
         }
 
         /// <summary>
-        /// Null when nothing matches.
+        /// Throws when nothing or more than one row matches, as LINQ's Single does.
         /// </summary>
         public T Single(Expression<Func<T, bool>> where)
         {
-            return Set.SingleOrDefault(where);
+            return Set.Single(where);
         }
 
         /// <summary>
-        /// Null when nothing matches.
+        /// Throws when nothing matches, as LINQ's First does.
         /// </summary>
         public T First(Expression<Func<T, bool>> where)
         {
-            return Set.FirstOrDefault(where);
+            return Set.First(where);
         }
 
         public bool IsAttachedBefore(T entity)
