@@ -1,10 +1,10 @@
 using Ghost.Model.Resource;
 using Ghost.Model.Robotic;
-using Ghost.Stubs.Sessions;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace Ghost.WindowsService
 {
@@ -14,23 +14,105 @@ namespace Ghost.WindowsService
     /// </summary>
     public static class ProcessHelper
     {
+        private static readonly IntPtr WTS_CURRENT_SERVER_HANDLE = IntPtr.Zero;
+
+        private enum WTS_CONNECTSTATE_CLASS
+        {
+            WTSActive = 0
+        }
+
+        private enum WTS_INFO_CLASS
+        {
+            WTSUserName = 5
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct WTS_SESSION_INFO
+        {
+            public int SessionID;
+            public string pWinStationName;
+            public WTS_CONNECTSTATE_CLASS State;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct STARTUPINFO
+        {
+            public int cb;
+            public string lpReserved;
+            public string lpDesktop;
+            public string lpTitle;
+            public int dwX;
+            public int dwY;
+            public int dwXSize;
+            public int dwYSize;
+            public int dwXCountChars;
+            public int dwYCountChars;
+            public int dwFillAttribute;
+            public int dwFlags;
+            public short wShowWindow;
+            public short cbReserved2;
+            public IntPtr lpReserved2;
+            public IntPtr hStdInput;
+            public IntPtr hStdOutput;
+            public IntPtr hStdError;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct PROCESS_INFORMATION
+        {
+            public IntPtr hProcess;
+            public IntPtr hThread;
+            public int dwProcessId;
+            public int dwThreadId;
+        }
+
+        [DllImport("wtsapi32.dll", SetLastError = true)]
+        private static extern bool WTSEnumerateSessions(IntPtr hServer, int Reserved, int Version, out IntPtr ppSessionInfo, out int pCount);
+
+        [DllImport("wtsapi32.dll", SetLastError = true)]
+        private static extern bool WTSQuerySessionInformation(IntPtr hServer, int sessionId, WTS_INFO_CLASS wtsInfoClass, out IntPtr ppBuffer, out int pBytesReturned);
+
+        [DllImport("wtsapi32.dll")]
+        private static extern void WTSFreeMemory(IntPtr pMemory);
+
+        [DllImport("wtsapi32.dll", SetLastError = true)]
+        private static extern bool WTSQueryUserToken(int sessionId, out IntPtr phToken);
+
+        [DllImport("advapi32.dll", SetLastError = true)]
+        private static extern bool CreateProcessAsUser(IntPtr hToken, string lpApplicationName, string lpCommandLine, IntPtr lpProcessAttributes, IntPtr lpThreadAttributes,
+            bool bInheritHandles, int dwCreationFlags, IntPtr lpEnvironment, string lpCurrentDirectory, ref STARTUPINFO lpStartupInfo, out PROCESS_INFORMATION lpProcessInformation);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern bool CloseHandle(IntPtr hObject);
+
         /// <summary>
         /// Active sessions with a user name.
         /// </summary>
         public static List<UserProfile> GetActiveUserSessions()
         {
             var userProfiles = new List<UserProfile>();
-            WTS_SESSION_INFO[] sessions;
-            if (!WtsApi.WTSEnumerateSessions(WtsApi.WTS_CURRENT_SERVER_HANDLE, out sessions))
+            IntPtr sessionInfo;
+            int count;
+            if (!WTSEnumerateSessions(WTS_CURRENT_SERVER_HANDLE, 0, 1, out sessionInfo, out count))
                 return userProfiles;
 
-            foreach (WTS_SESSION_INFO session in sessions.Where(s => s.State == WTS_CONNECTSTATE_CLASS.WTSActive))
+            int size = Marshal.SizeOf(typeof(WTS_SESSION_INFO));
+            for (int i = 0; i < count; i++)
             {
-                string userName;
-                if (WtsApi.WTSQuerySessionInformation(WtsApi.WTS_CURRENT_SERVER_HANDLE, session.SessionID, WTS_INFO_CLASS.WTSUserName, out userName) && !string.IsNullOrEmpty(userName))
+                var session = (WTS_SESSION_INFO)Marshal.PtrToStructure(sessionInfo + i * size, typeof(WTS_SESSION_INFO));
+                IntPtr buffer;
+                int bytes;
+                if (session.State != WTS_CONNECTSTATE_CLASS.WTSActive
+                    || !WTSQuerySessionInformation(WTS_CURRENT_SERVER_HANDLE, session.SessionID, WTS_INFO_CLASS.WTSUserName, out buffer, out bytes))
+                    continue;
+
+                string userName = Marshal.PtrToStringAnsi(buffer);
+                WTSFreeMemory(buffer);
+                if (!string.IsNullOrEmpty(userName))
                     userProfiles.Add(new UserProfile { User = userName, SessionID = session.SessionID });
             }
 
+            WTSFreeMemory(sessionInfo);
             return userProfiles;
         }
 
@@ -49,10 +131,16 @@ namespace Ghost.WindowsService
                     continue;
 
                 IntPtr userToken;
-                int processId;
-                if (!WtsApi.WTSQueryUserToken(userProfile.SessionID, out userToken)
-                    || !WtsApi.CreateProcessAsUser(userToken, null, Assets.ServiceAppName + ".exe", AppDomain.CurrentDomain.BaseDirectory, out processId))
+                var startupInfo = new STARTUPINFO { cb = Marshal.SizeOf(typeof(STARTUPINFO)), lpDesktop = @"winsta0\default" };
+                PROCESS_INFORMATION processInformation;
+                if (!WTSQueryUserToken(userProfile.SessionID, out userToken)
+                    || !CreateProcessAsUser(userToken, null, Assets.ServiceAppName + ".exe", IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero,
+                        AppDomain.CurrentDomain.BaseDirectory, ref startupInfo, out processInformation))
                     throw new Exception("StartProcessAsCurrentUser: robot app could not be started for " + robot.NtUser);
+
+                CloseHandle(userToken);
+                CloseHandle(processInformation.hThread);
+                CloseHandle(processInformation.hProcess);
             }
         }
     }

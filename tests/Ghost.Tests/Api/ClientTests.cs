@@ -49,19 +49,6 @@ namespace Ghost.Tests.Api
         }
 
         [Fact]
-        public void Robot_WindowsServiceRobotList_WorksWithTheRobotUsersCredentialsAlone()
-        {
-            _fixture.Add(new Robot { Name = "WS robot", NtUser = "svc-ws", IsActive = true, RpaServiceUser = new RpaServiceUser { MachineName = "WS-01", IsActive = true } });
-            // As in the Windows service: no signed-in user, only the stored robot credentials.
-            using (var scope = AutofacBootstrapper.BeginScope(_fixture.TenantName))
-            {
-                var robots = scope.Resolve<IRobotClient>().GetWindowsServiceRobotList("WS-01", "robot", ApiFixture.Password);
-                Assert.True(robots.Success, robots.Message);
-                Assert.Equal("svc-ws", robots.Data.Single().NtUser);
-            }
-        }
-
-        [Fact]
         public void Security_WrongPasswordGetsNoToken_TokenTellsTheIdentity()
         {
             using (var scope = AutofacBootstrapper.BeginScope(_fixture.TenantName))

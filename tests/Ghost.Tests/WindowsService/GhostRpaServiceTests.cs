@@ -10,7 +10,6 @@ using Ghost.Tests.Api;
 using Ghost.WindowsService;
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -23,7 +22,9 @@ namespace Ghost.Tests.WindowsService
     /// GhostRpaService as Program builds it, signed in as "robot" to the API stand-in of the Api
     /// collection, where this machine has three robots: one with no Domain, one that the slapd of
     /// .ci/servers.sh refuses, and its test user. The timers are off in the test settings, so each
-    /// test runs its job itself; msiexec and the robot app are the stand-ins of stubs/windows-bin.
+    /// test runs its job itself; the robot app's configuration row is written by its stand-in stubs/RobotApp,
+    /// the sessions are those of the session API stand-in stubs/windows-sessions, and msiexec and the robot
+    /// app are the stand-ins of stubs/windows-bin.
     /// </summary>
     [Collection("Api")]
     public class GhostRpaServiceTests
@@ -31,7 +32,7 @@ namespace Ghost.Tests.WindowsService
         private const string LdapUser = "uid=ghosttest,dc=ghost,dc=test";
         private static readonly string Run = Guid.NewGuid().ToString("N");
         private static readonly string BaseFolder = AppDomain.CurrentDomain.BaseDirectory;
-        private static readonly string SessionsFile = Path.Combine(BaseFolder, ConfigurationManager.AppSettings["SessionsFile"]);
+        private static readonly string SessionsFile = Path.Combine(BaseFolder, "sessions.txt");
         private static bool _seeded;
 
         private readonly ApiFixture _fixture;
@@ -55,7 +56,7 @@ namespace Ghost.Tests.WindowsService
                 _seeded = true;
             }
             File.Delete(SessionsFile);
-            Program.Configure(Assets.DefaultApiUrl, _fixture.TenantName, "robot", ApiFixture.Password);
+            RobotApp.Program.Configure(Assets.DefaultApiUrl, _fixture.TenantName, "robot", ApiFixture.Password);
         }
 
         [Fact]
