@@ -8,6 +8,6 @@ namespace Ghost.Core.Enums
         MSSQL=1,
         Oracle=2,
         PostgreSQL=3,
-        GhostOrganization=4
+        GhostOrganization = MSSQL // the seeded reports' name for the same database
     }
 }

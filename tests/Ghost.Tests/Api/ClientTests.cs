@@ -14,6 +14,7 @@ using Ghost.Model.Common.Organization;
 using Ghost.Model.Licensing;
 using Ghost.Model.Membership;
 using Ghost.Model.Robotic;
+using Ghost.Model.Robotic.Robot;
 using Ghost.Model.Robotic.RobotScenarioTransaction;
 using Ghost.Model.Robotic.Scenario;
 using Ghost.Model.Work;
@@ -26,6 +27,7 @@ using Ghost.Service.Api.Organization;
 using Ghost.Service.Api.Robotic;
 using Ghost.Service.Api.Work;
 using Ghost.Service.Messaging;
+using Ghost.Service.Robotic;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,6 +60,23 @@ namespace Ghost.Tests.Api
                 var robots = scope.Resolve<IRobotClient>().GetWindowsServiceRobotList("WS-01", "robot", ApiFixture.Password);
                 Assert.True(robots.Success, robots.Message);
                 Assert.Equal("svc-ws", robots.Data.Single().NtUser);
+            }
+        }
+
+        [Fact]
+        public void RobotAction_AddedByBothClients_IsInTheRobotsActionReport()
+        {
+            var robot = _fixture.Add(new Robot { Name = "Logger", IsActive = true });
+            using (var scope = _fixture.SignIn("robot"))
+            {
+                Assert.True(scope.Resolve<IRobotClient>().AddAction(new RobotActionCreateModel { RobotId = robot.Id, Type = "Complete", Title = "Client run", Description = "a" }).Success);
+                Assert.True(scope.Resolve<IRobotActionClient>().Create(new RobotActionCreateModel { RobotId = robot.Id, Type = "Error", Title = "Client error", Description = "b" }).Success);
+                Assert.False(scope.Resolve<IRobotActionClient>().Create(new RobotActionCreateModel { RobotId = -1, Type = "Error", Title = "No robot" }).Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                var actions = scope.Resolve<IRobotService>().CreateReport(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1), robot.Id).Data;
+                Assert.Equal(new[] { "Client error", "Client run" }, actions.Select(a => a.Title).OrderBy(t => t));
             }
         }
 

@@ -77,6 +77,31 @@ namespace Ghost.Tests.Membership
         }
 
         [Fact]
+        public void UpdateAllNotificationStatus_DeletesEveryNotificationOfTheSignedInUserOnly()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var notifications = scope.Resolve<INotificationService>();
+                Notify(notifications, "all-1");
+                Notify(notifications, "all-2");
+            }
+            using (var scope = Ghost.Tests.Robotic.RoboticData.StrangerScope(_fixture, 999))
+            {
+                Assert.True(scope.Resolve<INotificationService>().UpdateAllNotificationStatus().Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                var notifications = scope.Resolve<INotificationService>();
+                Assert.Contains(notifications.GetUserNotifications(1, NotificationStatusType.NewNotification).Data, n => n.Description == "all-2");
+                Assert.True(notifications.UpdateAllNotificationStatus().Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                Assert.Empty(scope.Resolve<INotificationService>().GetUserNotifications(1, NotificationStatusType.NewNotification).Data);
+            }
+        }
+
+        [Fact]
         public void ExcelExport_HasARowPerNotification()
         {
             using (var scope = _fixture.BeginScope())

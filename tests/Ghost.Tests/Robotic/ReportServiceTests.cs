@@ -2,10 +2,18 @@ using Autofac;
 using Ghost.Core;
 using Ghost.Core.Data;
 using Ghost.Core.Enums;
+using Ghost.Entity.Common;
 using Ghost.Entity.Logging;
+using Ghost.Entity.Robotic;
 using Ghost.Model.Common;
+using Ghost.Repository.Common;
+using Ghost.Repository.Robotic;
 using Ghost.Service.Membership;
 using Ghost.Tests.Service;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -64,6 +72,50 @@ namespace Ghost.Tests.Robotic
                 Assert.Equal((60, "7"), (full.Rows.Count, full.Rows[59]["robot"]));
                 Assert.Equal(50, preview.Rows.Count);
                 Assert.Equal(2, scope.Resolve<IGhostContext>().Context.Set<AuditLog>().Count(a => a.MethodName == "CreateReport"));
+            }
+        }
+
+        [Fact]
+        public void SeededReports_SumTheRunsOfTheTaggedRobotsInTheRange()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var today = DateTime.Today;
+                var robot = RoboticData.AddRobot(scope, "SumBot");
+                robot.LastRunTime = today.AddHours(10.5);
+                var tag = new Tag { Name = "Sum", IsActive = true };
+                robot.Tags.Add(tag);
+                var scenario = new Scenario { Name = "SumFlow", IsActive = true };
+                var runs = scope.Resolve<IRobotScenarioTransactionRepository>();
+                runs.Add(new RobotScenarioTransaction { Robot = robot, Scenario = scenario, InsertedDate = today.AddHours(8), EndDate = today.AddHours(8).AddSeconds(135), SuccessProcessCount = 3 });
+                runs.Add(new RobotScenarioTransaction { Robot = robot, Scenario = scenario, InsertedDate = today.AddHours(10), EndDate = today.AddHours(10).AddSeconds(45), SuccessProcessCount = 1, IsError = true });
+                runs.Add(new RobotScenarioTransaction { Robot = robot, Scenario = scenario, InsertedDate = today.AddDays(-3), EndDate = today.AddDays(-3).AddHours(1), SuccessProcessCount = 9 });
+                scope.Resolve<IUnitOfWork>().Commit();
+                var reports = scope.Resolve<IReportService>();
+                int Id(string name) => scope.Resolve<IReportRepository>().First(r => r.Name == name).Id;
+                var model = new ReportIndexModel { SelectedTags = new List<int> { tag.Id }, StartDate = today.AddDays(-1), EndDate = today.AddDays(1) };
+                var culture = CultureInfo.CurrentCulture;
+                // The report's dates reach the query as text in the program's culture; the query reads them day first.
+                CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
+                try
+                {
+                    model.ReportId = Id("Robotlar Genel Özet");
+                    var robots = reports.CreateReport(model).Data.Rows.Cast<DataRow>().Single();
+                    Assert.Equal(("SumBot", "SumFlow", "2", "1", "50", "3"), (robots["Robot Adı"], robots["Senaryo Adı"], robots["Robot Çalışma Sayısı"].ToString(), robots["Hata Sayısı"].ToString(), robots["Başarı Oranı(%)"].ToString(), robots["Toplam Çalışma Süresi(dk)"].ToString()));
+
+                    model.ReportId = Id("Senaryoların Toplam Çalışma Süresi");
+                    var scenarios = reports.CreateReport(model).Data.Rows.Cast<DataRow>().Single();
+                    Assert.Equal(("SumFlow", "SumBot", "2", "4", "3"), (scenarios["Senaryo Adı"], scenarios["RobotAdı"], scenarios["Robot Çalışma Sayısı"].ToString(), scenarios["TaskAdedi"].ToString(), scenarios["Toplam Çalışma Süresi(dk)"].ToString()));
+
+                    (model.StartDate, model.EndDate) = (model.EndDate, model.StartDate);
+                    var reversed = reports.CreateReport(model);
+                    Assert.True(reversed.Success, reversed.Message);
+                    Assert.Empty(reversed.Data.Rows);
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
             }
         }
 

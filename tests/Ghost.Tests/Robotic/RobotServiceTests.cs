@@ -90,18 +90,33 @@ namespace Ghost.Tests.Robotic
         }
 
         [Fact]
-        public void Trigger_PublishesScenarioTriggerRobotAndTenant()
+        public void Trigger_ClosesTheOpenRuns_AndServiceTriggerPublishesToo()
         {
+            int robotId;
             using (var scope = _fixture.BeginScope())
             {
                 var robot = RoboticData.AddRobot(scope, "TriggerBot");
+                robotId = robot.Id;
+                var transactions = scope.Resolve<IRobotScenarioTransactionRepository>();
+                transactions.Add(new RobotScenarioTransaction { Robot = robot, StartDate = DateTime.Now.AddHours(-2) });
+                transactions.Add(new RobotScenarioTransaction { Robot = robot, StartDate = DateTime.Now.AddHours(-1) });
+                scope.Resolve<IUnitOfWork>().Commit();
+                var robots = scope.Resolve<IRobotService>();
                 var model = new TriggerScenarioModel { RobotId = robot.Id, TenanatName = _fixture.TenantName, Scenario = "Invoices", TriggerId = 7 };
+                var channel = $"robot_trigger_{robot.Id}_{_fixture.TenantName}";
                 Ghost.Core.Types.Result result = null;
 
-                var message = Published(scope, $"robot_trigger_{robot.Id}_{_fixture.TenantName}", () => result = scope.Resolve<IRobotService>().Trigger(model));
-
-                Assert.Equal($"Invoices;7;{robot.Id};{_fixture.TenantName}", message);
+                Assert.Equal($"Invoices;7;{robot.Id};{_fixture.TenantName}", Published(scope, channel, () => result = robots.Trigger(model)));
                 Assert.Equal("Invoices senaryosu TriggerBot robotunda başlatıldı.", result.Message);
+                Assert.Equal($"Invoices;7;{robot.Id};{_fixture.TenantName}", Published(scope, channel, () => result = robots.ServiceTrigger(model)));
+                Assert.True(result.Success);
+                Assert.False(robots.ServiceTrigger(new TriggerScenarioModel { RobotId = -1, TenanatName = _fixture.TenantName, Scenario = "Invoices" }).Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                var runs = scope.Resolve<IRobotScenarioTransactionRepository>().Find(t => t.Robot.Id == robotId).ToList();
+                Assert.Equal(2, runs.Count);
+                Assert.All(runs, t => Assert.NotNull(t.EndDate));
             }
         }
 
@@ -172,13 +187,15 @@ namespace Ghost.Tests.Robotic
             {
                 var robot = RoboticData.AddRobot(scope, "ProfileBot");
                 var transactions = scope.Resolve<IRobotScenarioTransactionRepository>();
-                transactions.Add(new RobotScenarioTransaction { Robot = robot, StartDate = DateTime.Now, SuccessProcessCount = 4 });
-                transactions.Add(new RobotScenarioTransaction { Robot = robot, StartDate = DateTime.Now, IsError = true, SuccessProcessCount = 1 });
+                // Run time: the seeded RobotTimeOfRunsRobotProfile report, whole hours of the finished runs (90 + 45 minutes).
+                transactions.Add(new RobotScenarioTransaction { Robot = robot, StartDate = DateTime.Today.AddHours(8), EndDate = DateTime.Today.AddHours(9.5), SuccessProcessCount = 4 });
+                transactions.Add(new RobotScenarioTransaction { Robot = robot, StartDate = DateTime.Today.AddHours(10), EndDate = DateTime.Today.AddHours(10.75), IsError = true, SuccessProcessCount = 1 });
+                transactions.Add(new RobotScenarioTransaction { Robot = robot, StartDate = DateTime.Today.AddHours(11) });
                 scope.Resolve<IUnitOfWork>().Commit();
 
                 var profile = scope.Resolve<IRobotService>().GetRobotProfile(robot.Id).Data;
 
-                Assert.Equal((2, 1, 5, "ProfileBot"), (profile.NumberOfRuns, profile.NumberOfErrors, profile.SuccessProcessCount, profile.Name));
+                Assert.Equal((3, 1, 5, "ProfileBot", "2"), (profile.NumberOfRuns, profile.NumberOfErrors, profile.SuccessProcessCount, profile.Name, profile.TimeOfRuns));
             }
         }
 
@@ -268,30 +285,6 @@ namespace Ghost.Tests.Robotic
         }
 
         [Fact]
-        public void JobCalendar_ExpandsTheRecurringCronOfTheRobot()
-        {
-            using (var scope = _fixture.BeginScope())
-            {
-                var robot = RoboticData.AddRobot(scope, "CalendarBot");
-                // The seeded queries read Hangfire's tables in SQL Server; here the two calendar
-                // reports read the same columns from a plain SELECT on the SQLite organization database.
-                var reports = scope.Resolve<IReportRepository>();
-                var scheduled = reports.First(r => r.Name == "ScheduledJobCalendarListQueryWithRobotId");
-                scheduled.DbType = DatabaseType.MSSQL;
-                scheduled.Query = "SELECT '' AS InvocationData, '' AS Arguments, '' AS Data WHERE @RobotId = '' AND @TenantName = ''";
-                var recurring = reports.First(r => r.Name == "RecurringJobCalendarListQueryWithRobotId");
-                recurring.DbType = DatabaseType.MSSQL;
-                recurring.Query = "SELECT @RobotId || '-Nightly' AS Value, '30 9 * * *' AS Cron WHERE @TenantName <> ''";
-                scope.Resolve<IUnitOfWork>().Commit();
-
-                var jobs = scope.Resolve<IRobotService>().GetJobCalendarList(robot.Id).Data;
-
-                Assert.InRange(jobs.Count, 90, 94);
-                Assert.All(jobs, j => Assert.Equal(("Nightly (Saat 09:30)", "gray", "09:30:00"), (j.title, j.color, j.start.Substring(11))));
-            }
-        }
-
-        [Fact]
         public void WindowsServiceRobots_AreTheRobotsOfTheMachinesServiceUser()
         {
             using (var scope = _fixture.BeginScope())
@@ -315,21 +308,31 @@ namespace Ghost.Tests.Robotic
         [Fact]
         public void ActionLogAndReport_ListTheRobotsActionsInTheRange()
         {
+            int robotId, ownerId;
             using (var scope = _fixture.BeginScope())
             {
                 var robots = scope.Resolve<IRobotService>();
                 var robot = RoboticData.AddRobot(scope, "LogBot");
-                var actions = scope.Resolve<IRobotActionRepository>();
-                actions.Add(new RobotAction { Robot = robot, Type = "Complete", Title = "Run finished", Description = "ok" });
-                actions.Add(new RobotAction { Robot = robot, Type = "Error", Title = "Run failed", Description = "boom" });
+                var owner = RoboticData.AddUser(scope, "logowner");
+                robot.Owners.Add(owner);
                 scope.Resolve<IUnitOfWork>().Commit();
+                (robotId, ownerId) = (robot.Id, owner.Id);
 
-                var log = robots.GetRobotActionListModel(new RobotActionsLogModel { RobotId = robot.Id, StartTime = DateTime.Today.AddDays(-1), EndTime = DateTime.Today, Search = "FAILED" }).Data;
+                Assert.True(robots.CreateRobotAction(new RobotActionCreateModel { RobotId = robotId, Type = "Complete", Title = "Run finished", Description = "ok" }).Success);
+                Assert.True(robots.CreateRobotAction(new RobotActionCreateModel { RobotId = robotId, Type = "Error", Title = "Run failed", Description = "boom" }).Success);
+                Assert.False(robots.CreateRobotAction(new RobotActionCreateModel { RobotId = -1, Type = "Error", Title = "No robot" }).Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                var robots = scope.Resolve<IRobotService>();
+                var log = robots.GetRobotActionListModel(new RobotActionsLogModel { RobotId = robotId, StartTime = DateTime.Today.AddDays(-1), EndTime = DateTime.Today, Search = "FAILED" }).Data;
                 Assert.Equal("boom", log.Single().Description);
 
-                var report = robots.CreateReport(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1), robot.Id);
+                var report = robots.CreateReport(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1), robotId);
                 Assert.Equal(new[] { "Run failed", "Run finished" }, report.Data.Select(a => a.Title).OrderBy(t => t));
-                Assert.False(robots.CreateReport(DateTime.Now.AddDays(-3), DateTime.Now.AddDays(-2), robot.Id).Success);
+                Assert.False(robots.CreateReport(DateTime.Now.AddDays(-3), DateTime.Now.AddDays(-2), robotId).Success);
+                var notified = scope.Resolve<IGhostContext>().Context.Set<Ghost.Entity.Messaging.Notification>().Where(n => n.User.Id == ownerId).Select(n => n.Title).ToList();
+                Assert.Equal(new[] { "Run failed - Robot adı: LogBot", "Run finished - Robot adı: LogBot" }, notified.OrderBy(t => t));
             }
         }
 

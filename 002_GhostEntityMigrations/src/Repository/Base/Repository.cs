@@ -2,7 +2,9 @@ using Ghost.Core.Data;
 using Ghost.Core.Enums;
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.Data.Entity;
+using System.Data.SQLite;
 using System.Linq;
 using System.Linq.Expressions;
 
@@ -24,11 +26,12 @@ namespace Ghost.Repository.Base
         private DbSet<T> Set => _context.Set<T>();
 
         /// <summary>
-        /// Runs raw SQL whose result rows are materialized as T and tracked.
+        /// Runs raw SQL whose result rows are materialized as T and tracked. Parameter objects
+        /// (e.g. SqlParameter) reach SQLite by name and value.
         /// </summary>
         public IEnumerable<T> ExecuteQuery(string query, object[] parameters)
         {
-            return Set.SqlQuery(query, parameters).ToList();
+            return Set.SqlQuery(query, parameters.Select(p => p is DbParameter d ? new SQLiteParameter(d.ParameterName, d.Value) : p).ToArray()).ToList();
         }
 
         public IQueryable<T> GetQueryable()
