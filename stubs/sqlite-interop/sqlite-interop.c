@@ -437,6 +437,8 @@ static long days_from_civil(long y, long m, long d)
     return era * 146097 + yoe * 365 + yoe / 4 - yoe / 100 + doy - 719468;
 }
 
+static long days_in_month(long y, long m) { return days_from_civil(y + m / 12, m % 12 + 1, 1) - days_from_civil(y, m, 1); }
+
 static int date_of(sqlite3_value *v, date_t *t)
 {
     const char *s = (const char *)sqlite3_value_text(v);
@@ -485,16 +487,15 @@ static void dateadd(sqlite3_context *ctx, int argc, sqlite3_value **argv)
 {
     date_t t;
     int unit = unit_of(argv[0]);
-    long n = (long)sqlite3_value_int64(argv[1]), months, days;
+    long n = (long)sqlite3_value_int64(argv[1]), months;
     if (unit < 0 || !date_of(argv[2], &t))
         return;
     if (unit < 2)
     {
         months = t.y * 12L + t.m - 1 + n * (unit ? 1 : 12);
         t.y = (int)(months / 12), t.m = (int)(months % 12 + 1);
-        days = days_from_civil(t.y + t.m / 12, t.m % 12 + 1, 1) - days_from_civil(t.y, t.m, 1);
-        if (t.d > days)
-            t.d = (int)days;
+        if (t.d > days_in_month(t.y, t.m))
+            t.d = (int)days_in_month(t.y, t.m);
     }
     result_moment(ctx, moment(&t) + (unit < 2 ? 0 : n * unit_seconds[unit]));
 }
@@ -539,7 +540,7 @@ static void tsqlval(sqlite3_context *ctx, int argc, sqlite3_value **argv)
     for (i = 0; i < 3; i++)
         *(f[i] == 'd' ? &t.d : f[i] == 'm' ? &t.m : &t.y) = v[i];
     t.y += t.y >= 100 ? 0 : t.y < 50 ? 2000 : 1900;
-    if (t.m < 1 || t.m > 12 || t.d < 1 || t.d > days_from_civil(t.y + t.m / 12, t.m % 12 + 1, 1) - days_from_civil(t.y, t.m, 1))
+    if (t.m < 1 || t.m > 12 || t.d < 1 || t.d > days_in_month(t.y, t.m))
     {
         sqlite3_result_error(ctx, "Conversion failed when converting date and/or time from character string.", -1);
         return;

@@ -192,7 +192,7 @@ namespace Ghost.Service.Membership
             var result = new Result<Dictionary<string, string>>();
             try
             {
-                result.Data = _notificationCategoryRepository.GetAll().Where(p => !p.IsDeleted && p.IsActive)
+                result.Data = _notificationCategoryRepository.Find(p => !p.IsDeleted && p.IsActive).AsEnumerable()
                     .ToDictionary(p => p.Id.ToString(), p => p.Name);
                 result.Success = true;
             }
