@@ -176,7 +176,7 @@ namespace Ghost.Service.Common
                 var currentUserId = _workContext.CurrentUser.UserId;
                 foreach (var id in selectedIds)
                 {
-                    var notification = _notificationRepository.Find(p => p.Id.Equals(id) && p.User.Id == currentUserId).FirstOrDefault();
+                    var notification = _notificationRepository.First(p => p.Id.Equals(id) && p.User.Id == currentUserId);
                     if (notification != null)
                     {
                         _notificationRepository.Delete(notification);

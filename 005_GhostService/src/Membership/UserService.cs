@@ -477,7 +477,7 @@ namespace Ghost.Service.Membership
         public Result CheckUser(string userName, string password)
         {
             var result = new Result();
-            var user = _userRepository.Find(p => p.UserName == userName && !p.IsDeleted && p.IsActive).FirstOrDefault();
+            var user = _userRepository.First(p => p.UserName == userName && !p.IsDeleted && p.IsActive);
 
             if (user == null)
             {
@@ -512,7 +512,7 @@ namespace Ghost.Service.Membership
         public Result<string> CheckUserByEmail(string emailAddress)
         {
             var result = new Result<string>();
-            var user = _userRepository.Find(p => p.EmailAddress == emailAddress && !p.IsDeleted && p.IsActive).FirstOrDefault();
+            var user = _userRepository.First(p => p.EmailAddress == emailAddress && !p.IsDeleted && p.IsActive);
 
             if (user == null)
             {

@@ -932,7 +932,7 @@ namespace Ghost.Service.Robotic
         }
         private bool CheckOldVersion(string name, int activeVersion)
         {
-            if ((_archivedScenarioRepository.Find(p => p.Name == name && p.ActiveVersion == activeVersion).FirstOrDefault()) != null)
+            if ((_archivedScenarioRepository.First(p => p.Name == name && p.ActiveVersion == activeVersion)) != null)
             {
                 return true;
             }
@@ -940,7 +940,7 @@ namespace Ghost.Service.Robotic
         }
         private bool CheckScenarioName(string name)
         {
-            if (_scenarioRepository.Find(p => p.Name == name && p.IsDeleted == false).FirstOrDefault() == null)
+            if (_scenarioRepository.First(p => p.Name == name && p.IsDeleted == false) == null)
             {
                 return false;
             }
@@ -948,7 +948,7 @@ namespace Ghost.Service.Robotic
         }
         private bool CheckScenarioNameForUpdate(int id, string name)
         {
-            if (_scenarioRepository.Find(p => p.Name == name && p.Id != id && p.IsDeleted == false).FirstOrDefault() == null)
+            if (_scenarioRepository.First(p => p.Name == name && p.Id != id && p.IsDeleted == false) == null)
             {
                 return false;
             }

@@ -50,9 +50,9 @@ namespace Ghost.Service.Security
             Result<string> r = new Result<string>();
             CustomIdentity _identity = new CustomIdentity();
 
-            // Only users that are not deleted and are active can sign in; FirstOrDefault returns null
-            // when none match.
-            User _user = _userRepository.Find(p => p.UserName == userName && p.IsDeleted == false && p.IsActive == true).FirstOrDefault();
+            // Only users that are not deleted and are active can sign in; First returns null when
+            // none match.
+            User _user = _userRepository.First(p => p.UserName == userName && p.IsDeleted == false && p.IsActive == true);
 
             if (_user == null)
             {

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Ghost.Core.Linq;
 using Ghost.Core.Logging;
 using Ghost.Repository.Robotic;
@@ -127,7 +126,7 @@ namespace Ghost.Service.Work
             {
                 // Takes the first waiting task for this robot; no ordering is applied here, so
                 // which waiting task comes first rests on the repository and database order.
-                var queueTask = _queueTaskRepository.Find(p => p.Robot.Id == robotId && p.Status == Core.Enums.QueueTaskStatus.NotStarted).FirstOrDefault();
+                var queueTask = _queueTaskRepository.First(p => p.Robot.Id == robotId && p.Status == Core.Enums.QueueTaskStatus.NotStarted);
 
                 // An empty queue is reported as success with no Data, so callers must check Data
                 // rather than Success to tell "no task" from a task.

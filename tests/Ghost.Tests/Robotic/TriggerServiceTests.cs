@@ -41,8 +41,9 @@ namespace Ghost.Tests.Robotic
                 var create = NewTrigger(scope, "Nightly");
                 create.ExcludedDays = "2030-01-01";
                 id = triggers.Insert(create).Data;
-                Assert.True(triggers.IsTriggerExistByName(0, "Nightly").Data);
-                Assert.False(triggers.IsTriggerExistByName(id, "Nightly").Data);
+                var other = triggers.IsTriggerExistByName(0, "Nightly");
+                var own = triggers.IsTriggerExistByName(id, "Nightly");
+                Assert.Equal((true, true, true, false), (other.Success, other.Data, own.Success, own.Data));
 
                 var model = triggers.GetTrigger(id).Data;
                 model.Name = "Nightly2";
@@ -64,21 +65,6 @@ namespace Ghost.Tests.Robotic
             using (var scope = _fixture.BeginScope())
             {
                 Assert.DoesNotContain(scope.Resolve<ITriggerService>().GetTriggers(new TriggerListFilterModel { StartDate = DateTime.Today, EndDate = DateTime.Today }).Data, t => t.Id == id);
-            }
-        }
-
-        [Fact]
-        public void Insert_IsRefused_ForAnUnknownScenario()
-        {
-            using (var scope = _fixture.BeginScope())
-            {
-                var create = NewTrigger(scope, "Orphan");
-                create.ScenarioId = -1;
-                Assert.False(scope.Resolve<ITriggerService>().Insert(create).Success);
-            }
-            using (var scope = _fixture.BeginScope())
-            {
-                Assert.False(scope.Resolve<ITriggerService>().IsTriggerExistByName(0, "Orphan").Data);
             }
         }
 

@@ -58,11 +58,11 @@ namespace Ghost.Repository.Base
         }
 
         /// <summary>
-        /// Throws when nothing matches, as LINQ's First does.
+        /// Null when nothing matches.
         /// </summary>
         public T First(Expression<Func<T, bool>> where)
         {
-            return Set.First(where);
+            return Set.FirstOrDefault(where);
         }
 
         public bool IsAttachedBefore(T entity)
