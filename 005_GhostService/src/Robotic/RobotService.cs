@@ -963,7 +963,7 @@ namespace Ghost.Service.Robotic
 
                     try
                     {
-                        var robotActions = robots.Select(p => p.Actions.OrderByDescending(x => x.InsertedDate).Take(50)).ToList();
+                        var robotActions = robots.AsEnumerable().Select(p => p.Actions.OrderByDescending(x => x.InsertedDate).Take(50)).ToList();
                         var robotScenarioTransactions = robots.Select(p => p.Transactions).ToList();
 
 

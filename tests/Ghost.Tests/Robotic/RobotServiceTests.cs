@@ -188,8 +188,10 @@ namespace Ghost.Tests.Robotic
         }
 
         [Fact]
-        public void Profile_CountsRunsErrorsAndProcessedItems()
+        public void Profile_CountsRunsErrorsAndProcessedItems_AndListsActionsAndRuns()
         {
+            int robotId;
+            int[] runIds;
             using (var scope = _fixture.BeginScope())
             {
                 var robot = RoboticData.AddRobot(scope, "ProfileBot");
@@ -199,10 +201,18 @@ namespace Ghost.Tests.Robotic
                 transactions.Add(new RobotScenarioTransaction { Robot = robot, StartDate = DateTime.Today.AddHours(10), EndDate = DateTime.Today.AddHours(10.75), IsError = true, SuccessProcessCount = 1 });
                 transactions.Add(new RobotScenarioTransaction { Robot = robot, StartDate = DateTime.Today.AddHours(11) });
                 scope.Resolve<IUnitOfWork>().Commit();
-
-                var profile = scope.Resolve<IRobotService>().GetRobotProfile(robot.Id).Data;
+                (robotId, runIds) = (robot.Id, robot.Transactions.Select(t => t.Id).ToArray());
+                var robots = scope.Resolve<IRobotService>();
+                Assert.True(robots.CreateRobotAction(new RobotActionCreateModel { RobotId = robotId, Type = "Start", Title = "Started", Description = "" }).Success);
+                Assert.True(robots.CreateRobotAction(new RobotActionCreateModel { RobotId = robotId, Type = "Complete", Title = "Finished", Description = "" }).Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                var profile = scope.Resolve<IRobotService>().GetRobotProfile(robotId).Data;
 
                 Assert.Equal((3, 1, 5, "ProfileBot", "2"), (profile.NumberOfRuns, profile.NumberOfErrors, profile.SuccessProcessCount, profile.Name, profile.TimeOfRuns));
+                Assert.Equal(new[] { "Finished", "Started" }, profile.RobotActions.Select(a => a.Title));
+                Assert.Equal(runIds, profile.RobotScenarioTransactionListModel.Select(t => t.Id).OrderBy(i => i));
             }
         }
 
