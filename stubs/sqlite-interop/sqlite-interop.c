@@ -57,7 +57,8 @@ const void *sqlite3_value_text16_interop(sqlite3_value *v, int *len)
 
 int sqlite3_changes_interop(sqlite3 *db) { return sqlite3_changes(db); }
 int sqlite3_malloc_size_interop(void *p) { return (int)sqlite3_msize(p); }
-int sqlite3_close_interop(sqlite3 *db) { return sqlite3_close_v2(db); }
+static void end_conn(sqlite3 *db);
+int sqlite3_close_interop(sqlite3 *db) { end_conn(db); return sqlite3_close_v2(db); }
 int sqlite3_finalize_interop(sqlite3_stmt *stmt) { return sqlite3_finalize(stmt); }
 int sqlite3_reset_interop(sqlite3_stmt *stmt) { return sqlite3_reset(stmt); }
 int sqlite3_backup_finish_interop(sqlite3_backup *b) { return sqlite3_backup_finish(b); }
@@ -72,7 +73,14 @@ int sqlite3_create_function_interop(sqlite3 *db, const char *name, int nArgs, in
 }
 
 /* A statement in SQL Server's dialect rewritten into SQLite's: out holds the text, map[i] the offset in the original of out[i]. */
-typedef struct { char *out; int *map, n, cap, tsql, wrap; const char *sql; char fmt[4]; } rewrite_t;
+/* A connection's T-SQL batch, as SQL Server keeps it while a batch runs: its DATEFORMAT, its declared variables (and ?if, the value of the
+   last IF's condition), the text of the batch still to run, of which each later statement's text is a shorter end, and the length of
+   the text after the last IF's condition, whose next prepare picks the part that the condition chose. */
+typedef struct var_s { struct var_s *next; sqlite3_value *value; char type, name[1]; } var_t;
+typedef struct conn_s { struct conn_s *next; sqlite3 *db; var_t *vars; char *batch; int batchLen, ifLen; char fmt[4]; } conn_t;
+static conn_t *conns;
+
+typedef struct { char *out; int *map, n, cap, tsql, wrap, datearg; const char *sql; char fmt[4]; conn_t *c; sqlite3 *db; } rewrite_t;
 
 static void put(rewrite_t *r, const char *s, int n, const char *at, int own)
 {
@@ -183,28 +191,186 @@ static void insert_at(rewrite_t *r, int i, const char *s)
         r->map[i + k] = at;
 }
 
-/* Whether the word at p starts a statement of its own (T-SQL needs no separator), after a statement begun with INSERT or not. */
-static int is_new_statement(const char *p, const char *e, const char *prev, const char *prevEnd, int insert, int values)
+/* Whether the word at p starts a statement of its own (T-SQL needs no separator), after a statement begun with INSERT or UPDATE or not;
+   the ELSE and END of a CASE are the caller's to tell apart. */
+static int is_new_statement(const char *p, const char *e, const char *prev, const char *prevEnd, int insert, int values, int update)
 {
     if (kw(p, e, "SELECT"))
         return !(prev && (kw(prev, prevEnd, "UNION") || kw(prev, prevEnd, "ALL") || kw(prev, prevEnd, "EXCEPT") || kw(prev, prevEnd, "INTERSECT") || kw(prev, prevEnd, "AS")) || insert && !values);
-    return kw(p, e, "INSERT") || kw(p, e, "UPDATE") || kw(p, e, "DELETE") || kw(p, e, "DROP");
+    if (kw(p, e, "IF"))
+        return !(prev && (kw(prev, prevEnd, "TABLE") || kw(prev, prevEnd, "INDEX") || kw(prev, prevEnd, "VIEW") || kw(prev, prevEnd, "TRIGGER")));
+    return kw(p, e, "INSERT") || kw(p, e, "UPDATE") || kw(p, e, "DELETE") || kw(p, e, "DROP") || kw(p, e, "ELSE")
+        || kw(p, e, "BEGIN") || kw(p, e, "END") || kw(p, e, "DECLARE") || kw(p, e, "SET") && !update;
+}
+
+/* p past spaces and comments. */
+static const char *next(const char *p, const char *e)
+{
+    for (p = ws(p, e); p + 1 < e && (*p == '-' && p[1] == '-' || *p == '/' && p[1] == '*'); p = ws(token_end(p, e), e));
+    return p;
+}
+
+/* The end of the statement or BEGIN ... END block at p, with the ELSE part of an IF, and its ';'. */
+static const char *statement_end(const char *p, const char *e)
+{
+    const char *q, *prev = 0, *prevEnd = 0;
+    int depth = 0, insert, update;
+    p = next(p, e);
+    if (kw(p, e, "IF"))
+    {
+        for (q = next(p + 2, e); q < e && !is_new_statement(q, e, 0, 0, 0, 0, 0); q = next(token_end(q, e), e));
+        q = next(statement_end(q, e), e);
+        return kw(q, e, "ELSE") ? statement_end(q + 4, e) : q;
+    }
+    if (kw(p, e, "BEGIN"))
+        for (q = p; q < e; q = next(token_end(q, e), e))
+            if ((depth += kw(q, e, "BEGIN") || kw(q, e, "CASE") ? 1 : kw(q, e, "END") ? -1 : 0) == 0)
+                return kw(q = next(token_end(q, e), e), e, "TRY") || kw(q, e, "CATCH") ? token_end(q, e) : q;
+    insert = kw(p, e, "INSERT"), update = kw(p, e, "UPDATE");
+    for (q = next(token_end(p, e), e); q < e && *q != ';'; prev = q, prevEnd = token_end(q, e), q = next(prevEnd, e))
+        if (kw(q, e, "CASE"))
+            depth++;
+        else if (depth && kw(q, e, "END"))
+            depth--;
+        else if (!depth && is_new_statement(q, e, prev, prevEnd, insert, 0, update))
+            return q;
+    return q < e ? q + 1 : e;
+}
+
+/* Inside a TRY block, p..e holds its END TRY before any END of a block begun before p, and a BEGIN CATCH after it: the CATCH block's
+   first statement, else 0. */
+static const char *catch_block(const char *p, const char *e)
+{
+    const char *q;
+    int depth = 0;
+    for (p = next(p, e); p < e; p = next(token_end(p, e), e))
+        if (q = next(token_end(p, e), e), kw(p, e, "BEGIN") || kw(p, e, "CASE"))
+            depth++;
+        else if (kw(p, e, "END") && depth)
+            depth--;
+        else if (kw(p, e, "END") && kw(q, e, "CATCH"))
+            return 0;
+        else if (kw(p, e, "END") && kw(q, e, "TRY"))
+            return kw(q = next(q + 3, e), e, "BEGIN") && kw(q = next(q + 5, e), e, "CATCH") ? q + 5 : 0;
+    return 0;
+}
+
+static var_t *var_of(conn_t *c, const char *name, int n)
+{
+    var_t *v;
+    for (v = c ? c->vars : 0; v; v = v->next)
+        if ((int)strlen(v->name) == n && !sqlite3_strnicmp(v->name, name, n))
+            return v;
+    return 0;
+}
+
+/* Declares a variable of the batch, as NULL, with the affinity of its SQL Server type: 'i' integer, 'r' decimal, 't' text, 0 other. */
+static var_t *declare(conn_t *c, const char *name, int n, const char *type, const char *e)
+{
+    var_t *v = var_of(c, name, n);
+    if (!v)
+    {
+        v = sqlite3_malloc(sizeof *v + n);
+        memcpy(v->name, name, n);
+        v->name[n] = 0;
+        v->next = c->vars, c->vars = v;
+    }
+    else
+        sqlite3_value_free(v->value);
+    v->value = 0;
+    v->type = !type ? 0 : kw(type, e, "int") || kw(type, e, "bigint") || kw(type, e, "smallint") || kw(type, e, "tinyint") || kw(type, e, "bit") ? 'i'
+        : kw(type, e, "decimal") || kw(type, e, "numeric") || kw(type, e, "float") || kw(type, e, "real") || kw(type, e, "money") ? 'r'
+        : sqlite_type(type) ? 't' : 0;
+    return v;
+}
+
+/* The batch is over: its state goes. */
+static void end_batch(conn_t *c)
+{
+    var_t *v;
+    while ((v = c->vars))
+    {
+        c->vars = v->next;
+        sqlite3_value_free(v->value);
+        sqlite3_free(v);
+    }
+    sqlite3_free(c->batch);
+    c->batch = 0, c->batchLen = c->ifLen = 0;
+    strcpy(c->fmt, "mdy");
+}
+
+static const char *convert_to[] = { "CAST(", "lower(", "date(tsqlval(", "tsqlval(", "round(", "tsqlconvert(" };
+
+/* CAST(x AS DECIMAL[(p, s)]) with b at its '(': the AS, else 0. */
+static const char *cast_decimal(const char *b, const char *e)
+{
+    const char *close = token_end(b, e) - 1, *as = find(b + 1, close, "AS"), *t;
+    return as < close && (kw(t = ws(as + 2, close), close, "decimal") || kw(t, close, "numeric")) ? as : 0;
+}
+
+/* The scale of DECIMAL(p, s) at t..e, SQL Server's 0 when not given. */
+static void put_scale(rewrite_t *r, const char *t, const char *e)
+{
+    const char *s = find(t, e, "("), *c = s < e ? find(s + 1, token_end(s, e) - 1, ",") : e;
+    PUT(r, ", ", t);
+    if (c < token_end(s, e) - 1)
+        COPY(r, ws(c + 1, e), token_end(ws(c + 1, e), e));
+    else
+        PUT(r, "0", t);
+    PUT(r, ")", t);
+}
+
+/* Words that end a table's place in FROM ... JOIN ..., where its alias would stand. */
+static int join_word(const char *p, const char *e)
+{
+    static const char *words[] = { "ON", "INNER", "LEFT", "RIGHT", "FULL", "CROSS", "OUTER", "JOIN", "WHERE", "GROUP", "ORDER", "WITH", "UNION", "INTO", 0 };
+    int i;
+    for (i = 0; words[i]; i++)
+        if (kw(p, e, words[i]))
+            return 1;
+    return 0;
+}
+
+/* The one table among the n so far of a join that has the column p..q, as SQL Server resolves an unqualified name in a join's ON
+   (SQLite looks in every table of the FROM): its index, else -1; a subquery (name 0) is not looked into. */
+static int column_table(sqlite3 *db, const char **name, const int *len, int n, const char *p, const char *q)
+{
+    char table[128], column[128];
+    int i, found = -1;
+    if (*p == '[')
+        p++, q--;
+    if (q - p >= (int)sizeof column)
+        return -1;
+    sqlite3_snprintf(sizeof column, column, "%.*s", (int)(q - p), p);
+    for (i = 0; i < n; i++)
+        if (name[i] && len[i] < (int)sizeof table)
+        {
+            sqlite3_snprintf(sizeof table, table, "%.*s", *name[i] == '[' ? len[i] - 2 : len[i], name[i] + (*name[i] == '['));
+            if (sqlite3_table_column_metadata(db, 0, table, column, 0, 0, 0, 0, 0) == SQLITE_OK)
+            {
+                if (found >= 0)
+                    return -1;
+                found = i;
+            }
+        }
+    return found;
 }
 
 static void rewrite(rewrite_t *r, const char *p, const char *e, int top)
 {
-    const char *q, *b, *x, *y, *limit = 0, *limitEnd = 0, *prev = 0, *prevEnd = 0;
-    int stmt = 0, stmtOut = 0, insert = 0, values = 0, list = 0, item = 0, at;
+    const char *q, *b, *x, *y, *s, *limit = 0, *limitEnd = 0, *prev = 0, *prevEnd = 0, *table[8], *alias[8];
+    int stmt = 0, stmtOut = 0, insert = 0, values = 0, list = 0, item = 0, at, update = 0, cases = 0, tables = 0, expect = 0, on = 0;
+    int tableLen[8], aliasLen[8], i;
     char buf[24];
     for (; p < e; p = q)
     {
         q = token_end(p, e);
         b = ws(q, e);
-        if (top && stmt && is_new_statement(p, e, prev, prevEnd, insert, values))
+        if (top && stmt && !cases && is_new_statement(p, e, prev, prevEnd, insert, values, update))
         {   /* SELECT ... SELECT ..., INSERT ... VALUES (...) SELECT ...: statements with no separator between them */
             if (limit) { PUT(r, " LIMIT ", p); COPY(r, limit, limitEnd); limit = 0; }
             PUT(r, ";", p);
-            stmt = insert = values = 0, r->tsql = 1;
+            stmt = insert = values = update = 0, r->tsql = 1;
         }
         at = r->n;
         if ((*p == '[' && q - p == 5 && !sqlite3_strnicmp(p, "[dbo]", 5) || kw(p, e, "dbo")) && q < e && *q == '.')
@@ -225,13 +391,18 @@ static void rewrite(rewrite_t *r, const char *p, const char *e, int top)
             q = limitEnd, r->tsql = 1;
         }
         else if (kw(p, e, "CONVERT") && *b == '(')
-        {   /* CONVERT(type, x[, style]): CAST(x AS REAL) for decimals, AS TEXT for texts, lower(x) for a uniqueidentifier, date(x) for a date */
+        {   /* CONVERT(type, x[, style]): round(x, scale) for decimals, CAST(x AS REAL) for other fractions, AS TEXT for texts, with a style
+               tsqlconvert(x, style), lower(x) for a uniqueidentifier, date(x) for a date, and a date given as text read in DATEFORMAT order */
             y = token_end(b, e) - 1;
             x = find(ws(b + 1, y), y, ",");
             b = ws(b + 1, y);
-            PUT(r, kw(b, y, "uniqueidentifier") ? "lower(" : kw(b, y, "date") ? "date(" : "CAST(", p);
-            rewrite(r, x + 1, find(x + 1, y, ","), 0);
-            if (!kw(b, y, "uniqueidentifier") && !kw(b, y, "date"))
+            s = find(x + 1, y, ",");
+            i = kw(b, y, "uniqueidentifier") ? 1 : kw(b, y, "date") ? 2 : kw(b, y, "datetime") || kw(b, y, "smalldatetime") || kw(b, y, "datetime2") ? 3
+                : kw(b, y, "decimal") || kw(b, y, "numeric") ? 4 : s < y && sqlite_type(b) && *sqlite_type(b) == 'T' ? 5 : 0;
+            PUT(r, convert_to[i], p);
+            rewrite(r, x + 1, s, 0);
+            sqlite3_snprintf(sizeof buf, buf, ", '%s')", r->fmt);
+            if (i == 0)
             {
                 PUT(r, " AS ", y);
                 if (sqlite_type(b))
@@ -239,8 +410,45 @@ static void rewrite(rewrite_t *r, const char *p, const char *e, int top)
                 else
                     COPY(r, b, x);
             }
-            PUT(r, ")", y);
+            else if (i == 2 || i == 3)
+                PUT(r, buf, y);
+            else if (i == 4)
+                put_scale(r, b, x);
+            else if (i == 5)
+                PUT(r, ", ", s), COPY(r, s + 1, y);
+            if (i != 3 && i != 4)
+                PUT(r, ")", y);
             q = y + 1, r->tsql = 1;
+        }
+        else if (kw(p, e, "CAST") && *b == '(' && (y = cast_decimal(b, e)))
+        {   /* CAST(x AS DECIMAL(p, s)): round(x, s), the value at the type's scale */
+            PUT(r, "round(", p);
+            rewrite(r, b + 1, y, 0);
+            q = token_end(b, e);
+            put_scale(r, ws(y + 2, q), q - 1);
+            r->tsql = 1;
+        }
+        else if (kw(p, e, "FORMAT") && *b == '(')
+            PUT(r, "tsqlformat", p), r->tsql = 1; /* FORMAT(date, 'dd.MM.yyyy'): tsqlformat below */
+        else if (*p == '\'' && r->datearg && r->wrap)
+        {   /* a date given as text to DATEADD or DATEDIFF ('1/1/1900'): read in DATEFORMAT order */
+            PUT(r, "tsqlval(", p);
+            COPY(r, p, q);
+            sqlite3_snprintf(sizeof buf, buf, ", '%s')", r->fmt);
+            PUT(r, buf, q);
+        }
+        else if (*p == '@' && var_of(r->c, p, (int)(q - p)))
+            PUT(r, "tsql_var('", p), COPY(r, p, q), PUT(r, "')", q), r->tsql = 1; /* @v, a variable the batch declared: its value */
+        else if (*p == '@' && r->wrap && *b == '=' && isdigit((unsigned char)*ws(b + 1, e)))
+            PUT(r, "(", p), COPY(r, p, q), PUT(r, " + 0)", q); /* @p = 0: a text parameter compared with a number is read as a number */
+        else if (r->wrap && on && (isalpha((unsigned char)*p) || *p == '[') && !(prev && *prev == '.') && !(q < e && *q == '.') && *b != '('
+            && (i = column_table(r->db, table, tableLen, tables, p, q)) >= 0)
+        {   /* ON ... AND IsDeleted = 0: the column of the one table so far in the join that has it */
+            if (alias[i])
+                COPY(r, alias[i], alias[i] + aliasLen[i]);
+            else
+                COPY(r, table[i], table[i] + tableLen[i]);
+            PUT(r, ".", p), COPY(r, p, q);
         }
         else if (kw(p, e, "CAST") && *b == '(' && (y = cast_date(b, e)))
         {   /* CAST(x AS DATE): date(x), the day without its time */
@@ -258,7 +466,9 @@ static void rewrite(rewrite_t *r, const char *p, const char *e, int top)
             PUT(r, "('", x);
             COPY(r, x, token_end(x, y));
             PUT(r, "'", x);
+            i = r->datearg, r->datearg = 1;
             rewrite(r, token_end(x, y), y, 0);
+            r->datearg = i;
             PUT(r, ")", y);
             q = y + 1, r->tsql = 1;
         }
@@ -285,7 +495,7 @@ static void rewrite(rewrite_t *r, const char *p, const char *e, int top)
             rewrite(r, x, token_end(x, e), 0);
             q = end < e ? end + 3 : e, r->tsql = 1;
         }
-        else if (*p == '@' && r->wrap && prev && (prevEnd - prev == 1 && strchr("=<>", *prev) || kw(prev, prevEnd, "BETWEEN") || kw(prev, prevEnd, "AND")))
+        else if (*p == '@' && r->wrap && (prev && (prevEnd - prev == 1 && strchr("=<>", *prev) || kw(prev, prevEnd, "BETWEEN") || kw(prev, prevEnd, "AND")) || b < e && strchr("<>", *b)))
         {   /* @p compared in a rewritten statement: a date given as text reads as SQL Server reads it (tsqlval below) */
             PUT(r, "tsqlval(", p);
             COPY(r, p, q);
@@ -301,6 +511,14 @@ static void rewrite(rewrite_t *r, const char *p, const char *e, int top)
             PUT(r, " AS ", y);
             COPY(r, p, q);
             q = y, r->tsql = 1;
+        }
+        else if (r->wrap && item && isword(*p) && *p != '@' && *p != '#' && *q == '.' && (isword(q[1]) || q[1] == '[')
+            && ((s = ws(y = token_end(q + 1, e), e)) == e || *s == ',' || kw(s, e, "FROM") || kw(s, e, "INTO")))
+        {   /* SELECT T.Column, ...: named Column, as SQL Server names it for ORDER BY Column */
+            COPY(r, p, y);
+            PUT(r, " AS ", y);
+            COPY(r, q + 1, y);
+            q = y;
         }
         else if (top && kw(p, e, "INTO") && *b == '#' && kw(r->out + stmtOut, r->out + r->n, "SELECT"))
         {   /* SELECT ... INTO #table FROM ...: CREATE TEMP TABLE [#table] AS SELECT ... FROM ... */
@@ -335,7 +553,22 @@ static void rewrite(rewrite_t *r, const char *p, const char *e, int top)
         if (!isspace((unsigned char)*p) && *p != ';' && !(*p == '-' && p[1] == '-') && !(*p == '/' && p[1] == '*') && at < r->n)
         {
             if (!stmt)
-                stmt = 1, stmtOut = at, insert = kw(p, e, "INSERT");
+                stmt = 1, stmtOut = at, insert = kw(p, e, "INSERT"), update = kw(p, e, "UPDATE");
+            cases += top && kw(p, e, "CASE") ? 1 : top && cases && kw(p, e, "END") ? -1 : 0;
+            /* the tables so far of a FROM ... JOIN ..., with their aliases, and whether this is a join's ON */
+            if (kw(p, e, "SELECT"))
+                tables = expect = on = 0;
+            else if (kw(p, e, "FROM") || kw(p, e, "JOIN"))
+                expect = 1, on = 0;
+            else if (expect == 1 && tables < 8 && *q != '.' && q[-1] != '.')
+                table[tables] = *p == '(' ? 0 : p, tableLen[tables] = (int)(q - p), alias[tables++] = 0, expect = 2;
+            else if (expect == 2 && !kw(p, e, "AS"))
+            {
+                if (isword(*p) && !join_word(p, e))
+                    alias[tables - 1] = p, aliasLen[tables - 1] = (int)(q - p);
+                expect = 0;
+            }
+            on = kw(p, e, "ON") || on && !join_word(p, e);
             item = list && *p == ',' || kw(p, e, "SELECT");
             list = item || list && !kw(p, e, "FROM") && !kw(p, e, "INTO");
             prev = p, prevEnd = q;
@@ -348,30 +581,131 @@ static void rewrite(rewrite_t *r, const char *p, const char *e, int top)
     }
 }
 
+/* The batch state of a connection (open_db below keeps one for each). */
+static conn_t *conn_of(sqlite3 *db)
+{
+    conn_t *c;
+    sqlite3_mutex_enter(sqlite3_mutex_alloc(SQLITE_MUTEX_STATIC_APP1));
+    for (c = conns; c && c->db != db; c = c->next);
+    sqlite3_mutex_leave(sqlite3_mutex_alloc(SQLITE_MUTEX_STATIC_APP1));
+    return c;
+}
+
+/* Where T-SQL's flow goes on from p: BEGIN, END and BEGIN TRY pass; after an IF's condition (c->ifLen) the part that ?if did not choose
+   is skipped, with the ELSE before the other part; an ELSE met after the part it follows is skipped with its statement or block, and so
+   is a CATCH block met after its TRY block; SET DATEFORMAT is kept in c->fmt. BEGIN and END of SQLite's transactions stay. */
+static const char *flow(conn_t *c, const char *p, const char *e)
+{
+    const char *q;
+    var_t *v;
+    for (;;)
+    {
+        q = next(token_end(p = next(p, e), e), e);
+        if (c->ifLen && c->ifLen == e - p)
+        {
+            c->ifLen = 0;
+            if (!(v = var_of(c, "?if", 3)) || !v->value || !sqlite3_value_int(v->value))
+                p = kw(q = next(statement_end(p, e), e), e, "ELSE") ? q + 4 : q;
+        }
+        else if (kw(p, e, "END") && kw(q, e, "TRY"))
+            p = statement_end(token_end(q, e), e);
+        else if (kw(p, e, "BEGIN") && (kw(q, e, "TRY") || kw(q, e, "CATCH")) || kw(p, e, "END") && kw(q, e, "CATCH"))
+            p = token_end(q, e);
+        else if (kw(p, e, "BEGIN") && q < e && *q != ';' && !kw(q, e, "TRANSACTION") && !kw(q, e, "IMMEDIATE") && !kw(q, e, "DEFERRED")
+            && !kw(q, e, "EXCLUSIVE") || kw(p, e, "END") && c->batch)
+            p = token_end(p, e);
+        else if (kw(p, e, "ELSE"))
+            p = statement_end(p + 4, e);
+        else if (kw(p, e, "SET") && kw(q, e, "DATEFORMAT") && (q = next(q + 10, e), token_end(q, e) - q == 3))
+            for (p = q; p < q + 3; p++)
+                c->fmt[p - q] = (char)tolower((unsigned char)*p);
+        else
+            return p;
+    }
+}
+
+/* IF condition, DECLARE @v type [= value] and SET @v = value at p: a statement without a result set that keeps the value in the batch
+   (tsql_set below); its end, else 0. */
+static const char *set_statement(rewrite_t *r, const char *p, const char *e)
+{
+    const char *q = next(token_end(p, e), e), *x, *y, *end;
+    var_t *v = 0;
+    if (kw(p, e, "IF") && !(kw(q, e, "EXISTS") && *(x = next(q + 6, e)) == '(' && kw(next(token_end(x, e), e), e, "BEGIN")))
+    {
+        for (end = q; end < e && !is_new_statement(end, e, 0, 0, 0, 0, 0); end = next(token_end(end, e), e));
+        PUT(r, "INSERT INTO temp.tsql_sink SELECT 0 WHERE tsql_set('?if', CASE WHEN ", p);
+        rewrite(r, q, end, 0);
+        PUT(r, " THEN 1 ELSE 0 END)", end);
+        r->c->ifLen = (int)(e - next(end, e));
+        return end;
+    }
+    if (kw(p, e, "DECLARE") && *q == '@')
+        v = declare(r->c, q, (int)(token_end(q, e) - q), x = next(token_end(q, e), e), e), x = next(token_end(x, e), e);
+    else if (kw(p, e, "SET") && *q == '@' && (v = var_of(r->c, q, (int)(token_end(q, e) - q))))
+        x = next(token_end(q, e), e);
+    if (!v)
+        return 0;
+    x = *x == '(' && kw(p, e, "DECLARE") ? next(token_end(x, e), e) : x;
+    end = statement_end(p, e);
+    for (y = end; y > x && (isspace((unsigned char)y[-1]) || y[-1] == ';'); y--);
+    PUT(r, "INSERT INTO temp.tsql_sink SELECT 0 WHERE tsql_set('", p);
+    PUT(r, v->name, p);
+    PUT(r, v->type == 'i' ? "', CAST((" : v->type == 'r' ? "', CAST((" : v->type == 't' ? "', CAST((" : "', ((", p);
+    if (*x == '=')
+        rewrite(r, x + 1, y, 0);
+    else
+        PUT(r, "NULL", x);
+    PUT(r, v->type == 'i' ? ") AS INTEGER))" : v->type == 'r' ? ") AS REAL))" : v->type == 't' ? ") AS TEXT))" : ")))", y);
+    return end;
+}
+
 /* Every statement of EF and of AdoHelper is prepared here; one in SQL Server's dialect is rewritten first (rewrite above), and the
-   tail, where the next statement starts, is given in the original text. EF's own SQLite SQL has none of these forms and passes as it is. */
+   tail, where the next statement starts, is given in the original text. A T-SQL batch is prepared a statement at a time, each after
+   the one before it has run: flow() skips what its IF, ELSE and TRY leave out, set_statement() keeps its variables and conditions, and
+   a statement of a TRY block that SQLite refuses gives way to the CATCH block. EF's own SQLite SQL has none of these forms and passes
+   as it is. */
 int sqlite3_prepare_interop(sqlite3 *db, const char *sql, int nBytes, sqlite3_stmt **stmt, const char **tail, int *nRemain)
 {
     rewrite_t r = { 0 };
-    const char *end = sql + (nBytes < 0 ? (int)strlen(sql) : nBytes), *t;
-    int rc;
-    r.sql = sql;
+    const char *end = sql + (nBytes < 0 ? (int)strlen(sql) : nBytes), *t, *p = sql, *set = 0;
+    conn_t *c = conn_of(db);
+    int rc, n = (int)(end - sql);
+    if (c && c->batch && !(n < c->batchLen && !memcmp(c->batch + c->batchLen - n, sql, n)))
+        end_batch(c);
+    r.sql = sql, r.c = c, r.db = db;
+    if (c)
+        p = flow(c, sql, end);
     for (r.wrap = 0; r.wrap < 2 && (!r.wrap || r.tsql); r.wrap++)
     {
         r.n = 0;
-        strcpy(r.fmt, "mdy");
-        rewrite(&r, sql, end, 1);
+        memcpy(r.fmt, c ? c->fmt : "mdy", 4);
+        if (c && (set = set_statement(&r, p, end)))
+            r.tsql = 1;
+        else
+            rewrite(&r, p, end, 1);
     }
-    if (r.tsql)
+    if (set && sqlite3_exec(db, "CREATE TEMP TABLE IF NOT EXISTS tsql_sink(x)", 0, 0, 0) == SQLITE_OK)
+        rc = sqlite3_prepare_v2(db, r.out, r.n, stmt, &t), *tail = set;
+    else if (!r.n && p > sql)
+        *stmt = 0, *tail = end, rc = SQLITE_OK;
+    else if (r.tsql || p > sql)
     {
         rc = sqlite3_prepare_v2(db, r.out, r.n, stmt, &t);
-        *tail = sql + ((int)(t - r.out) < r.n ? r.map[t - r.out] : (int)(end - sql));
+        *tail = (int)(t - r.out) < r.n ? sql + r.map[t - r.out] : end;
     }
     else
         rc = sqlite3_prepare_v2(db, sql, (int)(end - sql), stmt, tail);
-    *nRemain = (int)(end - *tail);
     sqlite3_free(r.out);
     sqlite3_free(r.map);
+    if (c && (r.tsql || p > sql))
+    {   /* the batch goes on from here */
+        sqlite3_free(c->batch);
+        c->batch = sqlite3_malloc(n), c->batchLen = n;
+        memcpy(c->batch, sql, n);
+        if (rc != SQLITE_OK && (t = catch_block(p, end)))
+            return c->ifLen = 0, sqlite3_prepare_interop(db, t, (int)(end - t), stmt, tail, nRemain);
+    }
+    *nRemain = (int)(end - *tail);
     return rc;
 }
 
@@ -439,23 +773,34 @@ static long days_from_civil(long y, long m, long d)
 
 static long days_in_month(long y, long m) { return days_from_civil(y + m / 12, m % 12 + 1, 1) - days_from_civil(y, m, 1); }
 
-static int date_of(sqlite3_value *v, date_t *t)
-{
-    const char *s = (const char *)sqlite3_value_text(v);
-    memset(t, 0, sizeof *t);
-    return s && sscanf(s, "%d-%d-%d%*[ T]%d:%d:%lf", &t->y, &t->m, &t->d, &t->H, &t->M, &t->S) >= 3;
-}
-
 static double moment(const date_t *t) { return days_from_civil(t->y, t->m, t->d) * 86400.0 + t->H * 3600 + t->M * 60 + t->S; }
 
-static void result_moment(sqlite3_context *ctx, double when)
+/* The date and time of a moment. */
+static void civil(double when, date_t *t)
 {
     long z = (long)floor(when / 86400) + 719468, s = (long)(when - floor(when / 86400) * 86400);
     long era = (z >= 0 ? z : z - 146096) / 146097, doe = z - era * 146097;
     long yoe = (doe - doe / 1460 + doe / 36524 - doe / 146096) / 365, doy = doe - (365 * yoe + yoe / 4 - yoe / 100), mp = (5 * doy + 2) / 153;
-    long m = mp < 10 ? mp + 3 : mp - 9;
+    t->m = (int)(mp < 10 ? mp + 3 : mp - 9);
+    t->y = (int)(yoe + era * 400 + (t->m <= 2)), t->d = (int)(doy - (153 * mp + 2) / 5 + 1), t->H = (int)(s / 3600), t->M = (int)(s / 60 % 60), t->S = (double)(s % 60);
+}
+
+/* A stored date yyyy-mm-dd[ hh:mm:ss], or a number, SQL Server's days since 1900-01-01 (the date 0). */
+static int date_of(sqlite3_value *v, date_t *t)
+{
+    const char *s = (const char *)sqlite3_value_text(v);
+    memset(t, 0, sizeof *t);
+    if (sqlite3_value_type(v) == SQLITE_INTEGER || sqlite3_value_type(v) == SQLITE_FLOAT)
+        return civil((days_from_civil(1900, 1, 1) + sqlite3_value_double(v)) * 86400, t), 1;
+    return s && sscanf(s, "%d-%d-%d%*[ T]%d:%d:%lf", &t->y, &t->m, &t->d, &t->H, &t->M, &t->S) >= 3;
+}
+
+static void result_moment(sqlite3_context *ctx, double when)
+{
+    date_t t;
     char text[32];
-    sqlite3_snprintf(sizeof text, text, "%04ld-%02ld-%02ld %02ld:%02ld:%02ld", yoe + era * 400 + (m <= 2), m, doy - (153 * mp + 2) / 5 + 1, s / 3600, s / 60 % 60, s % 60);
+    civil(when, &t);
+    sqlite3_snprintf(sizeof text, text, "%04d-%02d-%02d %02d:%02d:%02d", t.y, t.m, t.d, t.H, t.M, (int)t.S);
     sqlite3_result_text(ctx, text, -1, SQLITE_TRANSIENT);
 }
 
@@ -549,9 +894,95 @@ static void tsqlval(sqlite3_context *ctx, int argc, sqlite3_value **argv)
     result_moment(ctx, moment(&t));
 }
 
+/* tsqlformat(date, pattern): FORMAT's text of a date for the pattern's yyyy, yy, MM, dd, HH, mm and ss; other characters stay. */
+static void tsqlformat(sqlite3_context *ctx, int argc, sqlite3_value **argv)
+{
+    static const char *parts[] = { "yyyy", "yy", "MM", "dd", "HH", "mm", "ss", 0 };
+    const char *f = (const char *)sqlite3_value_text(argv[1]);
+    char text[64];
+    int n = 0, i, v;
+    date_t t;
+    if (!f || !date_of(argv[0], &t))
+        return;
+    while (*f && n < (int)sizeof text - 5)
+    {
+        for (i = 0; parts[i] && strncmp(f, parts[i], strlen(parts[i])); i++);
+        if (!parts[i])
+        {
+            text[n++] = *f++;
+            continue;
+        }
+        v = (int[]){ t.y, t.y % 100, t.m, t.d, t.H, t.M, (int)t.S }[i];
+        n += sqlite3_snprintf(6, text + n, i ? "%02d" : "%04d", v) ? (int)strlen(text + n) : 0;
+        f += strlen(parts[i]);
+    }
+    sqlite3_result_text(ctx, text, n, SQLITE_TRANSIENT);
+}
+
+/* tsqlconvert(x, style): CONVERT's text of a stored date in a style (104 dd.mm.yyyy, 108 hh:mi:ss, 111 yyyy/mm/dd, 103 dd/mm/yyyy,
+   120 yyyy-mm-dd hh:mi:ss); another value, which a style does not change, as text. */
+static void tsqlconvert(sqlite3_context *ctx, int argc, sqlite3_value **argv)
+{
+    const char *s = (const char *)sqlite3_value_text(argv[0]);
+    char text[32];
+    int style = sqlite3_value_int(argv[1]);
+    date_t t;
+    if (sqlite3_value_type(argv[0]) != SQLITE_TEXT || strspn(s, "0123456789") != 4 || !date_of(argv[0], &t)
+        || style != 104 && style != 108 && style != 111 && style != 103 && style != 120)
+    {
+        if (s)
+            sqlite3_result_text(ctx, s, -1, SQLITE_TRANSIENT);
+        return;
+    }
+    if (style == 104 || style == 103)
+        sqlite3_snprintf(sizeof text, text, style == 104 ? "%02d.%02d.%04d" : "%02d/%02d/%04d", t.d, t.m, t.y);
+    else if (style == 111)
+        sqlite3_snprintf(sizeof text, text, "%04d/%02d/%02d", t.y, t.m, t.d);
+    else if (style == 108)
+        sqlite3_snprintf(sizeof text, text, "%02d:%02d:%02d", t.H, t.M, (int)t.S);
+    else
+        sqlite3_snprintf(sizeof text, text, "%04d-%02d-%02d %02d:%02d:%02d", t.y, t.m, t.d, t.H, t.M, (int)t.S);
+    sqlite3_result_text(ctx, text, -1, SQLITE_TRANSIENT);
+}
+
+/* tsql_set(name, value): keeps the value of a variable of the batch, or of ?if, and gives 0; tsql_var(name): the value kept. */
+static void tsql_set(sqlite3_context *ctx, int argc, sqlite3_value **argv)
+{
+    conn_t *c = sqlite3_user_data(ctx);
+    const char *name = (const char *)sqlite3_value_text(argv[0]);
+    var_t *v = var_of(c, name, (int)strlen(name));
+    if (!v)
+        v = declare(c, name, (int)strlen(name), 0, 0);
+    sqlite3_value_free(v->value);
+    v->value = sqlite3_value_dup(argv[1]);
+    sqlite3_result_int(ctx, 0);
+}
+
+static void tsql_var(sqlite3_context *ctx, int argc, sqlite3_value **argv)
+{
+    const char *name = (const char *)sqlite3_value_text(argv[0]);
+    var_t *v = var_of(sqlite3_user_data(ctx), name, (int)strlen(name));
+    if (v && v->value)
+        sqlite3_result_value(ctx, v->value);
+}
+
+/* A connection's batch state, kept from its opening to its closing. */
+static void end_conn(sqlite3 *db)
+{
+    conn_t **p, *c = 0;
+    sqlite3_mutex_enter(sqlite3_mutex_alloc(SQLITE_MUTEX_STATIC_APP1));
+    for (p = &conns; *p && (*p)->db != db; p = &(*p)->next);
+    if (*p)
+        c = *p, *p = c->next;
+    sqlite3_mutex_leave(sqlite3_mutex_alloc(SQLITE_MUTEX_STATIC_APP1));
+    if (c)
+        end_batch(c), sqlite3_free(c);
+}
+
 /* extFuncs bit 1: register the extension functions (cleared by the NoExtensionFunctions connection flag). */
 static int open_db(const char *fileName, const char *vfs, int flags, int extFuncs, sqlite3 **db, int utf16)
 {
+    conn_t *c;
     int rc = sqlite3_open_v2(fileName, db, flags, vfs);
     if (rc == SQLITE_OK && utf16)
         rc = sqlite3_exec(*db, "PRAGMA encoding = 'UTF-16'", 0, 0, 0);
@@ -567,6 +998,19 @@ static int open_db(const char *fileName, const char *vfs, int flags, int extFunc
         sqlite3_create_function(*db, "year", 1, SQLITE_UTF8 | SQLITE_DETERMINISTIC, 0, date_part, 0, 0);
         sqlite3_create_function(*db, "month", 1, SQLITE_UTF8 | SQLITE_DETERMINISTIC, (void *)1, date_part, 0, 0);
         sqlite3_create_function(*db, "tsqlval", 2, SQLITE_UTF8 | SQLITE_DETERMINISTIC, 0, tsqlval, 0, 0);
+        sqlite3_create_function(*db, "tsqlformat", 2, SQLITE_UTF8 | SQLITE_DETERMINISTIC, 0, tsqlformat, 0, 0);
+        sqlite3_create_function(*db, "tsqlconvert", 2, SQLITE_UTF8 | SQLITE_DETERMINISTIC, 0, tsqlconvert, 0, 0);
+        if ((c = sqlite3_malloc(sizeof *c)))
+        {
+            memset(c, 0, sizeof *c);
+            c->db = *db;
+            strcpy(c->fmt, "mdy");
+            sqlite3_create_function(*db, "tsql_set", 2, SQLITE_UTF8, c, tsql_set, 0, 0);
+            sqlite3_create_function(*db, "tsql_var", 1, SQLITE_UTF8, c, tsql_var, 0, 0);
+            sqlite3_mutex_enter(sqlite3_mutex_alloc(SQLITE_MUTEX_STATIC_APP1));
+            c->next = conns, conns = c;
+            sqlite3_mutex_leave(sqlite3_mutex_alloc(SQLITE_MUTEX_STATIC_APP1));
+        }
     }
     if (rc != SQLITE_OK)
     {

@@ -29,7 +29,7 @@ namespace Ghost.Tests.Robotic
             {
                 var robot = RoboticData.AddRobot(scope, "DashBot");
                 var other = RoboticData.AddRobot(scope, "OtherBot");
-                var scenario = new Scenario { Name = "DashFlow" };
+                var scenario = new Scenario { Name = "DashFlow", Price = 2.5 };
                 var tag = new Tag { Name = "Dash", IsActive = true };
                 robot.Tags.Add(tag);
                 robot.Scenarios.Add(scenario);
@@ -55,11 +55,15 @@ namespace Ghost.Tests.Robotic
                 Assert.Equal(("DashFlow", 6), (data.ScenarioListModel.Single().Name, data.ScenarioListModel.Single().NumberOfRuns));
                 Assert.Equal(new[] { ("DashBot", 4), ("OtherBot", 2) }, data.RobotListModel.Select(r => (r.Name, r.NumberOfRuns)));
                 Assert.Equal((5, 20, 1), (data.TotalRunCount, data.TotalSuccessProcessCount, data.TotalErrorCount));
+                // The 12-month savings: the price of each run without an error of the tagged robots, by the month the run was inserted.
+                var savings = Enumerable.Repeat(0m, 12).Append(10m);
+                Assert.Equal(savings, data.DashboardRobotSavingModel.Select(m => m.Saving));
 
                 var tagged = dashboard.GetDashboardMetrics(new DashboardModel { SelectedTags = new List<int> { tag.Id } }).Data;
                 Assert.Equal(("DashFlow", 6), (tagged.ScenarioListModel.Single().Name, tagged.ScenarioListModel.Single().NumberOfRuns));
                 Assert.Equal(("DashBot", 4), (tagged.RobotListModel.Single().Name, tagged.RobotListModel.Single().NumberOfRuns));
                 Assert.Equal((4, 18, 0), (tagged.TotalRunCount, tagged.TotalSuccessProcessCount, tagged.TotalErrorCount));
+                Assert.Equal(savings, tagged.DashboardRobotSavingModel.Select(m => m.Saving));
 
                 var untagged = dashboard.GetDashboardMetrics(new DashboardModel { SelectedTags = new List<int> { 0 } }).Data;
                 Assert.Equal((0, 0, 0, 0, 0), (untagged.ScenarioListModel.Count, untagged.RobotListModel.Count, untagged.TotalRunCount, untagged.TotalSuccessProcessCount, untagged.TotalErrorCount));
