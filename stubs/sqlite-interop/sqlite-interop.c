@@ -209,6 +209,8 @@ static void rewrite(rewrite_t *r, const char *p, const char *e, int top)
         at = r->n;
         if ((*p == '[' && q - p == 5 && !sqlite3_strnicmp(p, "[dbo]", 5) || kw(p, e, "dbo")) && q < e && *q == '.')
             q++, r->tsql = 1;   /* [dbo].Table, dbo.Table: the schema prefix is dropped */
+        else if (*p == '[' && q - p == 20 && !sqlite3_strnicmp(p, "[Ghost_Organization]", 20) && e - q >= 12 && !sqlite3_strnicmp(q, ".[Hangfire].", 12))
+            q += 12, r->tsql = 1; /* [Ghost_Organization].[Hangfire].Table: the scheduler's tables, stand-ins in the organization database these queries run on */
         else if ((x = nolock(p, e)) || kw(p, e, "WITH") && (x = nolock(b, e)))
             q = x, r->tsql = 1; /* WITH (NOLOCK), (NOLOCK): table hints are dropped */
         else if (*p == '(')

@@ -45,3 +45,24 @@ CREATE TABLE Subscriptions (
     InsertedDate datetime,
     UpdatedDate datetime
 );
+-- Stand-in of the job scheduler's (Hangfire's) storage, which the orchestrator's web app writes: the columns that
+-- the seeded job queries read as [Ghost_Organization].[Hangfire].X (stubs/sqlite-interop drops that prefix).
+CREATE TABLE Job (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    StateName nvarchar,
+    InvocationData nvarchar,
+    Arguments nvarchar
+);
+CREATE TABLE State (
+    JobId int,
+    Data nvarchar
+);
+CREATE TABLE [Set] (
+    [Key] nvarchar,
+    [Value] nvarchar
+);
+CREATE TABLE Hash (
+    [Key] nvarchar,
+    Field nvarchar,
+    [Value] nvarchar
+);

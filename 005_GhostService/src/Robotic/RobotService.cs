@@ -1574,7 +1574,7 @@ namespace Ghost.Service.Robotic
 
                         if (jobTable.Rows.Count > 0)
                         {
-                            var filteredJobRows = jobTable.AsEnumerable().Where(x => x.Field<string>("Arguments").ContainsAny(robotIdList)).ToList();
+                            var filteredJobRows = jobTable.AsEnumerable().Where(x => x.Field<string>("Arguments").ContainsAny(robotIdList.Select(id => ":" + id + ",").ToList())).ToList();
                             jobTable = filteredJobRows.Count > 0 ? filteredJobRows.CopyToDataTable() : jobTable.Clone();
                         }
                     }
@@ -1630,7 +1630,7 @@ namespace Ghost.Service.Robotic
 
                         if (jobRecTable.Rows.Count > 0)
                         {
-                            var filteredRecRows = jobRecTable.AsEnumerable().Where(x => x.Field<string>("Value").ContainsAny(robotIdList)).ToList();
+                            var filteredRecRows = jobRecTable.AsEnumerable().Where(x => x.Field<string>("Value").ContainsAny(robotIdList.Select(id => "RobotId:" + id + "-").ToList())).ToList();
                             jobRecTable = filteredRecRows.Count > 0 ? filteredRecRows.CopyToDataTable() : jobRecTable.Clone();
                         }
                     }

@@ -1,6 +1,7 @@
 using Autofac;
 using Ghost.Core.Data;
 using Ghost.Core.Enums;
+using Ghost.Core.Helpers;
 using Ghost.Entity.Robotic;
 using Ghost.Model.Robot;
 using Ghost.Model.Robotic;
@@ -362,6 +363,69 @@ namespace Ghost.Tests.Robotic
                 var status = scope.Resolve<IRobotRepository>().First(r => r.Id == robotId).RobotStatus;
                 Assert.Equal((statusId, "Paused"), (status.Id, status.Status));
                 Assert.Contains(scope.Resolve<IRobotStatusService>().GetRobotsIds().Data, r => r.Name == "StatusRowBot");
+            }
+        }
+
+        /// <summary>
+        /// Two robots of the tenant, each with the rows that the scheduler leaves in the organization database for a
+        /// scheduled trigger and a recurring job (the README's form), and the same rows of another tenant for the first.
+        /// </summary>
+        private (Robot, Robot) AddRobotsWithJobs(ILifetimeScope scope)
+        {
+            var robots = (RoboticData.AddRobot(scope, "JobBotA"), RoboticData.AddRobot(scope, "JobBotB"));
+            using (var ado = new AdoHelper(ConnectionStringHelper.GetForGhostOrganizationDatabase()))
+            {
+                foreach (var (tenant, id, scenario) in new[] { (_fixture.TenantName, robots.Item1.Id, "Invoice"), (_fixture.TenantName, robots.Item2.Id, "Payroll"), ("tenant_other", robots.Item1.Id, "Foreign") })
+                    ado.ExecNonQuery(@"INSERT INTO Job (StateName, InvocationData, Arguments) VALUES ('Scheduled', '{""Type"":""TriggerJob"",""Method"":""Trigger""}', @Arguments);
+INSERT INTO State (JobId, Data) VALUES (last_insert_rowid(), '{""EnqueueAt"":""2030-01-15T06:00:00.0000000Z"",""ScheduledAt"":""2029-12-01T06:00:00.0000000Z""}');
+INSERT INTO [Set] ([Key], [Value]) VALUES ('recurring-jobs', @Id);
+INSERT INTO Hash ([Key], Field, [Value]) VALUES ('recurring-job:' || @Id, 'Cron', '0 9 1 * *')",
+                        "@Arguments", $"[\"{{\\\"TenanatName\\\":\\\"{tenant}\\\",\\\"RobotId\\\":{id},\\\"Scenario\\\":\\\"{scenario}\\\",\\\"TriggerId\\\":1}}\"]",
+                        "@Id", $"RobotId:{id}-{scenario}-TenantName:{tenant}");
+            }
+            return robots;
+        }
+
+        [Fact]
+        public void JobCalendar_ListsTheRobotsJobs_OrThoseOfAllTheUsersRobots()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var (a, b) = AddRobotsWithJobs(scope);
+                var owner = RoboticData.AddUser(scope, "jobowner");
+                a.Owners.Add(owner);
+                scope.Resolve<IUnitOfWork>().Commit();
+                string cron = " (Saat 09:00, ayın 1. günü)";
+
+                var robotCalendar = scope.Resolve<IRobotService>().GetJobCalendarList(a.Id);
+                Assert.True(robotCalendar.Success, robotCalendar.Message);
+                Assert.Equal(("Invoice", "2030-01-15T09:00:00", "2030-01-16", null), robotCalendar.Data.Select(j => (j.title, j.start, j.end, j.color)).First());
+                Assert.All(robotCalendar.Data.Skip(1), j => Assert.Equal(("Invoice" + cron, "gray"), (j.title, j.color)));
+                Assert.InRange(robotCalendar.Data.Count, 4, 5);
+
+                var all = scope.Resolve<IRobotService>().GetJobCalendarList(-1).Data.Select(j => j.title).ToList();
+                Assert.Superset(new HashSet<string> { $"\\\"RobotId:-{a.Id} Invoice", $"\\\"RobotId:-{b.Id} Payroll", $"RobotId:{a.Id}-Invoice-TenantName:{_fixture.TenantName}{cron}", $"RobotId:{b.Id}-Payroll-TenantName:{_fixture.TenantName}{cron}" }, new HashSet<string>(all));
+                Assert.DoesNotContain(all, t => t.Contains("Foreign"));
+
+                using (var ownerScope = RoboticData.StrangerScope(_fixture, owner.Id))
+                {
+                    var owned = ownerScope.Resolve<IRobotService>().GetJobCalendarList(-1).Data.Select(j => j.title).Distinct();
+                    Assert.Equal(new[] { $"\\\"RobotId:-{a.Id} Invoice", $"RobotId:{a.Id}-Invoice-TenantName:{_fixture.TenantName}{cron}" }, owned);
+                }
+            }
+        }
+
+        [Fact]
+        public void Profile_ListsTheRobotsScheduledAndPeriodicJobs()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var (a, _) = AddRobotsWithJobs(scope);
+
+                var profile = scope.Resolve<IRobotService>().GetRobotProfile(a.Id).Data;
+
+                var (scheduled, periodic) = (profile.ScheduledJobs.Single(), profile.PeriodicJobs.Single());
+                Assert.Equal(("Invoice", "15.01.2030 09:00", a.Id, "Invoice", "Saat 09:00, ayın 1. günü"), (scheduled.Name, scheduled.Value, periodic.Id, periodic.Name, periodic.Value));
             }
         }
     }
