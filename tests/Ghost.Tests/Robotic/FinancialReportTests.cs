@@ -149,6 +149,7 @@ namespace Ghost.Tests.Robotic
                 Assert.Equal(("OpsBot", "30"), Rows("Bir Robotun Günlük Grafiği", ops.Id, 0).Select(r => ((string)r["Robot Adı"], r["Toplam Çalışma Süresi(dk)"].ToString())).Single());
                 // Of the three errors today, two say "boom": 66 % of the day's errors, as integers.
                 Assert.Equal(new[] { ("boom", "2", "66"), ("other", "1", "33") }, Rows("Bir Senaryonun Hata Raporu", 0, invoices.Id).Select(r => ((string)r["Hata Detayı"], r["İlgili Hata Sayısı"].ToString(), r["Hata Oranı(%)"].ToString())).OrderBy(r => r));
+                Assert.Equal(2, Rows("Bir Senaryonun Hata Raporu", 0, 0).Count);
                 Assert.Empty(Rows("Bir Senaryonun Hata Raporu", 0, payroll.Id));
                 Assert.Equal("FinBot (Aktif)", Rows("Robot Kullanıcı Raporu", 0, 0).Single()["RobotAdı"]);
                 Assert.Empty(Rows("Robot Kullanıcı Raporu", ops.Id, 0));
