@@ -652,7 +652,7 @@ static const char *set_statement(rewrite_t *r, const char *p, const char *e)
     for (y = end; y > x && (isspace((unsigned char)y[-1]) || y[-1] == ';'); y--);
     PUT(r, "INSERT INTO temp.tsql_sink SELECT 0 WHERE tsql_set('", p);
     PUT(r, v->name, p);
-    PUT(r, v->type == 'i' ? "', CAST((" : v->type == 'r' ? "', CAST((" : v->type == 't' ? "', CAST((" : "', ((", p);
+    PUT(r, v->type ? "', CAST((" : "', ((", p);
     if (*x == '=')
         rewrite(r, x + 1, y, 0);
     else
