@@ -432,13 +432,6 @@ static void rewrite(rewrite_t *r, const char *p, const char *e, int top)
         }
         else if (kw(p, e, "FORMAT") && *b == '(')
             PUT(r, "tsqlformat", p), r->tsql = 1; /* FORMAT(date, 'dd.MM.yyyy'): tsqlformat below */
-        else if (*p == '\'' && r->datearg && r->wrap)
-        {   /* a date given as text to DATEADD or DATEDIFF ('1/1/1900'): read in DATEFORMAT order */
-            PUT(r, "tsqlval(", p);
-            COPY(r, p, q);
-            sqlite3_snprintf(sizeof buf, buf, ", '%s')", r->fmt);
-            PUT(r, buf, q);
-        }
         else if (*p == '@' && var_of(r->c, p, (int)(q - p)))
             PUT(r, "tsql_var('", p), COPY(r, p, q), PUT(r, "')", q), r->tsql = 1; /* @v, a variable the batch declared: its value */
         else if (*p == '@' && r->wrap && *b == '=' && isdigit((unsigned char)*ws(b + 1, e)))
@@ -487,18 +480,10 @@ static void rewrite(rewrite_t *r, const char *p, const char *e, int top)
                     r->fmt[y - x] = (char)tolower((unsigned char)*y);
             r->tsql = 1;
         }
-        else if (kw(p, e, "IF") && kw(b, e, "EXISTS") && *(x = ws(b + 6, e)) == '(' && kw(b = ws(token_end(x, e), e), e, "BEGIN"))
-        {   /* IF EXISTS (query) BEGIN statement END: the statement WHERE (its condition) AND EXISTS (query) */
-            const char *end = find(b + 5, e, "END"), *where = find(b + 5, end, "WHERE");
-            rewrite(r, b + 5, where < end ? where + 5 : end, 0);
-            PUT(r, where < end ? " (" : " WHERE", end);
-            rewrite(r, where < end ? where + 5 : end, end, 0);
-            PUT(r, where < end ? ") AND EXISTS " : " EXISTS ", end);
-            rewrite(r, x, token_end(x, e), 0);
-            q = end < e ? end + 3 : e, r->tsql = 1;
-        }
-        else if (*p == '@' && r->wrap && (prev && (prevEnd - prev == 1 && strchr("=<>", *prev) || kw(prev, prevEnd, "BETWEEN") || kw(prev, prevEnd, "AND")) || b < e && strchr("<>", *b)))
-        {   /* @p compared in a rewritten statement: a date given as text reads as SQL Server reads it (tsqlval below) */
+        else if (r->wrap && (*p == '@' && (prev && (prevEnd - prev == 1 && strchr("=<>", *prev) || kw(prev, prevEnd, "BETWEEN") || kw(prev, prevEnd, "AND")) || b < e && strchr("<>", *b))
+            || *p == '\'' && r->datearg))
+        {   /* @p compared in a rewritten statement, or a text given to DATEADD or DATEDIFF ('1/1/1900'): a date given as text reads as
+               SQL Server reads it (tsqlval below) */
             PUT(r, "tsqlval(", p);
             COPY(r, p, q);
             sqlite3_snprintf(sizeof buf, buf, ", '%s')", r->fmt);
@@ -632,7 +617,7 @@ static const char *set_statement(rewrite_t *r, const char *p, const char *e)
 {
     const char *q = next(token_end(p, e), e), *x, *y, *end;
     var_t *v = 0;
-    if (kw(p, e, "IF") && !(kw(q, e, "EXISTS") && *(x = next(q + 6, e)) == '(' && kw(next(token_end(x, e), e), e, "BEGIN")))
+    if (kw(p, e, "IF"))
     {
         for (end = q; end < e && !is_new_statement(end, e, 0, 0, 0, 0, 0); end = next(token_end(end, e), e));
         PUT(r, "INSERT INTO temp.tsql_sink SELECT 0 WHERE tsql_set('?if', CASE WHEN ", p);
