@@ -13,7 +13,8 @@ namespace Ghost.Core.Helpers
     /// </summary>
     /// <remarks>The CryptographyHelper class supports both AES-GCM and Triple DES encryption algorithms. It
     /// includes methods for encrypting and decrypting strings with string-based keys, and automatically adjusts key sizes
-    /// to match algorithm requirements. For Triple DES, only the first 24 bytes of the key are used. This class is
+    /// to match algorithm requirements. For Triple DES, only the first 24 bytes of the key are used, and a key of 8 bytes
+    /// or fewer is first hashed with SHA-256. This class is
     /// suitable for scenarios where symmetric encryption of text data is required, such as securing sensitive information
     /// or data transfer. Thread safety is not guaranteed for concurrent encryption or decryption operations.</remarks>
     public static class CryptographyHelper
@@ -46,6 +47,8 @@ namespace Ghost.Core.Helpers
                 // TripleDES uses a 3-key (24-byte) key.
                 byte[] keyBytes = new byte[24];
                 byte[] sourceKeyBytes = System.Text.Encoding.UTF8.GetBytes(key);
+                if (sourceKeyBytes.Length <= 8) // zero-padded, the second and third key parts would be equal, a weak key
+                    sourceKeyBytes = new SHA256CryptoServiceProvider().ComputeHash(sourceKeyBytes);
                 Array.Copy(sourceKeyBytes, keyBytes, Math.Min(sourceKeyBytes.Length, keyBytes.Length));
 
                 var plainBytes = System.Text.Encoding.UTF8.GetBytes(plainText);
@@ -95,6 +98,8 @@ namespace Ghost.Core.Helpers
                 // TripleDES uses a 3-key (24-byte) key.
                 byte[] keyBytes = new byte[24];
                 byte[] sourceKeyBytes = System.Text.Encoding.UTF8.GetBytes(key);
+                if (sourceKeyBytes.Length <= 8) // zero-padded, the second and third key parts would be equal, a weak key
+                    sourceKeyBytes = new SHA256CryptoServiceProvider().ComputeHash(sourceKeyBytes);
                 Array.Copy(sourceKeyBytes, keyBytes, Math.Min(sourceKeyBytes.Length, keyBytes.Length));
 
                 var tripleDESCryptoServiceProvider = new TripleDESCryptoServiceProvider();
@@ -108,7 +113,9 @@ namespace Ghost.Core.Helpers
                 CryptoStream cryptoStream = new CryptoStream(new MemoryStream(cipherText), cryptoTransform, CryptoStreamMode.Read);
 
                 var decryptedBytes = new byte[cipherText.Length];
-                var size = cryptoStream.Read(decryptedBytes, 0, decryptedBytes.Length);
+                int size = 0, read;
+                while ((read = cryptoStream.Read(decryptedBytes, size, decryptedBytes.Length - size)) > 0)
+                    size += read;
                             
                 return System.Text.Encoding.UTF8.GetString(decryptedBytes, 0, size);
             }
@@ -171,6 +178,8 @@ namespace Ghost.Core.Helpers
                 // TripleDES uses a 3-key (24-byte) key.
                 byte[] keyBytes = new byte[24];
                 byte[] sourceKeyBytes = System.Text.Encoding.UTF8.GetBytes(key);
+                if (sourceKeyBytes.Length <= 8) // zero-padded, the second and third key parts would be equal, a weak key
+                    sourceKeyBytes = new SHA256CryptoServiceProvider().ComputeHash(sourceKeyBytes);
                 Array.Copy(sourceKeyBytes, keyBytes, Math.Min(sourceKeyBytes.Length, keyBytes.Length));
 
                 var tripleDESCryptoServiceProvider = new TripleDESCryptoServiceProvider();
@@ -248,7 +257,19 @@ namespace Ghost.Core.Helpers
                 if (hasData)
                 {
                     byte[] finalBytes = new byte[cipher.GetOutputSize(0)];
-                    int finalLength = cipher.DoFinal(finalBytes, 0); // verifies the GMAC code at the end
+                    int finalLength;
+                    try
+                    {
+                        finalLength = cipher.DoFinal(finalBytes, 0); // verifies the GMAC code at the end
+                    }
+                    catch
+                    {
+                        // The plaintext written so far is not authenticated, so no output file is left.
+                        inputFileStream.Close();
+                        outputFileStream.Close();
+                        File.Delete(outputFilePath);
+                        throw;
+                    }
                     outputFileStream.Write(finalBytes, 0, finalLength);
                 }
 
@@ -262,6 +283,8 @@ namespace Ghost.Core.Helpers
                 // TripleDES uses a 3-key (24-byte) key.
                 byte[] keyBytes = new byte[24];
                 byte[] sourceKeyBytes = System.Text.Encoding.UTF8.GetBytes(key);
+                if (sourceKeyBytes.Length <= 8) // zero-padded, the second and third key parts would be equal, a weak key
+                    sourceKeyBytes = new SHA256CryptoServiceProvider().ComputeHash(sourceKeyBytes);
                 Array.Copy(sourceKeyBytes, keyBytes, Math.Min(sourceKeyBytes.Length, keyBytes.Length));
 
                 var tripleDESCryptoServiceProvider = new TripleDESCryptoServiceProvider();

@@ -40,6 +40,29 @@ namespace Ghost.Tests.Core
         }
 
         [Fact]
+        public void TripleDes_KeyOfEightBytesOrFewer_RoundTrips()
+        {
+            var (cipher, iv) = CryptographyHelper.EncryptText("Merhaba Dünya", "kisa", "TRIPLEDES");
+
+            Assert.Equal("Merhaba Dünya", CryptographyHelper.DecryptText(cipher, iv, "kisa", "TRIPLEDES"));
+        }
+
+        [Fact]
+        public void AesGcmFile_WrongKey_ThrowsAndLeavesNoOutputFile()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string plain = Path.Combine(dir, "plain.txt"), enc = Path.Combine(dir, "plain.enc"), dec = Path.Combine(dir, "plain.dec");
+            File.WriteAllText(plain, new string('x', 3000));
+
+            var (iv, encPath) = CryptographyHelper.EncryptFile(plain, enc, Key, "AESGCM");
+
+            Assert.ThrowsAny<Exception>(() => CryptographyHelper.DecryptFile(encPath, dec, Key + "2", "AESGCM", iv));
+            Assert.False(File.Exists(dec));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void UnknownAlgorithm_Throws()
         {
             var ex = Assert.Throws<Exception>(() => CryptographyHelper.EncryptText("x", Key, "RC4"));
