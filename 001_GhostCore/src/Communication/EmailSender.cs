@@ -10,7 +10,7 @@ namespace Ghost.Core.Communication
 {
     /// <summary>
     /// Sends through the cloud email client rather than SMTP. The sender address, recipients,
-    /// subject and body decide the message.
+    /// subject, body and attachments decide the message.
     /// </summary>
     public class EmailSender : IEmailSender
     {
@@ -63,6 +63,14 @@ namespace Ghost.Core.Communication
 
             EmailRecipients emailRecipients = new EmailRecipients(to, cc);
             EmailMessage emailMessage = new EmailMessage("DoNotReply@sender.example", emailRecipients, emailContent);
+            if (attachments != null)
+            {
+                // Each entry is a file name and its content; the MIME type follows the file name's extension.
+                foreach (var attachment in attachments)
+                {
+                    emailMessage.Attachments.Add(new EmailAttachment(attachment.Key, System.Web.MimeMapping.GetMimeMapping(attachment.Key), new BinaryData(attachment.Value)));
+                }
+            }
             try
             {
                 // WaitUntil.Completed blocks until the service reports the send operation

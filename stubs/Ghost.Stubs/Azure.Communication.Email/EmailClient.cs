@@ -40,6 +40,8 @@ namespace Azure.Communication.Email
                 mail.Body = message.Content.PlainText;
                 if (!string.IsNullOrEmpty(message.Content.Html))
                     mail.AlternateViews.Add(AlternateView.CreateAlternateViewFromString(message.Content.Html, null, "text/html"));
+                foreach (EmailAttachment attachment in message.Attachments)
+                    mail.Attachments.Add(new Attachment(attachment.Content.ToStream(), attachment.Name, attachment.ContentType));
 
                 using (var smtp = new SmtpClient())
                 {

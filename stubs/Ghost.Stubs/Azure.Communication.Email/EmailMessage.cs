@@ -1,4 +1,5 @@
-// Stand-in for Azure.Communication.Email's message types (package not served): EmailMessage, EmailRecipients, EmailAddress, EmailContent.
+// Stand-in for Azure.Communication.Email's message types (package not served): EmailMessage, EmailRecipients, EmailAddress, EmailContent, EmailAttachment.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -16,6 +17,21 @@ namespace Azure.Communication.Email
         public string SenderAddress { get; }
         public EmailRecipients Recipients { get; }
         public EmailContent Content { get; }
+        public IList<EmailAttachment> Attachments { get; } = new List<EmailAttachment>();
+    }
+
+    public class EmailAttachment
+    {
+        public EmailAttachment(string name, string contentType, BinaryData content)
+        {
+            Name = name;
+            ContentType = contentType;
+            Content = content;
+        }
+
+        public string Name { get; }
+        public string ContentType { get; }
+        public BinaryData Content { get; }
     }
 
     public class EmailRecipients
