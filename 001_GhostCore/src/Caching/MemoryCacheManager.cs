@@ -29,10 +29,10 @@ namespace Ghost.Core.Caching
 
         public void Set(string key, object data, int cacheTime = 0)
         {
-            // Add does not replace an existing key, so a second Set with the same key keeps the
-            // first value. A cacheTime of 0 means one year absolute. Otherwise it is a sliding
+            // Set replaces an existing key, so a second Set with the same key keeps the
+            // second value. A cacheTime of 0 means one year absolute. Otherwise it is a sliding
             // window in minutes, e.g. 30 evicts after 30 minutes without access.
-            _memoryCache.Add(key, data, cacheTime == 0 ? new CacheItemPolicy { AbsoluteExpiration = DateTime.Now.AddYears(1) } :
+            _memoryCache.Set(key, data, cacheTime == 0 ? new CacheItemPolicy { AbsoluteExpiration = DateTime.Now.AddYears(1) } :
                 new CacheItemPolicy { SlidingExpiration = TimeSpan.FromMinutes(cacheTime) });
         }
 

@@ -359,11 +359,11 @@ namespace Ghost.Core.Data
             baseSubKey = OpenComplexSubKey
                 (baseKey, "SOFTWARE\\ODBC\\ODBC.INI\\ODBC Data Sources\\", false);
             // The driver name comes from the value named after the DSN under ODBC Data Sources. If
-            // that key cannot be opened, dsnDriver stays null.
+            // that key cannot be opened or does not list the DSN, dsnDriver stays null.
             if (baseSubKey != null)
             {
                 // Get the driver name from the Base DSN registration
-                dsnDriver = baseSubKey.GetValue(dsnName).ToString();
+                dsnDriver = baseSubKey.GetValue(dsnName)?.ToString();
                 baseSubKey.Close();
             }
 

@@ -67,7 +67,18 @@ namespace Ghost.Core.Helpers
                 }
             }
 
-            var returnValue = Resources.Resources.ResourceManager.GetString(name, CultureInfo.GetCultureInfo(languageMode));
+            CultureInfo culture;
+            try
+            {
+                culture = CultureInfo.GetCultureInfo(languageMode);
+            }
+            catch (CultureNotFoundException)
+            {
+                // A cookie value that names no culture falls back to the default language.
+                culture = CultureInfo.GetCultureInfo("tr");
+            }
+
+            var returnValue = Resources.Resources.ResourceManager.GetString(name, culture);
             return returnValue;
         }
 

@@ -194,7 +194,7 @@ namespace Ghost.Core.Helpers
             dt = new DataTable();
 
             // Check if we have any THs, then we need to process them to add them as columns    
-            if (mTable.Value.Contains("<th"))
+            if (Regex.IsMatch(mTable.Value, HeaderExpression, RegexOptions.Multiline | RegexOptions.Singleline | RegexOptions.IgnoreCase))
             {
                 HeadersExist = true;
 

@@ -101,7 +101,7 @@ namespace Ghost.Core.Helpers
             foreach (var file in localPaths)
             {
                 // The FileStream opened here is closed by UploadFile.
-                UploadFile(Path.Combine(remotePath, Path.GetFileName(file)), new FileStream(file, FileMode.Open));
+                UploadFile(remotePath + "/" + Path.GetFileName(file), new FileStream(file, FileMode.Open));
             }
         }
 

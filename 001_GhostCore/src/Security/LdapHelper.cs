@@ -75,7 +75,7 @@ namespace Ghost.Core.Security
                     {
                         using (System.DirectoryServices.DirectorySearcher directorySearcher = new(entry, queryString, properties, System.DirectoryServices.SearchScope.Subtree))
                         {
-                            System.DirectoryServices.SearchResultCollection hits = directorySearcher.FindAll();
+                            using System.DirectoryServices.SearchResultCollection hits = directorySearcher.FindAll();
 
                             if (hits == null)
                             {

@@ -32,5 +32,21 @@ namespace Ghost.Tests.Core
                 HttpContext.Current = null;
             }
         }
+
+        [Fact]
+        public void LanguageModeCookie_NotACulture_GivesTurkish()
+        {
+            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
+            context.Request.Cookies.Add(new HttpCookie("language-mode", "turkish"));
+            HttpContext.Current = context;
+            try
+            {
+                Assert.Equal("{0} başarıyla güncellendi.", CultureHelper.GetCurrentCultureResourceValueByName("UpdateSuccess"));
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
     }
 }

@@ -1,3 +1,5 @@
+using System.Data;
+using System.Linq;
 using Ghost.Core.Helpers;
 using Xunit;
 
@@ -32,6 +34,17 @@ namespace Ghost.Tests.Core
             Assert.Equal("Kod", dt.Columns[0].ColumnName);
             Assert.Single(dt.Rows);
             Assert.Equal("A1", dt.Rows[0][0]);
+        }
+
+        [Fact]
+        public void ConvertHTMLTablesToDataTable_UpperCaseTh_OrTheadWithTd()
+        {
+            var upper = HtmlHelpers.ConvertHTMLTablesToDataTable("<TABLE><TR><TH>Ad</TH></TR><TR><TD>Ali</TD></TR></TABLE>");
+            var thead = HtmlHelpers.ConvertHTMLTablesToDataTable("<table><thead><tr><td>Kod</td></tr></thead><tbody><tr><td>A1</td></tr></tbody></table>");
+
+            Assert.Equal("Ad", upper.Columns[0].ColumnName);
+            Assert.Equal("Ali", Assert.Single(upper.Rows.Cast<DataRow>())["Ad"]);
+            Assert.Equal(new object[] { "Kod", "A1" }, thead.Rows.Cast<DataRow>().Select(r => r[0]));
         }
     }
 }

@@ -6,7 +6,7 @@ namespace Ghost.Tests.Core
     public class MemoryCacheManagerTests
     {
         [Fact]
-        public void Set_KeepsFirstValue_RemoveTakesPrefix()
+        public void Set_ReplacesValue_RemoveTakesPrefix()
         {
             var cache = new MemoryCacheManager();
             cache.Set("mcm_user_1", "a");
@@ -14,7 +14,7 @@ namespace Ghost.Tests.Core
             cache.Set("mcm_user_2", "c", 30);
             cache.Set("mcm_robot_1", "d");
 
-            Assert.Equal("a", cache.Get("mcm_user_1"));
+            Assert.Equal("b", cache.Get("mcm_user_1"));
 
             cache.Remove("mcm_user_");
 

@@ -1,4 +1,6 @@
+using System;
 using System.Data;
+using Microsoft.Win32;
 using Ghost.Core.Data;
 using Xunit;
 
@@ -26,6 +28,26 @@ namespace Ghost.Tests.Core
                 Assert.Equal(2L, odbc.ExecScalar("SELECT COUNT(*) FROM robots"));
                 DataTable table = odbc.ExecDataSet("SELECT name FROM robots WHERE name <> ?", "@name", "r1").Tables[0];
                 Assert.Equal("r3", ((DataRow)Assert.Single(table.Rows))["name"]);
+            }
+        }
+
+        [Fact]
+        public void GetDSN_NameNotListed_GivesNull()
+        {
+            string baseName = "GhostTests\\" + Guid.NewGuid().ToString("N");
+            try
+            {
+                using (RegistryKey baseKey = Registry.CurrentUser.CreateSubKey(baseName))
+                {
+                    using (RegistryKey sources = baseKey.CreateSubKey("SOFTWARE\\ODBC\\ODBC.INI\\ODBC Data Sources"))
+                        sources.SetValue("GhostTest", "PostgreSQL Unicode");
+
+                    Assert.Null(ODBCHelper.GetDSN(baseKey, "Missing"));
+                }
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(baseName);
             }
         }
     }
