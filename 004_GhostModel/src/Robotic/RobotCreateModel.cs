@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Foolproof;
 using Ghost.Core.Enums;
 
 namespace Ghost.Model.Robotic
 {
     /// <summary>
-    /// Robot form model. Mixes standard DataAnnotations with Foolproof conditional validation,
-    /// hence the fully qualified attribute names.
+    /// Robot form model. Its DataAnnotations attributes are written with fully qualified names.
     /// </summary>
     public class RobotCreateModel
     {
@@ -27,7 +25,7 @@ namespace Ghost.Model.Robotic
 
 
         /// <example>PC-1</example>
-        [RequiredIfNotEmpty("Machine", ErrorMessage = "Makine alanı zorunludur.")]
+        [System.ComponentModel.DataAnnotations.Required(ErrorMessage = "Makine alanı zorunludur.")]
         [DisplayName("Makine")]
         public string Machine { get; set; }
 

@@ -12,7 +12,7 @@ public class PackageConfigurationModel
     public PackageConfigurationModel()
     {
         FilePath = "c:\\ghostpackages";
-        OfficialUrl = "https:\\www.google.com";
+        OfficialUrl = "https://www.google.com";
         LocalUrl = OfficialUrl;
     }
 }
