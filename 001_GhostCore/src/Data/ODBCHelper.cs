@@ -427,12 +427,12 @@ namespace Ghost.Core.Data
                 // Empty segments are skipped, so a trailing or doubled backslash does no harm. For
                 // example, "SOFTWARE\\ODBC\\" opens SOFTWARE and then ODBC.
                 if (!tmpKeyStr.Equals(string.Empty))
-                    retKey = retKey.OpenSubKey(tmpKeyStr, writable);
+                    retKey = retKey?.OpenSubKey(tmpKeyStr, writable);
 
             } while (j != -1);
 
-            // Returns the key for the last segment; keys opened for earlier segments are not
-            // returned.
+            // Returns the key for the last segment, or null when a segment is missing; keys opened
+            // for earlier segments are not returned.
             return retKey;
         }
         

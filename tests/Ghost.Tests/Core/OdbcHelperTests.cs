@@ -32,13 +32,15 @@ namespace Ghost.Tests.Core
         }
 
         [Fact]
-        public void GetDSN_NameNotListed_GivesNull()
+        public void GetDSN_NoOdbcKeysOrNameNotListed_GivesNull()
         {
             string baseName = "GhostTests\\" + Guid.NewGuid().ToString("N");
             try
             {
                 using (RegistryKey baseKey = Registry.CurrentUser.CreateSubKey(baseName))
                 {
+                    Assert.Null(ODBCHelper.GetDSN(baseKey, "Missing"));
+
                     using (RegistryKey sources = baseKey.CreateSubKey("SOFTWARE\\ODBC\\ODBC.INI\\ODBC Data Sources"))
                         sources.SetValue("GhostTest", "PostgreSQL Unicode");
 
