@@ -233,6 +233,10 @@ namespace Ghost.WindowsService
         {
             try
             {
+                // A failed download leaves no installer to run; its error is logged below.
+                if (e.Error != null)
+                    throw e.Error;
+
                 KillAllProcess();
 
                 _logManager.Info("Service client download file completed işlemi başlatıldı");
@@ -381,13 +385,13 @@ namespace Ghost.WindowsService
                                 else
                                 {
                                     string decryptPassword = _cryptography.Decrypt(passiveRobot.NtPassword);
-                                    bool isLdapAuthentication = IsLdapAuthentication(passiveRobot.NtUser, decryptPassword);
-                                    if (!isLdapAuthentication)
+                                    bool? isLdapAuthentication = IsLdapAuthentication(passiveRobot.NtUser, decryptPassword);
+                                    if (isLdapAuthentication == false)
                                     {
                                         string content = "RPA Servis Kullanıcıları sayfasında, " + (passiveRobot.MachineName) + "  makinasına eklenmiş olan " + (passiveRobot.NtUser) + " isimli robotun şifre bilgisinin hatalı olduğu gözükmektedir. Bu nedenle " + passiveRobot.MachineName + " makinasına bağlantı kurulamamaktadır.Lütfen Robot sayfasında Düzenle kısmındaki şifrenizi kontrol ediniz.";
                                         EmailSendUser(passiveRobot, content);
                                     }
-                                    else
+                                    else if (isLdapAuthentication == true)
                                     {
                                         if (!isRdpProcess)
                                         {
@@ -514,7 +518,7 @@ namespace Ghost.WindowsService
             _logManager.Info($"ProcessRun işlemi bitti. isRdp : {_isRDP} - _isProcess : {_isProcess} - _isUpdating : {_isUpdating}");
         }
 
-        private bool IsLdapAuthentication(string userName, string password)
+        private bool? IsLdapAuthentication(string userName, string password)
         {
             int ldapAuthenticationHour = int.Parse(_cryptography.Decrypt(ConfigurationManager.AppSettings["WindowsService.LdapAuthenticationHour"]));
             if (ldapAuthenticationHour == 0)
@@ -533,6 +537,7 @@ namespace Ghost.WindowsService
                 catch (Exception ex)
                 {
                     _logManager.Error("IsLdapAuthentication metodunda hata meydana geldi.", ex);
+                    return null;
                 }
 
                 if (isAuthenticated)

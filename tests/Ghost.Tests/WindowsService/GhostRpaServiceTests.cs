@@ -10,6 +10,8 @@ using Ghost.Tests.Api;
 using Ghost.WindowsService;
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -94,6 +96,30 @@ namespace Ghost.Tests.WindowsService
         }
 
         [Fact]
+        public void RdpWatchDog_LdapErrorIsNoRefusal_TheRobotIsLoggedOnOnceLdapAnswers()
+        {
+            var service = Program.CreateService();
+            string ldapAddress = ConfigurationManager.AppSettings["LdapAddress"];
+            string emailLastHour = ConfigurationManager.AppSettings["WindowsService.EmailLastHour"];
+            // No mails in this test, so the mail counts of the other tests stay theirs.
+            SetAppSetting("WindowsService.EmailLastHour", AutofacBootstrapper.Resolve<ICryptography>().Encrypt("0"));
+            try
+            {
+                SetAppSetting("LdapAddress", "127.0.0.1");
+                service.OnDebug();
+                SetAppSetting("LdapAddress", ldapAddress);
+                service.OnDebug();
+            }
+            finally
+            {
+                SetAppSetting("LdapAddress", ldapAddress);
+                SetAppSetting("WindowsService.EmailLastHour", emailLastHour);
+            }
+
+            Assert.Equal(new[] { "1 " + LdapUser }, File.ReadAllLines(SessionsFile));
+        }
+
+        [Fact]
         public void ProcessRun_StartsTheRobotAppInTheSessionOfItsUser()
         {
             File.WriteAllText(SessionsFile, "7 " + LdapUser + Environment.NewLine);
@@ -122,6 +148,35 @@ namespace Ghost.Tests.WindowsService
 
             Assert.StartsWith("msiexec (stand-in) /i Ghost.WindowsService.msi /qn in ", WaitForLine(msiexecLog));
             Assert.Equal(Run, File.ReadAllText(installer));
+        }
+
+        [Fact]
+        public void CheckServiceUpdate_DownloadFails_RunsNoInstaller()
+        {
+            string updateXml = Path.GetFullPath(Assets.GhostWindowsServiceUpdateConfigUrl);
+            string msiexecLog = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(Assets.GhostWindowsServiceInstallerPath)), "msiexec.log");
+            Directory.CreateDirectory(Path.GetDirectoryName(updateXml));
+            File.Delete(msiexecLog);
+            File.WriteAllText(updateXml, "<item><version>99.0.0.0</version><url>" + new Uri(Path.Combine(Path.GetDirectoryName(updateXml), "missing.msi")).AbsoluteUri + "</url></item>");
+
+            var service = Program.CreateService();
+            typeof(GhostRpaService).GetMethod("CheckServiceUpdate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { null });
+
+            for (int i = 0; i < 50 && !File.Exists(msiexecLog); i++)
+                Thread.Sleep(100);
+            Assert.False(File.Exists(msiexecLog));
+        }
+
+        /// <summary>
+        /// Changes an appSetting of this process (the collection is read-only otherwise).
+        /// </summary>
+        private static void SetAppSetting(string key, string value)
+        {
+            var settings = ConfigurationManager.AppSettings;
+            var readOnly = typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance);
+            readOnly.SetValue(settings, false);
+            settings.Set(key, value);
+            readOnly.SetValue(settings, true);
         }
 
         private static Robot Robot(string ntUser, string domain, string ntPassword)
