@@ -106,7 +106,7 @@ namespace Ghost.OrchestratorApi
             Add("GET notification/get_user_notifications", r => r.Resolve<INotificationService>().GetUserNotifications(r.Int("userID"), (NotificationStatusType)Enum.Parse(typeof(NotificationStatusType), r.Query("status"))));
 
             Add("GET queue_data/get_queue_data_info", r => r.Resolve<IQueueDataService>().GetQueueInfo(r.Query("name"), r.Query("columnName")));
-            Add("GET queue_data/get_queue_info", r => r.Resolve<IQueueDataService>().GetQueue(r.Query("name")), anonymous: true);
+            Add("GET queue_data/get_queue_info", r => r.Resolve<IQueueDataService>().GetQueue(r.Query("name")));
             Add("POST queue_data/create_queue_data_item", r => r.Resolve<IQueueDataItemService>().AddDataItem(r.Json<QueueDataItemCreateModel>()));
             Add("POST queue_data/delete_queue_data_item", r => r.Resolve<IQueueDataItemService>().DeleteItems(r.Json<QueueDataItemDeleteModel>()));
             Add("GET queue_data/get_queue_data_items", r => r.Resolve<IQueueDataItemService>().GetQueueItems(r.Query("queueName"), r.Query("status"), r.Query("priority")));
@@ -153,8 +153,10 @@ namespace Ghost.OrchestratorApi
             Add("POST file/upload_files", r => Save(r, "Documents"));
             Add("POST file/delete_files", r =>
             {
+                // The files of the folder named by pathApiFolder (Documents when none is given).
+                var folder = r.Parts().Where(p => p.Name == "pathApiFolder").Select(p => FileName(System.Text.Encoding.UTF8.GetString(p.Content).TrimEnd('/'))).FirstOrDefault() ?? "Documents";
                 foreach (var part in r.Parts().Where(p => p.FileName != null))
-                    File.Delete(Path.Combine(FileFolder, "Documents", FileName(part.FileName)));
+                    File.Delete(Path.Combine(FileFolder, folder, FileName(part.FileName)));
                 return new Result { Success = true, Message = "Dosya(lar) silindi." };
             });
             Add("GET file/convert_pdf_to_excel", r => PdfToExcel(r.Query("pdfFileName"), r.Query("excelFileName"), r.Int("startPage"), r.Int("endPage")));

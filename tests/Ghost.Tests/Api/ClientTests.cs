@@ -1,5 +1,6 @@
 using Autofac;
 using Ghost.Core;
+using Ghost.Core.Data;
 using Ghost.Core.Enums;
 using Ghost.Core.Security;
 using Ghost.Core.Types;
@@ -8,6 +9,7 @@ using Ghost.Entity.Job;
 using Ghost.Entity.Robotic;
 using Ghost.Entity.Work;
 using Ghost.IoC;
+using Ghost.Model.Common;
 using Ghost.Model.Common.Message.Bip;
 using Ghost.Model.Common.Notification;
 using Ghost.Model.Common.Organization;
@@ -30,6 +32,7 @@ using Ghost.Service.Robotic;
 using OfficeOpenXml;
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using UglyToad.PdfPig.Content;
@@ -107,6 +110,17 @@ namespace Ghost.Tests.Api
         }
 
         [Fact]
+        public void Definition_NotFoundOrNotUpdated_IsAFailure()
+        {
+            using (var scope = _fixture.SignIn("admin"))
+            {
+                var definitionClient = scope.Resolve<IDefinitionClient>();
+                Assert.False(definitionClient.GetDefinitionByName("NoSuchDefinition").Success);
+                Assert.False(definitionClient.UpdateDefinition(new DefinitionUpdateModel { Id = -1, Name = "NoSuchDefinition", Value = "x" }).Success);
+            }
+        }
+
+        [Fact]
         public void RunRecord_CountsTheSuccessfulItemsOfTheRun()
         {
             var robot = _fixture.Add(new Robot { Name = "Runner", IsActive = true, Scenarios = { new Scenario { Name = "Payroll", IsActive = true } } });
@@ -133,6 +147,23 @@ namespace Ghost.Tests.Api
                 var taskClient = scope.Resolve<IQueueTaskClient>();
                 Assert.True(taskClient.Create("Mail", "to:ali;subject:hi", robot.Id).Success);
                 Assert.Equal("ali", taskClient.Get(robot.Id).Data.Select("Key = 'to'").Single()["Value"]);
+            }
+        }
+
+        [Fact]
+        public void QueueAndTask_EmptyQueueGivesItsColumns_TaskMessageMayEndInASeparator()
+        {
+            var robot = _fixture.Add(new Robot { Name = "Idle", IsActive = true });
+            _fixture.Add(new QueueData { Name = "Empty", ColumnName = "No;Amount", IsActive = true });
+            using (var scope = _fixture.SignIn("admin"))
+            {
+                var queueClient = scope.Resolve<IQueueDataClient>();
+                var columns = new[] { "No", "Amount", "ID", "RowNumber", "Priority", "Status" };
+                Assert.Equal(columns, queueClient.GetQueueItems("Empty", "New", "All").Data.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(columns, queueClient.GetTransactionItem("Empty").Data.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                var taskClient = scope.Resolve<IQueueTaskClient>();
+                Assert.True(taskClient.Create("Mail", "to:ali;", robot.Id).Success);
+                Assert.Equal(new object[] { "Id", "RobotId", "Status", "to" }, taskClient.Get(robot.Id).Data.Rows.Cast<DataRow>().Select(r => r["Key"]));
             }
         }
 
@@ -196,6 +227,36 @@ namespace Ghost.Tests.Api
                 Assert.Equal(new byte[] { 137, 80, 78, 71, 0, 255 }, File.ReadAllBytes(Path.Combine(Assets.LocalCapturePath, "step1.png")));
             }
             Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void Files_DeletedByNameFromTheGivenFolder()
+        {
+            using (var scope = _fixture.SignIn("robot"))
+            {
+                var scenarioClient = scope.Resolve<IScenarioClient>();
+                Assert.True(scenarioClient.UploadScenarioCaptures(new List<ScenarioCaptureModel> { new ScenarioCaptureModel { Name = "old", Fullname = "old.png", Capture = new byte[] { 1 }, MimeType = "image/png" } }).Success);
+                Directory.CreateDirectory(Assets.LocalCapturePath);
+                Assert.True(scenarioClient.DownloadScenarioCaptures(new List<string> { "old.png" }).Success);
+                Assert.True(scope.Resolve<IFileClient>().DeleteFiles(new List<string> { "old.png" }, "Captures/").Success);
+                Assert.False(scenarioClient.DownloadScenarioCaptures(new List<string> { "old.png" }).Success);
+            }
+        }
+
+        [Fact]
+        public void Captures_WithNoStoredApiAddress_GoToTheDefaultUrl()
+        {
+            string emptyStorage = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
+            var noConfiguration = new LocalStorage<ClientConfigurationModel>();
+            noConfiguration.ChangeLocalStorage(emptyStorage);
+            var storage = new TypedParameter(typeof(ILocalStorage<ClientConfigurationModel>), noConfiguration);
+            using (var scope = _fixture.SignIn("robot"))
+            {
+                Assert.True(scope.Resolve<IScenarioClient>(storage).UploadScenarioCaptures(new List<ScenarioCaptureModel> { new ScenarioCaptureModel { Name = "step2", Fullname = "step2.png", Capture = new byte[] { 2 }, MimeType = "image/png" } }).Success);
+                Directory.CreateDirectory(Assets.LocalMethodCapturePath);
+                Assert.True(scope.Resolve<IMethodClient>(storage).DownloadMethodCaptures(new List<string> { "step2.png" }).Success);
+            }
+            File.Delete(emptyStorage);
         }
 
         [Fact]

@@ -49,9 +49,8 @@ namespace Ghost.Service.Api.Common
             if (restResult != null)
             {
                 result = restResult;
-                // Success on the returned result only means a reply arrived, not that the server
-                // reported success.
-                result2.Success = true;
+                // Success is the server's own, so a definition it did not find is a failure.
+                result2.Success = restResult.Success;
             }
 
             if (result.Data != null && result.Data.IsEncrypted)
@@ -83,9 +82,7 @@ namespace Ghost.Service.Api.Common
             if (restResult != null)
             {
                 result.Message = restResult.Message;
-                // Success is set true for any reply, whatever the server's own Success was; only
-                // its Message is kept.
-                result.Success = true;
+                result.Success = restResult.Success;
             }
 
             return result;

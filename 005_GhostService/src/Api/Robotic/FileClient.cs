@@ -39,9 +39,10 @@ namespace Ghost.Service.Api.Robotic
 
             try
             {
-                // Removes "/api" from the utility URL so files are fetched from the site root plus
-                // pathApiFolder, for example ".../api" becomes ".../Documents/".
-                var apiUrl = Path.Combine(Assets.UtilityApiUrl.Replace("/api", ""), pathApiFolder);
+                // Removes "/api" from the utility URL's path (not its host) so files are fetched from
+                // the site root plus pathApiFolder, for example ".../api" becomes ".../Documents/".
+                var utilityApiUri = new Uri(Assets.UtilityApiUrl);
+                var apiUrl = Path.Combine(utilityApiUri.GetLeftPart(UriPartial.Authority) + utilityApiUri.AbsolutePath.Replace("/api", ""), pathApiFolder);
                 using (var client = new WebClient())
                 {
                     client.Headers.Add("Content-Type", "text");
@@ -107,10 +108,11 @@ namespace Ghost.Service.Api.Robotic
             if (_workContext.CurrentUser != null)
                 request.AddHeader("Authorization", "bearer " + _workContext.CurrentUser.Token);
 
-            // The files themselves are uploaded in the request, as they are in UploadFiles, rather
-            // than only their names.
+            // Only the names go in the request, as empty file parts, with the server folder they
+            // are deleted from; the files need not exist on this machine.
             foreach (var item in fileNames)
-                request.AddFile(item, item);
+                request.AddFile(item, new byte[0], Path.GetFileName(item));
+            request.AddParameter("pathApiFolder", pathApiFolder);
 
             var response = Get<Result>(request);
             if (response != null)

@@ -168,7 +168,11 @@ namespace Ghost.Service.Api.Robotic
             
             try
             {
-                var remotePath = System.IO.Path.Combine(_clientConfigurations.FindOne(p => p.ApiAddress != "").ApiAddress.Replace("/api", ""), "Captures/");
+                // The stored API address, or the default URL as in the constructor; "/api" is
+                // removed from its path, not its host.
+                var configuration = _clientConfigurations.FindOne(p => p.ApiAddress != "");
+                var apiUri = new Uri(configuration != null ? configuration.ApiAddress : Assets.DefaultApiUrl);
+                var remotePath = System.IO.Path.Combine(apiUri.GetLeftPart(UriPartial.Authority) + apiUri.AbsolutePath.Replace("/api", ""), "Captures/");
                 var localPath = Assets.LocalMethodCapturePath + "/";
 
                 using (var client = new WebClient())

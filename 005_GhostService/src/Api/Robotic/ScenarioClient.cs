@@ -152,16 +152,17 @@ namespace Ghost.Service.Api.Robotic
 
             if (responseResultDto != null) result = responseResultDto;
 
-            // Restores the configured API address. This throws if no configuration with a
-            // non-empty ApiAddress is stored, and it is skipped entirely if the upload throws.
-            BaseUrl = new Uri(_clientConfigurations.FindOne(p => p.ApiAddress != "").ApiAddress);
+            // Restores the API address the constructor chose: the stored one, else the default
+            // URL. It is skipped entirely if the upload throws.
+            var clientConfiguration = _clientConfigurations.FindOne(p => p.ApiAddress != "");
+            BaseUrl = new Uri(clientConfiguration != null ? clientConfiguration.ApiAddress : Assets.DefaultApiUrl);
 
             return result;
         }
 
         /// <summary>
-        /// Downloads each named capture into the local capture folder. Any exception, including a
-        /// missing configuration, is turned into a failed result carrying the exception message.
+        /// Downloads each named capture into the local capture folder. Any exception is turned into
+        /// a failed result carrying the exception message.
         /// </summary>
         public Result DownloadScenarioCaptures(List<string> fileNames)
         {
@@ -169,7 +170,11 @@ namespace Ghost.Service.Api.Robotic
 
             try
             {
-                var apiAddress = _clientConfigurations.FindOne(p => p.ApiAddress != "").ApiAddress.Replace("/api","");
+                // The stored API address, or the default URL as in the constructor; "/api" is
+                // removed from its path, not its host.
+                var clientConfiguration = _clientConfigurations.FindOne(p => p.ApiAddress != "");
+                var apiUri = new Uri(clientConfiguration != null ? clientConfiguration.ApiAddress : Assets.DefaultApiUrl);
+                var apiAddress = apiUri.GetLeftPart(UriPartial.Authority) + apiUri.AbsolutePath.Replace("/api", "");
                 var remotePath = Path.Combine(apiAddress, "Captures/");
                 var localPath = Assets.LocalCapturePath + "/";
 

@@ -135,10 +135,11 @@ namespace Ghost.Service.Api.Work
                     var restRequestQueue = new RestRequest("queue_data/get_queue_info", Method.GET);
                     restRequestQueue.AddQueryParameter("api-version", Assets.DefaultApiVersion);
                     restRequestQueue.AddParameter("name", queueName, ParameterType.QueryString);
-                    // This follow-up request carries no Authorization header, and resultQueue and
-                    // its Data are dereferenced without a null check.
+                    if (_workContext.CurrentUser != null)
+                        restRequestQueue.AddHeader("Authorization", "bearer " + _workContext.CurrentUser.Token);
+                    // Without the queue's columns from the server, the table has the four below only.
                     var resultQueue = Get<Result<QueueDataListModel>>(restRequestQueue);
-                    string[] columns = resultQueue.Data.Column.Split(';');
+                    string[] columns = resultQueue?.Data?.Column?.Split(';') ?? new string[0];
                     for (int i = 0; i < columns.Length; i++)
                     {
                         matrix.Columns.Add(columns[i]);
@@ -248,8 +249,10 @@ namespace Ghost.Service.Api.Work
                 var restRequestQueue = new RestRequest("queue_data/get_queue_info", Method.GET);
                 restRequestQueue.AddQueryParameter("api-version", Assets.DefaultApiVersion);
                 restRequestQueue.AddParameter("name", queueName, ParameterType.QueryString);
+                if (_workContext.CurrentUser != null)
+                    restRequestQueue.AddHeader("Authorization", "bearer " + _workContext.CurrentUser.Token);
                 var resultQueue = Get<Result<QueueDataListModel>>(restRequestQueue);
-                string[] columns = resultQueue.Data.Column.Split(';');
+                string[] columns = resultQueue?.Data?.Column?.Split(';') ?? new string[0];
                 for (int i = 0; i < columns.Length; i++)
                 {
                     matrix.Columns.Add(columns[i]);

@@ -115,9 +115,9 @@ namespace Ghost.Service.Api.Work
                 matrix.Rows.Add("RobotId", restResult.Data.RobotId);
                 matrix.Rows.Add("Status", restResult.Data.Status);
                 // Message is expected as "key:value;key:value"; "a:1;b:2" adds rows (a,1) and
-                // (b,2). A part without ':' raises an exception, and any text after a second ':'
-                // is dropped.
-                var keyvalues = restResult.Data.Message.Split(';');
+                // (b,2). An empty or missing Message and empty parts add no row; a part without
+                // ':' raises an exception, and any text after a second ':' is dropped.
+                var keyvalues = (restResult.Data.Message ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var item in keyvalues)
                 {
                     matrix.Rows.Add(item.Split(':')[0], item.Split(':')[1]);
