@@ -54,7 +54,7 @@ public class ConfigurationService : IConfigurationService
     public Result<List<ConfigurationClientModel>> GetAllForClients(ClientType clientType)
     {
         var result = new Result<List<ConfigurationClientModel>>();
-        var clientAssetsNameList = new List<string> { "API_VERSION", "UTILITY", "ELASTIC_URL", "SIGNALR_URL", "SMTP_ADDRESS", "SMTP_PORT", "MAIL_FROM", "MAIL_PASSWORD", "SET_INFORMATION" };
+        var clientAssetsNameList = new List<string> { "API_VERSION", "UTILITY", "ELASTIC_URL", "SIGNALR_URL", "SMTP_ADDRESS", "SMTP_PORT", "MAIL_FROM", "SET_INFORMATION" };
         try
         {
             var configurations = _configurationRepository.GetAll().Select(p => new ConfigurationListModel

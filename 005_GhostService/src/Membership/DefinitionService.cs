@@ -118,8 +118,8 @@ namespace Ghost.Service.Membership
                     {
                         entity.Name = model.Name;
                         entity.IsActive = model.IsActive;
-                        entity.Value = _cryptography.Encrypt(model.Value);
-                        entity.IsEncrypted = true;
+                        entity.Value = model.IsEncrypted ? _cryptography.Encrypt(model.Value) : model.Value;
+                        entity.IsEncrypted = model.IsEncrypted;
 
                         var tags = _tagRepository.GetAll().Where(x => model.TagIds != null && model.TagIds.Count() > 0 && model.TagIds.Contains(x.Id)).ToList();
                         entity.Tags = tags;
@@ -445,8 +445,9 @@ namespace Ghost.Service.Membership
             {
                 var entity = _definitionRepository.Single(p => p.Id == id && p.IsDeleted == false);
 
+                // The clear is saved with the new owners by the one commit below, so a failure
+                // leaves the previous owners.
                 entity.Users.Clear();
-                _unitOfWork.Commit();
 
                 List<string> userFullName = new List<string>();
                 foreach (int ownerId in selectedIds)

@@ -144,15 +144,14 @@ namespace Ghost.Service.Membership
             var result = new Result<string[]>();
             try
             {
-                // Unlike GetPermissionsByGivenRoleIds, this query does not filter out deleted
-                // roles or deleted or inactive permissions.
-                var list = _roleRepository.GetQueryable().Include(p => p.Permissions).Where(p => roleIds.Contains(p.Id)).Select(p => p.Permissions).ToList();
+                // Deleted roles and deleted or inactive permissions grant nothing.
+                var list = _roleRepository.GetQueryable().Include(p => p.Permissions).Where(p => p.IsDeleted.Equals(false) && roleIds.Contains(p.Id)).Select(p => p.Permissions).ToList();
 
                 var list1 = new List<string>();
 
                 foreach (var permissions in list)
                 {
-                    list1.AddRange(permissions.Select(permission => permission.Name));
+                    list1.AddRange(permissions.Where(permission => !permission.IsDeleted && permission.IsActive).Select(permission => permission.Name));
                 }
 
                 // Names are not deduplicated. A permission held by two of the roles appears twice,

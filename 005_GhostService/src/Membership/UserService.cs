@@ -129,8 +129,8 @@ namespace Ghost.Service.Membership
             {
                 var queryable = _userRepository.GetQueryable()
                     .Where(p => p.IsDeleted.Equals(false));
-                if (searchText.ToLower().Contains("aktif")) searchText = "true";
-                if (searchText.ToLower().Contains("pasif")) searchText = "false";
+                if (!string.IsNullOrEmpty(searchText) && searchText.ToLower().Contains("aktif")) searchText = "true";
+                if (!string.IsNullOrEmpty(searchText) && searchText.ToLower().Contains("pasif")) searchText = "false";
 
                 if (!string.IsNullOrEmpty(searchText))
                 {
@@ -494,7 +494,7 @@ namespace Ghost.Service.Membership
             }
             else
             {
-                isSucceed = BCrypt.Net.BCrypt.Verify(password, user.Password);
+                isSucceed = user.Password != null && BCrypt.Net.BCrypt.Verify(password, user.Password);
 
             }
 
@@ -625,7 +625,9 @@ namespace Ghost.Service.Membership
             var result = new Result();
             try
             {
-                var user = _userRepository.Find(x => x.EmailAddress == model.Email && x.IsActive && !x.IsDeleted)
+                // The form sets the first password of an invited user (one created without a
+                // password); an account that already has one is not changed here.
+                var user = _userRepository.Find(x => x.EmailAddress == model.Email && x.Password == null && x.IsActive && !x.IsDeleted)
                 .FirstOrDefault();
 
                 if (user != null)

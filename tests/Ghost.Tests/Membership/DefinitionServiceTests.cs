@@ -85,6 +85,10 @@ namespace Ghost.Tests.Membership
                 Assert.True(definitions.Update(new DefinitionUpdateModel { Id = id, Name = name, Value = "new", IsActive = false }).Success);
                 Assert.Equal("new", scope.Resolve<ICryptography>().Decrypt(definitions.GetDefinitionByName(name, 0).Data.Value));
                 Assert.False(definitions.GetDefinitionsWithPagination(1, 10, name).Data.Items.Single().IsActive);
+
+                // a value edited with the box cleared is kept plain, as at create
+                Assert.True(definitions.Update(new DefinitionUpdateModel { Id = id, Name = name, Value = "plain", IsActive = true, IsEncrypted = false }).Success);
+                Assert.Equal(("plain", false), (definitions.GetDefinition(id).Data.Value, definitions.GetDefinitionByName(name, 0).Data.IsEncrypted));
             }
         }
 

@@ -55,6 +55,8 @@ namespace Ghost.Tests.Membership
             using (var scope = _fixture.BeginScope())
             {
                 scope.Resolve<IConfigurationRepository>().Add(new Ghost.Entity.Infrastructure.Configuration { Name = "SMTP_ADDRESS", Label = "SMTP", Value = "127.0.0.1" });
+                // the mail account's password is not a client setting
+                scope.Resolve<IConfigurationRepository>().Add(new Ghost.Entity.Infrastructure.Configuration { Name = "MAIL_PASSWORD", Label = "Mail", Value = "Mail#1" });
                 scope.Resolve<IUnitOfWork>().Commit();
 
                 var settings = scope.Resolve<IConfigurationService>().GetAllForClients(ClientType.Studio).Data;

@@ -31,14 +31,19 @@ namespace Ghost.Tests.Membership
         public void Create_StoresAndMailsForATakenCategoryOnly()
         {
             string description = "tag-" + Guid.NewGuid().ToString("N");
+            int id;
             using (var scope = _fixture.BeginScope())
             {
                 var notifications = scope.Resolve<INotificationService>();
-                int id = Notify(notifications, description);
+                id = Notify(notifications, description);
 
                 Assert.True(id > 0);
                 Assert.Equal(description, notifications.GetUserNotification(id).Data.Description);
                 Assert.Equal(0, Notify(notifications, "other", "Yok"));
+            }
+            using (var scope = Ghost.Tests.Robotic.RoboticData.StrangerScope(_fixture, 999))
+            {
+                Assert.Null(scope.Resolve<INotificationService>().GetUserNotification(id).Data);
             }
             Assert.Single(Mails.To(AdminUserFixture.Email), body => body.EndsWith(" - " + description));
         }
@@ -52,6 +57,7 @@ namespace Ghost.Tests.Membership
                 int id = Notify(notifications, "inbox-" + Guid.NewGuid().ToString("N"));
 
                 Assert.Contains(notifications.GetNotifications(1, 1, 100, "").Data.Items, n => n.Id == id);
+                Assert.Contains(notifications.GetNotifications(1, 1, 100, null).Data.Items, n => n.Id == id);
                 Assert.Contains(notifications.GetUserNotifications(1, NotificationStatusType.NewNotification).Data, n => n.Id == id);
                 Assert.Empty(notifications.GetUserNotifications(1, NotificationStatusType.Unread).Data);
                 var header = notifications.GetUserHeaderNotifications(NotificationStatusType.NewNotification, 1).Data.Single();

@@ -109,6 +109,15 @@ namespace Ghost.Tests.Membership
                 Assert.True(roles.UpdateRolePermissions(new RolePermissionModel { RoleId = roleId, SelectedPermissionIds = new List<int> { ids[names[1]] } }).Success);
                 var owned = permissions.GetPermissionsWithOwnershipOfGivenRoleId(roleId).Data.Where(p => p.HasGivenRoleId).Select(p => p.Name);
                 Assert.Equal(new[] { names[1] }, owned);
+
+                // an inactive permission and a deleted role grant nothing
+                Assert.True(roles.UpdateRolePermissions(new RolePermissionModel { RoleId = roleId, SelectedPermissionIds = ids.Values.ToList() }).Success);
+                string inactive = names[0];
+                scope.Resolve<Ghost.Repository.Membership.IPermissionRepository>().GetQueryable().Single(p => p.Name == inactive).IsActive = false;
+                scope.Resolve<Ghost.Core.Data.IUnitOfWork>().Commit();
+                Assert.Equal(new[] { names[1] }, permissions.GetPermissionNameListByRoleIds(new[] { roleId }).Data);
+                Assert.True(roles.Delete(roleId).Success);
+                Assert.Empty(permissions.GetPermissionNameListByRoleIds(new[] { roleId }).Data);
             }
         }
     }

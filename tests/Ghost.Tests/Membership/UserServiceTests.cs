@@ -116,20 +116,33 @@ namespace Ghost.Tests.Membership
                 Assert.False(users.CheckUser(model.UserName, "secret#1").Success);
                 Assert.False(users.CheckUser("nobody", "Secret#1").Success);
                 Assert.Equal(model.UserName, users.CheckUserByEmail(model.EmailAddress).Data);
+
+                // an invited user has no password until the new-password form sets one
+                var invited = NewUser();
+                invited.SendInvitation = true;
+                Create(users, invited);
+                Assert.False(users.CheckUser(invited.UserName, "Secret#1").Success);
             }
         }
 
         [Fact]
-        public void PasswordUpdate_ByEmail_ReplacesTheHash_UnknownEmailFails()
+        public void PasswordUpdate_SetsTheInvitedUsersFirstPassword_NotAnExistingOne_UnknownEmailFails()
         {
             using (var scope = _fixture.BeginScope())
             {
                 var users = scope.Resolve<IUserService>();
+                var invited = NewUser();
+                invited.SendInvitation = true;
+                Create(users, invited);
                 var model = NewUser();
                 Create(users, model);
 
-                Assert.True(users.PasswordUpdate(new NewPasswordModel { Email = model.EmailAddress, Password = "Fresh#3" }).Success);
-                Assert.True(users.CheckUser(model.UserName, "Fresh#3").Success);
+                Assert.True(users.PasswordUpdate(new NewPasswordModel { Email = invited.EmailAddress, Password = "Fresh#3" }).Success);
+                Assert.True(users.CheckUser(invited.UserName, "Fresh#3").Success);
+                Assert.False(users.PasswordUpdate(new NewPasswordModel { Email = invited.EmailAddress, Password = "Other#4" }).Success);
+                Assert.False(users.PasswordUpdate(new NewPasswordModel { Email = model.EmailAddress, Password = "Other#4" }).Success);
+                Assert.True(users.CheckUser(invited.UserName, "Fresh#3").Success);
+                Assert.True(users.CheckUser(model.UserName, "Secret#1").Success);
                 Assert.False(users.PasswordUpdate(new NewPasswordModel { Email = "nobody@ghost.test", Password = "Fresh#3" }).Success);
             }
         }
@@ -165,6 +178,7 @@ namespace Ghost.Tests.Membership
                 Assert.Equal(3, page.TotalCount);
                 Assert.Single(page.Items);
                 Assert.True(page.HasPreviousPage);
+                Assert.True(users.GetAllWithPagination(1, 2, null).Data.TotalCount >= 3);
             }
         }
 
