@@ -222,7 +222,7 @@ namespace Ghost.Service.Common
         public Result<PageableModel<NotificationListModel>> GetNotifications(int userID, int pageNumber, int pageSize, string searchText)
         {
             var result = new Result<PageableModel<NotificationListModel>>();
-            searchText = Uri.UnescapeDataString(searchText);
+            searchText = Uri.UnescapeDataString(searchText ?? "");
             try
             {
                 var query = _notificationRepository.GetQueryable()
@@ -337,7 +337,7 @@ namespace Ghost.Service.Common
             var result = new Result<NotificationListModel>();
             try
             {
-                var query = _notificationRepository.GetQueryable().Where(p => p.Id.Equals(notificationId));
+                var query = _notificationRepository.GetQueryable().Where(p => p.Id.Equals(notificationId) && p.User.Id == _workContext.CurrentUser.UserId);
                 var resultNotification = query.Select(p => new NotificationListModel
                 {
                     Id = p.Id,

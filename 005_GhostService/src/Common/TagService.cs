@@ -99,6 +99,17 @@ namespace Ghost.Service.Common
                 // The current parent read above is replaced outright; 0 turns the tag into a root.
                 updateTagMainTag = model.MainTagId == 0 ? null : _tagRepository.First(x => x.Id.Equals(model.MainTagId));
 
+                // The tag itself or one of its descendants as parent would close a cycle.
+                for (var parent = updateTagMainTag; parent != null; parent = parent.MainTag)
+                {
+                    if (parent.Id == updateTag.Id)
+                    {
+                        result.Success = false;
+                        result.Message = string.Format(CultureHelper.GetCurrentCultureResourceValueByName("ErrorUpdate"), CultureHelper.GetCurrentCultureResourceValueByName("Tag"));
+                        return result;
+                    }
+                }
+
                 updateTag.Name = model.Name;
                 updateTag.IsActive = model.IsActive;
                 updateTag.MainTag = updateTagMainTag;
@@ -553,10 +564,10 @@ namespace Ghost.Service.Common
                     .Where(p => p.IsDeleted.Equals(false) && p.IsActive.Equals(true))
                     .ToList();
 
-                // The owner set is cleared and committed before the new set is added, so the final
-                // owners are exactly the non-zero ids in selectedIds.
+                // The owner set is cleared and saved with the new set by the one commit below, so
+                // the final owners are exactly the non-zero ids in selectedIds, and a failure
+                // leaves the previous owners.
                 tag.Users.Clear();
-                _unitOfWork.Commit();
 
                 List<string> ownerNames = new List<string>();
 
@@ -611,6 +622,21 @@ namespace Ghost.Service.Common
                             }
 
                         }
+                    }
+                }
+
+                // With no owner selected the loop above removes no one; dropped owners still
+                // leave the tag's robots and scenarios.
+                if (!selectedIds.Any(x => x != 0))
+                {
+                    foreach (var robot in robotsOfTag)
+                    {
+                        removedUsers.ForEach(users => robot.Owners.Remove(users));
+                    }
+
+                    foreach (var scenario in scenarioOfTag)
+                    {
+                        removedUsers.ForEach(users => scenario.Owners.Remove(users));
                     }
                 }
                 _unitOfWork.Commit();
@@ -705,7 +731,6 @@ namespace Ghost.Service.Common
                 tag.Definitions.Clear();
                 _unitOfWork.Commit();
 
-                // The success flag and message are set only when at least one id was given.
                 if (selectedIds.Length > 0)
                 {
                     foreach (var definitionId in selectedIds)
@@ -716,9 +741,9 @@ namespace Ghost.Service.Common
                     }
 
                     _unitOfWork.Commit();
-                    result.Message = string.Format(CultureHelper.GetCurrentCultureResourceValueByName("GetSuccessAll"), CultureHelper.GetCurrentCultureResourceValueByName("Roles"));
-                    result.Success = true;
                 }
+                result.Message = string.Format(CultureHelper.GetCurrentCultureResourceValueByName("GetSuccessAll"), CultureHelper.GetCurrentCultureResourceValueByName("Roles"));
+                result.Success = true;
 
             }
             catch (Exception ex)

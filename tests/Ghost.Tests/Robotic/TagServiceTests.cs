@@ -49,6 +49,25 @@ namespace Ghost.Tests.Robotic
         }
 
         [Fact]
+        public void Update_RefusesTheTagItselfOrADescendantAsParent()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var tags = scope.Resolve<ITagService>();
+                int parent = Insert(tags, "Region");
+                int child = Insert(tags, "City", parent);
+
+                var own = tags.Update(new TagUpdateModel { Id = parent, Name = "Region", IsActive = true, MainTagId = parent });
+                var descendant = tags.Update(new TagUpdateModel { Id = parent, Name = "Region", IsActive = true, MainTagId = child });
+                Assert.Equal((false, false, "Etiket güncellenirken hata oluştu."), (own.Success, descendant.Success, descendant.Message));
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                Assert.Equal(0, scope.Resolve<ITagService>().GetTags(1).Data.Single(t => t.Name == "Region").MainTag.Id);
+            }
+        }
+
+        [Fact]
         public void Relations_LinkRobotsScenariosAndDefinitions()
         {
             using (var scope = _fixture.BeginScope())
@@ -72,6 +91,9 @@ namespace Ghost.Tests.Robotic
                 Assert.Equal("OpsFlow", tags.GetScenariosList(id).Data.RelatedScenarios.Single().Name);
                 Assert.Equal("OpsUrl", tags.GetDefinitionList(id).Data.RelatedDefinitions.Single().Name);
                 Assert.Equal(robot.Id + ",", tags.GetTag(id).Data.RobotIds);
+
+                Assert.True(tags.UpdateDefinitions(id, new int[0]).Success);
+                Assert.Empty(tags.GetDefinitionList(id).Data.RelatedDefinitions);
             }
         }
 
@@ -105,6 +127,18 @@ namespace Ghost.Tests.Robotic
                 Assert.Equal(secondId, scope.Resolve<ITagService>().GetOwnerList(id).Data.Owners.Single().Id);
                 Assert.Equal(new[] { secondId }, scope.Resolve<IRobotRepository>().First(r => r.Id == robotId).Owners.Select(u => u.Id));
                 Assert.Empty(scope.Resolve<IScenarioRepository>().First(s => s.Id == scenarioId).Owners);
+                Assert.False(scope.Resolve<ITagService>().UpdateOwners(id, new[] { firstId, 99999 }, "").Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                // the failed update kept the owner; an empty selection (the form's 0) drops him everywhere
+                Assert.Equal(secondId, scope.Resolve<ITagService>().GetOwnerList(id).Data.Owners.Single().Id);
+                Assert.True(scope.Resolve<ITagService>().UpdateOwners(id, new[] { 0 }, "").Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                Assert.Empty(scope.Resolve<ITagService>().GetOwnerList(id).Data.Owners);
+                Assert.Empty(scope.Resolve<IRobotRepository>().First(r => r.Id == robotId).Owners);
             }
         }
 
