@@ -326,6 +326,12 @@ namespace Ghost.Service.Work
                 robot = _robotRepository.GetQueryable().Include(x => x.Owners).Where(x => x.Id == model.ProcessingRobotId && !x.IsDeleted && x.IsActive).FirstOrDefault();
             }
             var queueData = _queueDataRepository.GetAll().Where(x => x.Name == model.QueueName && x.IsActive && !x.IsDeleted).FirstOrDefault();
+            if (queueData == null)
+            {
+                result.Success = false;
+                result.Message = String.Format(CultureHelper.GetCurrentCultureResourceValueByName("GetNotFound"), CultureHelper.GetCurrentCultureResourceValueByName("QueueData"));
+                return result;
+            }
             var user = _userRepository.GetAll().Where(x => x.Id == _workContext.CurrentUser.UserId).FirstOrDefault();
 
             // This method and CollectionAddQueueItem also treat a null item collection as empty
@@ -593,6 +599,12 @@ namespace Ghost.Service.Work
             Result result = new Result();
             string robotInfo = "";
             var queueData = _queueDataRepository.GetAll().Where(x => x.Name == itemModel.FirstOrDefault().QueueName && !x.IsDeleted && x.IsActive).FirstOrDefault();
+            if (queueData == null)
+            {
+                result.Success = false;
+                result.Message = String.Format(CultureHelper.GetCurrentCultureResourceValueByName("GetNotFound"), CultureHelper.GetCurrentCultureResourceValueByName("QueueData"));
+                return result;
+            }
 
             var user = _userRepository.GetAll().Where(x => x.Id == _workContext.CurrentUser.UserId).FirstOrDefault();
 
@@ -672,6 +684,12 @@ namespace Ghost.Service.Work
 
             }
             var queueData = _queueDataRepository.GetAll().Where(x => x.Name == queueName && !x.IsDeleted && x.IsActive).FirstOrDefault();
+            if (queueData == null)
+            {
+                result.Success = false;
+                result.Message = String.Format(CultureHelper.GetCurrentCultureResourceValueByName("GetNotFound"), CultureHelper.GetCurrentCultureResourceValueByName("QueueData"));
+                return result;
+            }
             // The row number is parsed as Int16, so a row number above 32767 throws before the try
             // block. If no item has that row number, queueItem is null and the first assignment in
             // the try fails.
@@ -735,9 +753,12 @@ namespace Ghost.Service.Work
             {
                 // Only the in-memory item gets the exception message. No Commit follows here, so
                 // the message is saved only if a later commit on the same unit of work picks it
-                // up.
-                queueItem.ErrorMessage = e.Message;
-                _queueDataItemRepository.Update(queueItem);
+                // up. An unknown row number leaves no item to mark.
+                if (queueItem != null)
+                {
+                    queueItem.ErrorMessage = e.Message;
+                    _queueDataItemRepository.Update(queueItem);
+                }
 
                 result.Success = false;
                 result.Message = (e.Message);

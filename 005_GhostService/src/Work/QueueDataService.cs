@@ -249,7 +249,15 @@ namespace Ghost.Service.Work
             try
             {
                 var queueData = _queueDataRepository.Single(p => p.Id.Equals(model.ID) && p.IsDeleted == false && p.IsActive == true);
-                var tag = _tagRepository.GetAll().Where(x => x.Id == model.TagId && !x.IsDeleted && x.IsActive);
+                // As in Create, the queue goes only to a tag of the current user.
+                var tag = _userRepository.GetAll().FirstOrDefault(x => x.Id == _workContext.CurrentUser.UserId).Tags.Where(x => x.Id == model.TagId && !x.IsDeleted && x.IsActive);
+
+                if (!tag.Any())
+                {
+                    result.Success = false;
+                    result.Message = string.Format(CultureHelper.GetCurrentCultureResourceValueByName("TagPermissionError"));
+                    return result;
+                }
 
                 queueData.Name = model.QueueName;
                 queueData.Description = model.Description;
@@ -329,7 +337,7 @@ namespace Ghost.Service.Work
                     }
                 }
 
-                var robotsInTag = queue.Tags.FirstOrDefault().Robots.ToList();
+                var robotsInTag = queue.Tags.FirstOrDefault().Robots.Where(x => !x.IsDeleted).ToList();
                 foreach (var tagRob in robotsInTag)
                 {
                     if (!relatedRobots.Any(x => x.Id.Equals(tagRob.Id)))
@@ -453,9 +461,9 @@ namespace Ghost.Service.Work
                 var tag = _queueDataRepository.GetAll().Where(x => x.Id == id && x.IsActive && !x.IsDeleted).FirstOrDefault().Tags
                     .Where(x => !x.IsDeleted).FirstOrDefault();
 
+                // The clear is saved with the new owners by the one commit below, so a failure
+                // leaves the previous owners.
                 tag.Users.Clear();
-
-                _unitOfWork.Commit();
 
                 foreach (var ownerId in selectedIds)
                 {

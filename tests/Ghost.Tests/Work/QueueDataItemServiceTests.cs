@@ -158,6 +158,20 @@ namespace Ghost.Tests.Work
         }
 
         [Fact]
+        public void UnknownQueueOrRow_GivesAFailedResult()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                _fixture.NewQueue(scope, "Known");
+                var items = scope.Resolve<IQueueDataItemService>();
+                Assert.False(items.AddDataItem(new QueueDataItemCreateModel { QueueName = "Unknown", ColumnName = "No;Amount", ColumnValues = "1;10" }).Success);
+                Assert.False(items.CollectionAddQueueItem(new List<QueueDataItemListModel> { new QueueDataItemListModel { QueueName = "Unknown", Row = "1;10" } }).Success);
+                Assert.False(items.SetTransactionStatus("Unknown", "1", "Success", "", "0").Success);
+                Assert.False(items.SetTransactionStatus("Known", "7", "Success", "", "0").Success);
+            }
+        }
+
+        [Fact]
         public void Items_AreDeletedOneByRowsOrAll_DeletedAndFailedItemsAreLeftAlone()
         {
             using (var scope = _fixture.BeginScope())

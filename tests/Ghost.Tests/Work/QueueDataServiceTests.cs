@@ -44,6 +44,26 @@ namespace Ghost.Tests.Work
         }
 
         [Fact]
+        public void Update_IsRefusedForATagTheUserLacks()
+        {
+            int id;
+            using (var scope = _fixture.BeginScope())
+            {
+                id = _fixture.NewQueue(scope, "Moved");
+                var other = new Ghost.Entity.Common.Tag { Name = "Other" };
+                scope.Resolve<Ghost.Repository.Common.ITagRepository>().Add(other);
+                scope.Resolve<IUnitOfWork>().Commit();
+                var model = scope.Resolve<IQueueDataService>().Get(id).Data;
+                model.TagId = other.Id;
+                Assert.False(scope.Resolve<IQueueDataService>().Update(model).Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                Assert.Equal(_fixture.TagId, scope.Resolve<IQueueDataService>().Get(id).Data.TagId);
+            }
+        }
+
+        [Fact]
         public void Create_IsRefused_WithoutTag_ForATagTheUserLacks_AndForATakenName()
         {
             using (var scope = _fixture.BeginScope())
@@ -98,6 +118,20 @@ namespace Ghost.Tests.Work
                 var owners = scope.Resolve<IQueueDataService>().GetOwnerList(id).Data;
                 Assert.Equal(new[] { "admin", "clerk" }, owners.Owners.Select(u => u.UserName).OrderBy(n => n));
                 Assert.DoesNotContain(owners.Users, u => u.UserName == "clerk");
+                Assert.False(scope.Resolve<IQueueDataService>().UpdateOwners(id, new[] { 1, 99999 }).Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                // the failed update kept the owners; a deleted robot of the tag is left out of the lists
+                var service = scope.Resolve<IQueueDataService>();
+                Assert.Equal(2, service.GetOwnerList(id).Data.Owners.Count);
+                var gone = new Ghost.Entity.Robotic.Robot { Name = "R3", Machine = "M3", IsDeleted = true };
+                scope.Resolve<IRobotRepository>().Add(gone);
+                scope.Resolve<IUnitOfWork>().Commit();
+                Assert.True(service.UpdateRelatedRobots(id, new[] { _fixture.RobotId, gone.Id }).Success);
+                var robots = service.GetRobotList(id);
+                Assert.True(robots.Success, robots.Message);
+                Assert.Equal(new[] { "R1" }, robots.Data.RelatedRobots.Select(r => r.Name));
             }
         }
 
