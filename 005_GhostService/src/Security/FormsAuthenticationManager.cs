@@ -71,7 +71,7 @@ namespace Ghost.Service.Security
             }
             else
             {
-                passwordVerified = BCrypt.Net.BCrypt.Verify(password, _user.Password);
+                passwordVerified = _user.Password != null && BCrypt.Net.BCrypt.Verify(password, _user.Password);
             }
 
 

@@ -34,7 +34,7 @@ namespace Ghost.Tests.Membership
             _web = web.Host;
         }
 
-        private string CreateUser(string userName = null, bool isLdapLogin = false)
+        private string CreateUser(string userName = null, bool isLdapLogin = false, string password = "Secret#1")
         {
             userName = userName ?? "u" + Guid.NewGuid().ToString("N").Substring(0, 8);
             using (var scope = _fixture.BeginScope())
@@ -42,7 +42,7 @@ namespace Ghost.Tests.Membership
                 Assert.True(scope.Resolve<IUserService>().Create(new UserCreateModel
                 {
                     FirstName = "Jane", LastName = "Doe", UserName = userName, EmailAddress = Guid.NewGuid().ToString("N") + "@ghost.test",
-                    Password = "Secret#1", IsLdapLogin = isLdapLogin, SendInvitation = false, SelectedRoleIds = new[] { 1 }
+                    Password = password, IsLdapLogin = isLdapLogin, SendInvitation = false, SelectedRoleIds = new[] { 1 }
                 }).Success);
             }
             return userName;
@@ -89,13 +89,15 @@ namespace Ghost.Tests.Membership
         }
 
         [Fact]
-        public void SignIn_FailsForWrongPasswordAndUnknownUser()
+        public void SignIn_FailsForWrongPasswordUnknownUserAndUserWithoutPassword()
         {
-            string userName = CreateUser();
+            string userName = CreateUser(), invited = CreateUser(password: null);
 
             Assert.Equal("False", _web.SignIn(false, _fixture.TenantName, userName, "wrong")[0]);
             Assert.Equal("False", _web.SignIn(false, _fixture.TenantName, "nobody", "Secret#1")[0]);
             Assert.Equal(new[] { "False", "", "", "", "" }, _web.SignIn(true, _fixture.TenantName, userName, "wrong"));
+            Assert.Equal("False", _web.SignIn(false, _fixture.TenantName, invited, "Secret#1")[0]);
+            Assert.Equal(new[] { "False", "", "", "", "" }, _web.SignIn(true, _fixture.TenantName, invited, "Secret#1"));
             using (var scope = _fixture.BeginScope())
             {
                 Assert.Null(scope.Resolve<IUserService>().GetByName(userName).Data.LastLoginDate);
