@@ -77,6 +77,12 @@ namespace Ghost.Service.Robotic
                 else
                 {
                     methodEntity = _methodRepository.Single(p => p.Name.Equals(model.Name) && !p.IsDeleted);
+                    if (!_workContext.CurrentUser.IsInRole("Admin") && !methodEntity.Owners.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId)))
+                    {
+                        result.Success = false;
+                        result.Message = string.Format(CultureHelper.GetCurrentCultureResourceValueByName("ErrorAuthUpdate"), CultureHelper.GetCurrentCultureResourceValueByName("Method"));
+                        return result;
+                    }
 
                     if (!CheckOldVersion(methodEntity.Name, methodEntity.ActiveVersion))
                     {
@@ -401,7 +407,7 @@ namespace Ghost.Service.Robotic
                 UpdatedUserId = method.UpdatedUserId,
                 UpdatedUser = method.UpdatedUser,
                 UpdatedDate = method.UpdatedDate,
-                IsActive = method.IsActive,
+                IsActive = true,
                 IsDeleted = method.IsDeleted
             };
             return archivedMethod;
@@ -471,7 +477,13 @@ namespace Ghost.Service.Robotic
             try
             {
                 var oldMethod = _archivedMethodRepository.Single(p => p.Id == selectedMethodId && p.IsActive == true);
-                var method = _methodRepository.Single(p => p.Name == oldMethod.Name && p.IsActive == true);
+                var method = _methodRepository.Single(p => p.Name == oldMethod.Name && !p.IsDeleted);
+                if (!_workContext.CurrentUser.IsInRole("Admin") && !method.Owners.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId)))
+                {
+                    result.Success = false;
+                    result.Message = string.Format(CultureHelper.GetCurrentCultureResourceValueByName("ErrorAuthUpdate"), CultureHelper.GetCurrentCultureResourceValueByName("Method"));
+                    return result;
+                }
 
                 if (!CheckOldVersion(method.Name, method.ActiveVersion))
                 {
@@ -509,7 +521,7 @@ namespace Ghost.Service.Robotic
 
             try
             {
-                var query = _methodRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Id == id);
+                var query = _methodRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && ((!isArchived && p.Id == id) || (isArchived && p.OldVersions.Any(o => o.Id == id))));
 
                 if (!_workContext.CurrentUser.IsInRole("Admin"))
                 {

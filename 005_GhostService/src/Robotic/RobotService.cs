@@ -327,6 +327,7 @@ namespace Ghost.Service.Robotic
                 }
 
                 bool isStatus = false;
+                searchText = searchText ?? "";
 
                 if (searchText.ToLower().Contains("aktif"))
                 {
@@ -375,26 +376,25 @@ namespace Ghost.Service.Robotic
                 });
                 List<RobotListModel> response = new List<RobotListModel>();
 
-                try
+                foreach (var robot in allData)
                 {
-                    
-                    foreach (var robot in allData)
+                    try
                     {
                         robot.Status = _redisStore.GetDatabase().StringGet($"robot_status_{robot.Id}_{_tenantManager.GetTenantName()}").HasValue ? _redisStore.GetDatabase().StringGet($"robot_status_{robot.Id}_{_tenantManager.GetTenantName()}").ToString() : "";
                         robot.RunningScenarioId = _redisStore.GetDatabase().StringGet($"robot_scenario_{robot.Id}_{_tenantManager.GetTenantName()}").HasValue ? Int32.Parse(_redisStore.GetDatabase().StringGet($"robot_scenario_{robot.Id}_{_tenantManager.GetTenantName()}")) : 0;
-                        response.Add(robot);
                     }
-                }
-                catch (Exception ex)
-                {
-                    _logManager.Error("Robot statüleri Redis'ten alınırken hata alındı!", ex, "robot status,dashboard,redis");
+                    catch (Exception ex)
+                    {
+                        _logManager.Error("Robot statüleri Redis'ten alınırken hata alındı!", ex, "robot status,dashboard,redis");
+                    }
+                    response.Add(robot);
                 }
 
 
 
                 if (!String.IsNullOrEmpty(searchText) && isStatus)
                 {
-                    response = response.Where(p => p.Status.ToLower().Contains(searchText.ToLower())).ToList();
+                    response = response.Where(p => (p.Status ?? "").ToLower().Contains(searchText.ToLower()) || p.IsActive.ToString().ToLower() == searchText).ToList();
 
                 }
 
@@ -459,7 +459,8 @@ namespace Ghost.Service.Robotic
                     robotResponse.IsActive = robot.IsActive;
                     robotResponse.Domain = robot.Domain;
                     robotResponse.MacAddress = robot.MacAddress;
-                    robotResponse.NtPassword = robot.NtPassword;
+                    // The stored password is not sent back; Update keeps it when the field comes back empty.
+                    robotResponse.NtPassword = "";
                     robotResponse.LicenseKey = robot.LicenseKey;
                     if (robot.Tags != null)
                     {
@@ -837,7 +838,7 @@ namespace Ghost.Service.Robotic
                 }
                 else
                 {
-                    result.Success = true;
+                    result.Success = false;
                     result.Message =
                         string.Format(
                             CultureHelper.GetCurrentCultureResourceValueByName("ErrorTriggeredScenarioMessage"),
@@ -882,7 +883,7 @@ namespace Ghost.Service.Robotic
                     }
                     else
                     {
-                        result.Success = true;
+                        result.Success = false;
                         result.Message = string.Format(
                             CultureHelper.GetCurrentCultureResourceValueByName("ErrorRobotStopped"),
                             robot.Name);
@@ -923,6 +924,7 @@ namespace Ghost.Service.Robotic
                 catch (Exception ex)
                 {
                     _logManager.Error("Robot profil rol kontrolünde hata!", ex, "orchestrator, robot profile");
+                    throw;
                 }
 
                 var robot = robots.FirstOrDefault();
@@ -1574,7 +1576,7 @@ namespace Ghost.Service.Robotic
 
                         if (jobTable.Rows.Count > 0)
                         {
-                            var filteredJobRows = jobTable.AsEnumerable().Where(x => x.Field<string>("Arguments").ContainsAny(robotIdList.Select(id => ":" + id + ",").ToList())).ToList();
+                            var filteredJobRows = jobTable.AsEnumerable().Where(x => x.Field<string>("Arguments").ContainsAny(robotIdList.Select(id => "RobotId\\\":" + id + ",").ToList())).ToList();
                             jobTable = filteredJobRows.Count > 0 ? filteredJobRows.CopyToDataTable() : jobTable.Clone();
                         }
                     }

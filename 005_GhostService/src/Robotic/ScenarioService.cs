@@ -142,6 +142,12 @@ namespace Ghost.Service.Robotic
                 if (!model.IsLocalScenario)
                 {
                     scenario = _scenarioRepository.Single(p => p.Name.Equals(model.Name) && !p.IsDeleted);
+                    if (!_workContext.CurrentUser.IsInRole("Admin") && !scenario.Owners.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId)) && !scenario.Tags.Any(x => x.Users.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId))))
+                    {
+                        result.Success = false;
+                        result.Message = string.Format(CultureHelper.GetCurrentCultureResourceValueByName("ErrorAuthUpdate"), CultureHelper.GetCurrentCultureResourceValueByName("Scenario"));
+                        return result;
+                    }
                     var isActive = scenario.IsActive;
                     if (CheckOldVersion(scenario.Name, scenario.ActiveVersion) == false)
                     {
@@ -463,6 +469,7 @@ namespace Ghost.Service.Robotic
                     query = query.Where(p => p.Tags.Count(x => selectedTagIds.Contains(x.Id)) > 0);
                 }
 
+                searchText = searchText ?? "";
                 if (searchText.ToLower().Contains("aktif"))
                 {
                     searchText = "true";
@@ -852,7 +859,7 @@ namespace Ghost.Service.Robotic
             {
                 var query = _scenarioRepository.GetQueryable()
                     .Include(p => p.Tags)
-                    .Where(p => p.IsDeleted.Equals(false) && p.Id == id);
+                    .Where(p => p.IsDeleted.Equals(false) && ((!isArchived && p.Id == id) || (isArchived && p.OldVersions.Any(o => o.Id == id))));
 
                 if (!_workContext.CurrentUser.IsInRole("Admin"))
                 {
@@ -1036,7 +1043,7 @@ namespace Ghost.Service.Robotic
                     .Select(x => x.Id)
                     .ToList();
 
-                var tagOwnerDataList = _userRepository.GetQueryable().Where(x => x.Tags.Any(p => tagOwnerList.Contains(p.Id))).Select(p => new UserListModel()
+                var tagOwnerDataList = _userRepository.GetQueryable().Where(x => x.IsDeleted.Equals(false) && x.Tags.Any(p => tagOwnerList.Contains(p.Id))).Select(p => new UserListModel()
                 {
                     Id = p.Id,
                     EmailAddress = p.EmailAddress,
@@ -1254,7 +1261,7 @@ namespace Ghost.Service.Robotic
 
                 foreach (var owner in ownerList)
                 {
-                    NotOwner.Remove(NotOwner.Single(p => p.Id == owner.Id));
+                    NotOwner.Remove(NotOwner.SingleOrDefault(p => p.Id == owner.Id));
                 }
 
                 RobotScenarioRelationModel responseModel = new()

@@ -119,6 +119,7 @@ namespace Ghost.Tests.Robotic
                 Assert.Equal($"Invoices;7;{robot.Id};{_fixture.TenantName}", Published(scope, channel, () => result = robots.ServiceTrigger(model)));
                 Assert.True(result.Success);
                 Assert.False(robots.ServiceTrigger(new TriggerScenarioModel { RobotId = -1, TenanatName = _fixture.TenantName, Scenario = "Invoices" }).Success);
+                Assert.False(robots.Trigger(model).Success, "nobody listens on the channel");
             }
             using (var scope = _fixture.BeginScope())
             {
@@ -140,6 +141,7 @@ namespace Ghost.Tests.Robotic
 
                 Assert.Equal($"{robot.Id};{_fixture.TenantName}", message);
                 Assert.Equal("StopBot robotu durduruldu.", result.Message);
+                Assert.False(scope.Resolve<IRobotService>().Stop(robot.Id, _fixture.TenantName).Success, "nobody listens on the channel");
             }
         }
 
@@ -168,12 +170,15 @@ namespace Ghost.Tests.Robotic
             {
                 var robots = scope.Resolve<IRobotService>();
                 var robot = RoboticData.AddRobot(scope, "ListBot");
+                robot.NtPassword = "secret";
+                scope.Resolve<IUnitOfWork>().Commit();
                 var model = robots.Get(robot.Id).Data;
+                Assert.True(string.IsNullOrEmpty(model.NtPassword));
                 model.Name = "ListBot2";
                 model.WorkingThreshold = -5;
                 Assert.True(robots.Update(model).Success);
 
-                Assert.Equal(0, robots.Get(robot.Id).Data.WorkingThreshold);
+                Assert.Equal((0, "secret"), (robots.Get(robot.Id).Data.WorkingThreshold, robot.NtPassword));
                 Assert.Equal(RobotType.Rpa, robots.GetRobotType(robot.Id).Data);
                 Assert.Contains(robots.GetRobots(1, null).Data, r => r.Name == "ListBot2");
                 Assert.Contains(robots.GetAll().Data, r => r.Name == "ListBot2");
@@ -185,6 +190,27 @@ namespace Ghost.Tests.Robotic
                 Assert.True(robots.Delete(robot.Id).Success);
                 Assert.False(robots.Get(robot.Id).Success);
                 Assert.DoesNotContain(robots.GetRobotNamesOnly().Data, r => r.Id == robot.Id);
+            }
+        }
+
+        [Fact]
+        public void Paging_TakesNoSearchText_TheActiveState_AndRobotsPastABadCacheValue()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var robots = scope.Resolve<IRobotService>();
+                var (active, passive) = (RoboticData.AddRobot(scope, "PageBotA"), RoboticData.AddRobot(scope, "PageBotB"));
+                passive.IsActive = false;
+                scope.Resolve<IUnitOfWork>().Commit();
+                var redis = scope.Resolve<IRedisStore>().GetDatabase();
+                redis.StringSet($"robot_scenario_{active.Id}_{_fixture.TenantName}", "none", TimeSpan.FromMinutes(1));
+                Func<string, IEnumerable<int>> page = text => robots.GetRobotsWithPagination(1, 1000, text, null).Data.Items.Select(r => r.Id);
+
+                Assert.True(robots.GetRobotsWithPagination(1, 10, null, null).Success);
+                Assert.Equal(new[] { active.Id, passive.Id }, page("pagebot").OrderBy(i => i));
+                Assert.Contains(active.Id, page("aktif"));
+                Assert.DoesNotContain(active.Id, page("pasif"));
+                Assert.Contains(passive.Id, page("pasif"));
             }
         }
 
@@ -283,6 +309,10 @@ namespace Ghost.Tests.Robotic
             {
                 robotId = RoboticData.AddRobot(scope, "GuardedBot").Id;
                 strangerId = RoboticData.AddUser(scope, "robotstranger").Id;
+            }
+            using (var scope = Ghost.IoC.AutofacBootstrapper.BeginScope(_fixture.TenantName))
+            {
+                Assert.False(scope.Resolve<IRobotService>().GetRobotProfile(robotId).Success, "no current user");
             }
             using (var scope = RoboticData.StrangerScope(_fixture, strangerId))
             {
@@ -416,6 +446,12 @@ INSERT INTO Hash ([Key], Field, [Value]) VALUES ('recurring-job:' || @Id, 'Cron'
                 var all = scope.Resolve<IRobotService>().GetJobCalendarList(-1).Data.Select(j => j.title).ToList();
                 Assert.Superset(new HashSet<string> { $"\\\"RobotId:-{a.Id} Invoice", $"\\\"RobotId:-{b.Id} Payroll", $"RobotId:{a.Id}-Invoice-TenantName:{_fixture.TenantName}{cron}", $"RobotId:{b.Id}-Payroll-TenantName:{_fixture.TenantName}{cron}" }, new HashSet<string>(all));
                 Assert.DoesNotContain(all, t => t.Contains("Foreign"));
+
+                // a job of the other robot whose trigger id is the owned robot's id
+                using (var ado = new AdoHelper(ConnectionStringHelper.GetForGhostOrganizationDatabase()))
+                    ado.ExecNonQuery(@"INSERT INTO Job (StateName, InvocationData, Arguments) VALUES ('Scheduled', '{""Type"":""TriggerJob"",""Method"":""Trigger""}', @Arguments);
+INSERT INTO State (JobId, Data) VALUES (last_insert_rowid(), '{""EnqueueAt"":""2030-01-15T06:00:00.0000000Z""}')",
+                        "@Arguments", $"[\"{{\\\"TenanatName\\\":\\\"{_fixture.TenantName}\\\",\\\"RobotId\\\":{b.Id},\\\"Scenario\\\":\\\"Payroll\\\",\\\"TriggerId\\\":{a.Id},\\\"RobotName\\\":\\\"JobBotB\\\"}}\"]");
 
                 using (var ownerScope = RoboticData.StrangerScope(_fixture, owner.Id))
                 {

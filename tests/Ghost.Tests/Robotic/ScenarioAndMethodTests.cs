@@ -127,6 +127,7 @@ namespace Ghost.Tests.Robotic
                 Assert.Equal((0d, tag.Id, "Url"), (saved.Price, saved.TagIds.Single(), saved.ScenarioExternalDatas.Single().Name));
                 Assert.Contains(scenarios.GetScenarios(1, null, new List<int?> { tag.Id }).Data, s => s.Id == id);
                 Assert.Single(scenarios.GetScenariosWithPagination(1, 10, "orders2", null, null).Data.Items);
+                Assert.True(scenarios.GetScenariosWithPagination(1, 10, null, null, null).Success);
                 Assert.Contains(scenarios.GetAll().Data, s => s.Id == id);
                 Assert.Equal($"({id}) Orders2", scenarios.GetScenariosDictionary().Data[id.ToString()]);
 
@@ -155,6 +156,15 @@ namespace Ghost.Tests.Robotic
 
                 Assert.True(scenarios.UpdateRobotOwners(id, new[] { robot.Id }).Success);
                 Assert.Equal("ShipBot", scenarios.GetRobotOwnerList(id).Data.OwnerRobots.Single().Name);
+                robot.IsActive = false;
+                var tag = new Ghost.Entity.Common.Tag { Name = "Shipping", IsActive = true };
+                tag.Users.Add(RoboticData.AddUser(scope, "goneshipper"));
+                tag.Users.Single().IsDeleted = true;
+                tag.Scenarios.Add(scope.Resolve<Ghost.Repository.Robotic.IScenarioRepository>().First(s => s.Id == id));
+                scope.Resolve<Ghost.Repository.Common.ITagRepository>().Add(tag);
+                scope.Resolve<IUnitOfWork>().Commit();
+                Assert.Equal("ShipBot", scenarios.GetRobotOwnerList(id).Data.OwnerRobots.Single().Name);
+                Assert.True(scenarios.GetOwnerListForOrchestrator(id).Success);
                 Assert.Equal(id, scenarios.GetScenariosForRobot(robot.Id, false).Data.Single().Id);
                 Assert.Equal(id, scenarios.GetScenariosForRobots(robot.Id + ",", false).Data.Single().Id);
                 Assert.Equal(id, scenarios.GetScenarioNamesByRobot(robot.Id).Data.Single().Id);
@@ -225,12 +235,35 @@ namespace Ghost.Tests.Robotic
                 var scenarios = scope.Resolve<IScenarioService>();
 
                 var result = scenarios.Create(new ScenarioCreateModel { Name = "Guarded", Content = Flow(scope, "x"), IsLocalScenario = true, Override = true });
+                Assert.False(scenarios.Create(new ScenarioCreateModel { Name = "Guarded", Content = Flow(scope, "x") }).Success);
 
                 Assert.Equal("There is another scenario with the entered name. You don't have to permission for this process!", result.Message);
                 Assert.False(scenarios.Get(id).Success);
                 Assert.False(scenarios.Update(new ScenarioUpdateModel { Id = id, Name = "Taken", ScenarioExternalDatas = new List<Ghost.Model.Robotic.Scenario.ScenarioExternalDataModel>() }).Success);
                 Assert.False(scenarios.Delete(id).Success);
                 Assert.False(scenarios.GetNodeModel(id, false).Success);
+            }
+        }
+
+        [Fact]
+        public void ArchivedFlows_OpenForTheScenariosOwner()
+        {
+            int id, ownerId;
+            int[] archived;
+            using (var scope = _fixture.BeginScope())
+            {
+                var scenarios = scope.Resolve<IScenarioService>();
+                id = Publish(scope, "Archived");
+                for (int v = 2; v <= 3; v++)
+                    Assert.True(scenarios.Create(new ScenarioCreateModel { Name = "Archived", Description = "v" + v, Content = Flow(scope, "v" + v), IsLocalScenario = true, Override = true }).Success);
+                ownerId = RoboticData.AddUser(scope, "archiveowner").Id;
+                Assert.True(scenarios.UpdateOwners(id, new[] { 1, ownerId }, "").Success);
+                archived = scenarios.GetArchivedScenarios(1, id).Data.Select(a => a.Id).ToArray();
+            }
+            using (var scope = RoboticData.StrangerScope(_fixture, ownerId))
+            {
+                Assert.Equal(2, archived.Length);
+                Assert.All(archived, a => Assert.True(scope.Resolve<IScenarioService>().GetNodeModel(a, true).Success));
             }
         }
 
@@ -282,6 +315,42 @@ namespace Ghost.Tests.Robotic
 
                 Assert.True(methods.Delete(id).Success);
                 Assert.False(methods.Get(id).Success);
+            }
+        }
+
+        [Fact]
+        public void InactiveMethod_IsRestoredAndItsArchiveOpenedByTheOwner_ButNotByAStranger()
+        {
+            int id, ownerId, strangerId;
+            int[] archived;
+            using (var scope = _fixture.BeginScope())
+            {
+                var methods = scope.Resolve<IMethodService>();
+                Assert.True(methods.Create(new MethodCreateModel { Name = "Archive", Description = "v1", Content = Flow(scope, "m1"), IsNewMethod = true }).Success);
+                id = methods.GetMethodsWithPagination(1, 10, "archive").Data.Items.Single().Id;
+                for (int v = 2; v <= 3; v++)
+                    Assert.True(methods.Create(new MethodCreateModel { Name = "Archive", Description = "v" + v, Content = Flow(scope, "m" + v) }).Success);
+                (ownerId, strangerId) = (RoboticData.AddUser(scope, "methodarchiver").Id, RoboticData.AddUser(scope, "methodstranger").Id);
+                Assert.True(methods.UpdateOwners(id, new[] { 1, ownerId }).Success);
+                archived = methods.GetArchivedMethods(1, id).Data.Select(a => a.Id).ToArray();
+                Assert.Equal(2, archived.Length);
+            }
+            using (var scope = RoboticData.StrangerScope(_fixture, strangerId))
+            {
+                var methods = scope.Resolve<IMethodService>();
+                Assert.False(methods.Create(new MethodCreateModel { Name = "Archive", Description = "x", Content = Flow(scope, "x") }).Success);
+                Assert.False(methods.UpdateActiveMethod(archived[0]).Success);
+            }
+            using (var scope = RoboticData.StrangerScope(_fixture, ownerId))
+            {
+                var methods = scope.Resolve<IMethodService>();
+                Assert.All(archived, a => Assert.True(methods.GetNodeModel(a, true).Success));
+                Assert.True(methods.UpdateActiveMethod(archived[0]).Success);
+            }
+            using (var scope = _fixture.BeginScope())
+            {
+                var method = scope.Resolve<IMethodService>().Get(id).Data;
+                Assert.Equal((false, "v3"), (method.IsActive, method.Description));
             }
         }
     }
