@@ -817,6 +817,12 @@ namespace Ghost.Service.Robotic
             {
                 var oldScenario = _archivedScenarioRepository.Single(p => p.Id == selectedScenarioId);
                 var scenario = _scenarioRepository.Single(p => p.Name == oldScenario.Name && !p.IsDeleted);
+                if (!_workContext.CurrentUser.IsInRole("Admin") && !scenario.Owners.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId)) && !scenario.Tags.Any(x => x.Users.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId))))
+                {
+                    result.Success = false;
+                    result.Message = string.Format(CultureHelper.GetCurrentCultureResourceValueByName("ErrorAuthUpdate"), CultureHelper.GetCurrentCultureResourceValueByName("Scenario"));
+                    return result;
+                }
 
                 if (CheckOldVersion(scenario.Name, scenario.ActiveVersion) == false)
                 {

@@ -224,11 +224,13 @@ namespace Ghost.Tests.Robotic
         [Fact]
         public void Stranger_CannotPublishOverOrOpenSomeoneElsesScenario()
         {
-            int id, strangerId;
+            int id, strangerId, archivedId;
             using (var scope = _fixture.BeginScope())
             {
                 id = Publish(scope, "Guarded");
                 strangerId = RoboticData.AddUser(scope, "scenariostranger").Id;
+                Assert.True(scope.Resolve<IScenarioService>().Create(new ScenarioCreateModel { Name = "Guarded", Content = Flow(scope, "v2"), IsLocalScenario = true, Override = true }).Success);
+                archivedId = scope.Resolve<IScenarioService>().GetArchivedScenarios(1, id).Data.Single().Id;
             }
             using (var scope = RoboticData.StrangerScope(_fixture, strangerId))
             {
@@ -242,6 +244,7 @@ namespace Ghost.Tests.Robotic
                 Assert.False(scenarios.Update(new ScenarioUpdateModel { Id = id, Name = "Taken", ScenarioExternalDatas = new List<Ghost.Model.Robotic.Scenario.ScenarioExternalDataModel>() }).Success);
                 Assert.False(scenarios.Delete(id).Success);
                 Assert.False(scenarios.GetNodeModel(id, false).Success);
+                Assert.False(scenarios.UpdateActiveScenario(archivedId).Success);
             }
         }
 
