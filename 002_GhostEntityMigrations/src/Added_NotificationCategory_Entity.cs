@@ -17,11 +17,11 @@ namespace Ghost.Entity.Migrations
                         CreatorUserId = c.Int(),
                         CreatorUserName = c.String(),
                         CreationTime = c.DateTime(),
-                        LastModifierUserId = c.Boolean(nullable: false),
+                        LastModifierUserId = c.Int(),
                         IsActive = c.Boolean(nullable: false),
-                        DeleterUserId = c.Int(nullable: false),
-                        DeleterUserName = c.String(nullable: false),
-                        DeletionTime = c.DateTime(nullable: false),
+                        DeleterUserId = c.Int(),
+                        DeleterUserName = c.String(),
+                        DeletionTime = c.DateTime(),
                     })
                 .PrimaryKey(t => t.Id);
             

@@ -156,8 +156,9 @@ namespace Ghost.Entity.Migrations
             // dmy read any date passed as a string with the day before the month.
             void AddReports()
             {
-                // Returns one row per robot, tag and scenario for robots that carry a selected
-                // tag. @SelectedTags is compared as text with LIKE against each tag id. Run and
+                // Returns one row per robot and scenario for robots that carry a selected tag.
+                // @SelectedTags is compared as text with LIKE against each tag id between commas,
+                // so 12 does not select tags 1 and 2. Run and
                 // error counts come from transactions inserted between @StartDate and @EndDate,
                 // but a robot is kept only when its LastRunTime also falls in that range. Success
                 // rate example: 20 runs with 3 errors give 100 × 17 / 20 = 85.00. A robot with no
@@ -178,8 +179,8 @@ CAST(100*(CONVERT(Decimal, NumberOfRun-NumberOfError)/ISNULL(CONVERT(decimal, Nu
 RobotDurum as [Robot Durumu], totalRunTime as [Toplam Çalışma Süresi(dk)] FROM
 (
         SELECT R.Id, R.Name, R.Description,R.LastRunTime,(CASE R.IsActive WHEN 1 THEN 'Aktif' ELSE 'Pasif' END) AS RobotDurum FROM Robots R (NOLOCK)
-         INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id 
-		 INNER JOIN Tags T (NOLOCK) ON T.Id  = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+         WHERE EXISTS (SELECT 1 FROM TagRobots as TR 
+		 INNER JOIN Tags T (NOLOCK) ON T.Id  = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
   ) AS R
 LEFT JOIN
 (
@@ -190,8 +191,8 @@ LEFT JOIN
  ELSE 0 END)*1.0/60) AS decimal(10,2)) AS totalRunTime
         from RobotScenarioTransactions RST (nolock)
         INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id AND RST.InsertedDate Between @StartDate AND @EndDate 
-		INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-        INNER JOIN Tags T (NOLOCK) ON T.Id  = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+		WHERE EXISTS (SELECT 1 FROM TagRobots as TR
+        INNER JOIN Tags T (NOLOCK) ON T.Id  = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
         GROUP BY R.[Name], RST.Scenario_Id , R.Id
 ) AS RESULTS ON RESULTS.ID = R.Id
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id
@@ -238,8 +239,8 @@ INNER JOIN
         (Select IsActive from Scenarios as s where s.Id=RST.Scenario_Id ) AS SenaryoDurumu, R.Name as [RobotAdı], R.Id as [RobotId]
         from RobotScenarioTransactions RST (nolock)
         INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id  AND RST.InsertedDate Between @StartDate AND @EndDate 
-        INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id 
-        INNER JOIN Tags T (NOLOCK) ON T.Id  = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+        WHERE EXISTS (SELECT 1 FROM TagRobots as TR 
+        INNER JOIN Tags T (NOLOCK) ON T.Id  = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
         GROUP BY  RST.Scenario_Id,R.IsActive, R.Name, R.Id
 ) AS RESULTS
 ON S.Id = RESULTS.Scenario_Id",
@@ -542,8 +543,8 @@ DROP TABLE #TAG_LIST",
                     Path = PathType.Portal
 
                 });
-                // Tag-filtered error count for the same window. A run qualifies through its
-                // robot's tags, matched by LIKE on the tag id text within @SelectedTags.
+                // Tag-filtered error count for the same window. A run qualifies once through its
+                // robot's tags, matched by LIKE on the tag id text between commas in @SelectedTags.
                 context.Reports.Add(new Report()
                 {
                     Name = "TotalErrorCountLast30DaysWithTags",
@@ -552,8 +553,8 @@ DROP TABLE #TAG_LIST",
                     Query = @"SELECT SUM(CASE IsError WHEN 1 THEN 1 ELSE 0 END) 
 FROM [RobotScenarioTransactions] RST
 INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id
-INNER JOIN TagRobots TR ON TR.Robot_Id=R.Id
-INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND  @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+AND EXISTS (SELECT 1 FROM TagRobots TR
+INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND  ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 WHERE StartDate >= DATEADD(month,-1,GETDATE())",
                     UpdatedUserId = 1,
                     UpdatedUser = "USR00000001 (Jane Doe)",
@@ -576,8 +577,8 @@ WHERE StartDate >= DATEADD(month,-1,GETDATE())",
                     Query = @"SELECT SUM(SuccessProcessCount) 
 FROM [RobotScenarioTransactions] RST
 INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id
-INNER JOIN TagRobots TR ON TR.Robot_Id=R.Id
-INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND  @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+AND EXISTS (SELECT 1 FROM TagRobots TR
+INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND  ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 WHERE StartDate >= DATEADD(month,-1,GETDATE())",
                     UpdatedUserId = 1,
                     UpdatedUser = "USR00000001 (Jane Doe)",
@@ -602,8 +603,8 @@ WHERE StartDate >= DATEADD(month,-1,GETDATE())",
                     Query = @"SELECT COUNT(*)
 FROM [RobotScenarioTransactions] RST
 INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id
-INNER JOIN TagRobots TR ON TR.Robot_Id=R.Id
-INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND  @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+AND EXISTS (SELECT 1 FROM TagRobots TR
+INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND  ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 WHERE StartDate >= DATEADD(month,-1,GETDATE())",
                     UpdatedUserId = 1,
                     UpdatedUser = "USR00000001 (Jane Doe)",
@@ -636,8 +637,8 @@ WHERE StartDate >= DATEADD(month,-1,GETDATE())",
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%' 
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%') 
 ) AS R
 LEFT JOIN
 (
@@ -646,8 +647,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -12, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -11, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -659,8 +660,8 @@ SELECT SUM(S.Price*(NumberOfRun-NumberOfError)) AS SUM1 FROM
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%' 
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%') 
 ) AS R
 LEFT JOIN
 (
@@ -669,8 +670,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -11, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -10, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -682,8 +683,8 @@ SELECT SUM(S.Price*(NumberOfRun-NumberOfError)) AS SUM1 FROM
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%' 
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%') 
 ) AS R
 LEFT JOIN
 (
@@ -692,8 +693,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -10, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -9, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -705,8 +706,8 @@ SELECT SUM(S.Price*(NumberOfRun-NumberOfError)) AS SUM1 FROM
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 ) AS R
 LEFT JOIN
 (
@@ -715,8 +716,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -9, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -8, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -728,8 +729,8 @@ SELECT SUM(S.Price*(NumberOfRun-NumberOfError)) AS SUM1 FROM
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 ) AS R
 LEFT JOIN
 (
@@ -738,8 +739,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -8, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -7, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -751,8 +752,8 @@ SELECT SUM(S.Price*(NumberOfRun-NumberOfError)) AS SUM1 FROM
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 ) AS R
 LEFT JOIN
 (
@@ -761,8 +762,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -7, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -6, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -774,8 +775,8 @@ SELECT SUM(S.Price*(NumberOfRun-NumberOfError)) AS SUM1 FROM
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 ) AS R
 LEFT JOIN
 (
@@ -784,8 +785,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -6, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -5, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -797,8 +798,8 @@ SELECT SUM(S.Price*(NumberOfRun-NumberOfError)) AS SUM1 FROM
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 ) AS R
 LEFT JOIN
 (
@@ -807,8 +808,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -5, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -4, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -820,8 +821,8 @@ SELECT SUM(S.Price*(NumberOfRun-NumberOfError)) AS SUM1 FROM
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 ) AS R
 LEFT JOIN
 (
@@ -830,8 +831,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -4, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -3, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -843,8 +844,8 @@ SELECT SUM(S.Price*(NumberOfRun-NumberOfError)) AS SUM1 FROM
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 ) AS R
 LEFT JOIN
 (
@@ -853,8 +854,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -3, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -2, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -866,8 +867,8 @@ SELECT SUM(S.Price*(NumberOfRun-NumberOfError)) AS SUM1 FROM
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 ) AS R
 LEFT JOIN
 (
@@ -876,8 +877,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -2, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -1, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -889,8 +890,8 @@ SELECT SUM(S.Price*(NumberOfRun-NumberOfError)) AS SUM1 FROM
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 ) AS R
 LEFT JOIN
 (
@@ -899,8 +900,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -1, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, 0, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -912,8 +913,8 @@ SELECT SUM(S.Price*(NumberOfRun-NumberOfError)) AS SUM1 FROM
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 ) AS R
 LEFT JOIN
 (
@@ -922,8 +923,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and YEAR(RST.InsertedDate) = YEAR(GETDATE()) and MONTH(RST.InsertedDate) = MONTH(GETDATE())
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%')
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null",
@@ -940,8 +941,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
                 });
 
                 // Uses the same thirteen-month layout and formula as the tagged version, without a
-                // tag filter. The inner joins to TagRobots and Tags still require the robot to
-                // carry at least one tag, so robots without tags never contribute.
+                // tag filter. The EXISTS over TagRobots and Tags still requires the robot to carry
+                // at least one tag, so robots without tags never contribute.
                 context.Reports.Add(new Report()
                 {
                     Name = "RobotSavingLast12Months",
@@ -952,8 +953,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 ) AS R
 LEFT JOIN
 (
@@ -962,8 +963,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -12, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -11, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -975,8 +976,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 ) AS R
 LEFT JOIN
 (
@@ -985,8 +986,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -11, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -10, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -998,8 +999,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 ) AS R
 LEFT JOIN
 (
@@ -1008,8 +1009,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -10, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -9, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -1021,8 +1022,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 ) AS R
 LEFT JOIN
 (
@@ -1031,8 +1032,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -9, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -8, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -1044,8 +1045,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 ) AS R
 LEFT JOIN
 (
@@ -1054,8 +1055,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -8, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -7, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -1067,8 +1068,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 ) AS R
 LEFT JOIN
 (
@@ -1077,8 +1078,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -7, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -6, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -1090,8 +1091,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 ) AS R
 LEFT JOIN
 (
@@ -1100,8 +1101,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -6, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -5, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -1113,8 +1114,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 ) AS R
 LEFT JOIN
 (
@@ -1123,8 +1124,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -5, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -4, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -1136,8 +1137,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 ) AS R
 LEFT JOIN
 (
@@ -1146,8 +1147,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -4, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -3, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -1159,8 +1160,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 ) AS R
 LEFT JOIN
 (
@@ -1169,8 +1170,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -3, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -2, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -1182,8 +1183,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 ) AS R
 LEFT JOIN
 (
@@ -1192,8 +1193,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -2, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, -1, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -1205,8 +1206,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 ) AS R
 LEFT JOIN
 (
@@ -1215,8 +1216,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and RST.InsertedDate BETWEEN dateadd(MONTH, -1, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0)) and dateadd(MONTH, 0, DATEADD(month, DATEDIFF(month, 0, GETDATE()), 0))
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null
@@ -1228,8 +1229,8 @@ LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not 
 	SELECT R.Name, R.Description,R.LastRunTime FROM Robots R (NOLOCK)
 	INNER JOIN ( SELECT [NAME], MAX(Id) Id FROM Robots (NOLOCK) GROUP BY Name ) AS RMAX 
 	ON RMAX.NAME = R.[NAME] AND R.Id = RMAX.Id  AND R.IsActive = 1 AND IsDeleted = 0
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 ) AS R
 LEFT JOIN
 (
@@ -1238,8 +1239,8 @@ LEFT JOIN
 	SUM(CASE RST.IsError WHEN 1 THEN  1 ELSE 0 END) AS NumberOfError 
 	from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Robots R (NOLOCK) ON R.Id = RST.Robot_Id and YEAR(RST.InsertedDate) = YEAR(GETDATE()) and MONTH(RST.InsertedDate) = MONTH(GETDATE())
-	INNER JOIN TagRobots as TR ON TR.Robot_Id=R.Id
-	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots as TR
+	INNER JOIN Tags T (NOLOCK) ON T.Id = TR.Tag_Id WHERE TR.Robot_Id=R.Id)
 	GROUP BY R.[Name], RST.Scenario_Id 
 ) AS RESULTS ON RESULTS.Name = R.Name
 LEFT JOIN Scenarios S (NOLOCK) ON S.Id = RESULTS.Scenario_Id and S.Price is not null",
@@ -1475,7 +1476,7 @@ AND HFS.[Value] like '%TenantName:' + @TenantName + '%'",
                 // Reads RobotActions of Type 'Error' in range. @ScenarioId 0 covers all scenarios;
                 // both branches must keep the filter in the inner and the outer query. H sums
                 // errors per tag, scenario and day. Each outer row shows its own count and its
-                // share of that total: 2 of 8 gives 25.00. CONVERT to DATE ignores style 108 and
+                // share of its tag's total: 2 of 8 gives 25.00. CONVERT to DATE ignores style 108 and
                 // just drops the time. CONVERT(CHAR(8), x, 108) gives zero-padded hh:mi:ss text,
                 // so MAX returns the latest time in the group.
                 context.Reports.Add(new Report()
@@ -1493,7 +1494,7 @@ INNER JOIN TAGS AS T WITH(NOLOCK) ON T.Id = TR.Tag_Id
 INNER JOIN (select TEMP.EtiketAdi, TEMP.SenaryoId,TEMP.HataAlinanTarih,SUM(TEMP.ilgilihata) totalErrorByDay from (Select TT.Name EtiketAdi, S.Name SenaryoAdi,R.Name RobotSicili,S.Id SenaryoId,CONVERT(DATE,RA.InsertedDate,108) AS HataAlinanTarih, MAX(CONVERT(CHAR(8),RA.InsertedDate,108)) AS HataAlinanSaat,RA.Description AS HataDetayi,Count(*) ilgilihata from RobotActions AS RA WITH(NOLOCK) INNER JOIN Scenarios AS S WITH(NOLOCK) ON S.Id=RA.ScenarioId INNER JOIN Robots AS R WITH(NOLOCK) ON R.Id = RA.Robot_Id 
 INNER JOIN TagRobots AS TR ON TR.Robot_Id=R.Id INNER JOIN Tags AS TT WITH(NOLOCK) ON TT.Id = TR.Tag_Id
  WHERE RA.Type='Error' AND RA.InsertedDate Between @StartDate AND @EndDate group by CONVERT(DATE,RA.InsertedDate,108), ra.Description,s.Name,r.Name,s.Id ,TT.Name ) as TEMP group by TEMP.HataAlinanTarih , TEMP.SenaryoId , TEMP.EtiketAdi) 
-AS H ON H.SenaryoId = S.Id AND H.HataAlinanTarih = CONVERT(DATE,RA.InsertedDate,108) WHERE RA.Type='Error' AND RA.InsertedDate Between @StartDate AND @EndDate group by CONVERT(DATE,RA.InsertedDate,108), ra.Description,s.Name,r.Name,s.Id,H.totalErrorByDay, H.EtiketAdi,S.IsActive
+AS H ON H.SenaryoId = S.Id AND H.HataAlinanTarih = CONVERT(DATE,RA.InsertedDate,108) AND H.EtiketAdi = T.Name WHERE RA.Type='Error' AND RA.InsertedDate Between @StartDate AND @EndDate group by CONVERT(DATE,RA.InsertedDate,108), ra.Description,s.Name,r.Name,s.Id,H.totalErrorByDay, H.EtiketAdi,S.IsActive
 
 ELSE 
 Select H.EtiketAdi [Etiket Adı], S.Name [Senaryo Adı],R.Name [Robot Sicili],S.Id [Senaryo Id], CONVERT(DATE,RA.InsertedDate,108) AS [Hata Alınan Tarih], MAX(CONVERT(CHAR(8),RA.InsertedDate,108)) AS [Hata Alınan Saat],RA.Description AS [Hata Detayı] , Count(*) [İlgili Hata Sayısı], H.totalErrorByDay [Toplam Hata Sayısı], CAST((COUNT(*)) * 100 / h.totalErrorByDay as decimal(10,2)) [Hata Oranı(%)], (CASE S.IsActive WHEN 1 THEN 'Aktif' ELSE 'Pasif' END) AS [Senaryo Durumu]
@@ -1504,7 +1505,7 @@ INNER JOIN TAGS AS T WITH(NOLOCK) ON T.Id = TR.Tag_Id
 INNER JOIN (select TEMP.EtiketAdi, TEMP.SenaryoId,TEMP.HataAlinanTarih,SUM(TEMP.ilgilihata) totalErrorByDay from (Select TT.Name EtiketAdi, S.Name SenaryoAdi,R.Name RobotSicili,S.Id SenaryoId,CONVERT(DATE,RA.InsertedDate,108) AS HataAlinanTarih, MAX(CONVERT(CHAR(8),RA.InsertedDate,108)) AS HataAlinanSaat,RA.Description AS HataDetayi,Count(*) ilgilihata from RobotActions AS RA WITH(NOLOCK) INNER JOIN Scenarios AS S WITH(NOLOCK) ON S.Id=RA.ScenarioId INNER JOIN Robots AS R WITH(NOLOCK) ON R.Id = RA.Robot_Id 
 INNER JOIN TagRobots AS TR ON TR.Robot_Id=R.Id INNER JOIN Tags AS TT WITH(NOLOCK) ON TT.Id = TR.Tag_Id
  WHERE RA.Type='Error' AND RA.InsertedDate Between @StartDate AND @EndDate AND RA.ScenarioId = @ScenarioId group by CONVERT(DATE,RA.InsertedDate,108), ra.Description,s.Name,r.Name,s.Id ,TT.Name ) as TEMP group by TEMP.HataAlinanTarih , TEMP.SenaryoId , TEMP.EtiketAdi) 
-AS H ON H.SenaryoId = S.Id AND H.HataAlinanTarih = CONVERT(DATE,RA.InsertedDate,108) WHERE RA.Type='Error' AND RA.InsertedDate Between @StartDate AND @EndDate AND RA.ScenarioId = @ScenarioId group by CONVERT(DATE,RA.InsertedDate,108), ra.Description,s.Name,r.Name,s.Id,H.totalErrorByDay, H.EtiketAdi,S.IsActive",
+AS H ON H.SenaryoId = S.Id AND H.HataAlinanTarih = CONVERT(DATE,RA.InsertedDate,108) AND H.EtiketAdi = T.Name WHERE RA.Type='Error' AND RA.InsertedDate Between @StartDate AND @EndDate AND RA.ScenarioId = @ScenarioId group by CONVERT(DATE,RA.InsertedDate,108), ra.Description,s.Name,r.Name,s.Id,H.totalErrorByDay, H.EtiketAdi,S.IsActive",
                     UpdatedUserId = 1,
                     UpdatedUser = "USR00000001 (Jane Doe)",
                     UpdatedDate = DateTime.Now,
@@ -1545,7 +1546,7 @@ R.IsActive AS [RobotDurumu]
 FROM RobotScenarioTransactions RST WITH(NOLOCK)
 INNER JOIN Robots R WITH(NOLOCK) ON R.Id = RST.Robot_Id AND RST.InsertedDate Between @StartDate AND @EndDate
 INNER JOIN TagRobots TR ON TR.Robot_Id=R.Id
-INNER JOIN Tags T WITH(NOLOCK) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + CONVERT(VARCHAR(10), TR.Tag_Id) + '%' 
+INNER JOIN Tags T WITH(NOLOCK) ON T.Id = TR.Tag_Id AND ',' + @SelectedTags + ',' like '%,' + CONVERT(VARCHAR(10), TR.Tag_Id) + ',%' 
 INNER JOIN Scenarios S WITH(NOLOCK) ON S.Id = RST.Scenario_Id
 GROUP BY T.Name,S.Id,S.Name,R.Id,R.Name,R.Machine,cast(RST.InsertedDate as date),R.IsActive
 ) AS MAIN
@@ -1597,10 +1598,10 @@ INNER JOIN
         cast(sum(Isnull(R.ExpectedProcessCost,0) * Isnull(SuccessProcessCount,0) * (cast(Isnull(r.ExpectedProcessTime,0) as float)/60) ) as decimal(18,2)) as TotalMoneySaved
         from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Scenarios R (NOLOCK) ON R.Id = RST.Scenario_Id
-	INNER JOIN TagRobots TR on RST.Robot_Id=TR.Robot_Id
-	LEFT JOIN Tags T on T.Id=TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots TR
+	LEFT JOIN Tags T on T.Id=TR.Tag_Id WHERE RST.Robot_Id=TR.Robot_Id AND T.Id IN (SELECT * FROM #TAG_LIST))
    where 
-	RST.InsertedDate Between @StartDate AND @EndDate AND T.Id IN (SELECT * FROM #TAG_LIST)
+	RST.InsertedDate Between @StartDate AND @EndDate
 	GROUP BY RST.Scenario_Id 
 ) AS RESULTS ON S.Id = RESULTS.Scenario_Id
 Select sum(Isnull(tmp.TotalMoneySaved,0)) TotalMoneySaved from #TEMP tmp
@@ -1646,10 +1647,10 @@ SELECT RST.Scenario_Id,
 			sum(R.ExpectedProcessTime * SuccessProcessCount) as TotalTimeSaved
         from RobotScenarioTransactions RST (nolock)
 	INNER JOIN Scenarios R (NOLOCK) ON R.Id = RST.Scenario_Id
-	INNER JOIN TagRobots TR on RST.Robot_Id=TR.Robot_Id
-	LEFT JOIN Tags T on T.Id=TR.Tag_Id
+	AND EXISTS (SELECT 1 FROM TagRobots TR
+	LEFT JOIN Tags T on T.Id=TR.Tag_Id WHERE RST.Robot_Id=TR.Robot_Id AND T.Id IN (SELECT * FROM #TAG_LIST))
    where 
-	RST.InsertedDate Between @StartDate AND @EndDate AND T.Id IN (SELECT * FROM #TAG_LIST)
+	RST.InsertedDate Between @StartDate AND @EndDate
 	GROUP BY RST.Scenario_Id 
 ) AS RESULTS ON S.Id = RESULTS.Scenario_Id
 Select sum(tmp.TotalTimeSaved)/3600.00 TotalTimeSaved from #TEMP tmp
@@ -1691,10 +1692,10 @@ END
 SELECT RST.Robot_Id,sum(DATEDIFF(MINUTE,RST.StartDate,RST.EndDate)) as total
 INTO #TEMP
 FROM [RobotScenarioTransactions] RST 
-INNER JOIN TagRobots TR WITH(NOLOCK) 
-ON TR.Robot_Id = RST.Robot_Id AND RST.InsertedDate Between @StartDate AND @EndDate
+WHERE RST.InsertedDate Between @StartDate AND @EndDate
+AND EXISTS (SELECT 1 FROM TagRobots TR WITH(NOLOCK) 
 INNER JOIN Tags T WITH(NOLOCK) 
-ON T.Id = TR.Tag_Id AND TR.Tag_Id IN (SELECT * FROM #TAG_LIST)
+ON T.Id = TR.Tag_Id AND TR.Tag_Id IN (SELECT * FROM #TAG_LIST) WHERE TR.Robot_Id = RST.Robot_Id)
 group by RST.Robot_Id
 order by Robot_Id
 Select Sum(Total)/60 Producitivity
@@ -1736,10 +1737,10 @@ sum(SuccessProcessCount)/ (case when ExpectedDailyProcessCount<> 0 then Expected
 * @DateDiff else @DateDiff end) * 100 as GoalOfYear
 from RobotScenarioTransactions RST (nolock)
 INNER JOIN Scenarios R (NOLOCK) ON R.Id = RST.Scenario_Id 
-Inner JOIN TagRobots TR on TR.Robot_Id = RST.Robot_Id
-Inner join dbo.Tags T ON TR.Tag_Id = t.Id
+AND EXISTS (SELECT 1 FROM TagRobots TR
+Inner join dbo.Tags T ON TR.Tag_Id = t.Id WHERE TR.Robot_Id = RST.Robot_Id AND T.Id IN (SELECT * FROM #TAG_LIST))
 where 
-RST.InsertedDate Between @StartDate AND @EndDate AND T.Id IN (SELECT * FROM #TAG_LIST)
+RST.InsertedDate Between @StartDate AND @EndDate
 GROUP BY RST.Scenario_Id,ExpectedDailyProcessCount) As Result
 DROP TABLE #TAG_LIST",
                     UpdatedUserId = 1,
@@ -1893,7 +1894,7 @@ SUM ( SuccessProcessCount) as 'Task Sayisi'
 FROM [dbo].[RobotScenarioTransactions] rst WITH(NOLOCK)
 INNER join Robots r WITH(NOLOCK) on r.Id=rst.Robot_Id
 INNER JOIN TagRobots TR ON TR.Robot_Id=r.Id
-left join Tags t  WITH(NOLOCK) on t.Id=TR.Tag_Id and @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%' 
+left join Tags t  WITH(NOLOCK) on t.Id=TR.Tag_Id and ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%' 
 Left join Scenarios s WITH(NOLOCK) on s.Id=rst.Scenario_Id 
 where RST.InsertedDate Between @StartDate AND @EndDate
 group by t.Name , RST.Robot_Id,r.Name, convert ( date,rst.InsertedDate),s.Name,r.IsActive
@@ -1923,8 +1924,8 @@ SELECT R.[Id] as RobotId
 		,U.UserName AS SICIL
         ,U.FirstName+ ' '+U.LastName AS AdSoyad  
 FROM Robots AS R WITH(NOLOCK) 
-INNER JOIN TagRobots TR ON TR.Robot_Id=R.Id 
-INNER JOIN Tags AS T WITH(NOLOCK) ON TR.Tag_Id = T.Id AND @SelectedTags like '%' + CONVERT(VARCHAR(10), TR.Tag_Id) + '%' 
+INNER JOIN (SELECT DISTINCT TR.Robot_Id FROM TagRobots TR 
+INNER JOIN Tags AS T WITH(NOLOCK) ON TR.Tag_Id = T.Id AND ',' + @SelectedTags + ',' like '%,' + CONVERT(VARCHAR(10), TR.Tag_Id) + ',%') AS TR ON TR.Robot_Id=R.Id 
 INNER JOIN RobotUsers AS RU WITH(NOLOCK) ON RU.Robot_Id = R.Id 
 INNER JOIN Users AS U WITH(NOLOCK) ON U.Id = RU.User_Id
 
@@ -1935,8 +1936,8 @@ SELECT R.[Id] as RobotId
 		,U.UserName AS SICIL
         ,U.FirstName+ ' '+U.LastName AS AdSoyad  
 FROM Robots AS R WITH(NOLOCK) 
-INNER JOIN TagRobots TR ON TR.Robot_Id=R.Id 
-INNER JOIN Tags AS T WITH(NOLOCK) ON TR.Tag_Id = T.Id AND @SelectedTags like '%' + CONVERT(VARCHAR(10), TR.Tag_Id) + '%' 
+INNER JOIN (SELECT DISTINCT TR.Robot_Id FROM TagRobots TR 
+INNER JOIN Tags AS T WITH(NOLOCK) ON TR.Tag_Id = T.Id AND ',' + @SelectedTags + ',' like '%,' + CONVERT(VARCHAR(10), TR.Tag_Id) + ',%') AS TR ON TR.Robot_Id=R.Id 
 INNER JOIN RobotUsers AS RU WITH(NOLOCK) ON RU.Robot_Id = R.Id 
 INNER JOIN Users AS U WITH(NOLOCK) ON U.Id = RU.User_Id
 WHERE R.Id = @RobotId",
@@ -2004,7 +2005,7 @@ SELECT T.Name AS EtiketAdi
         ,(CASE WHEN R.IsActive = 1 THEN 'Aktif' ELSE 'Pasif' END) as RobotDurumu 
 FROM Robots AS R WITH(NOLOCK) 
 INNER JOIN TagRobots TR ON TR.Robot_Id=R.Id 
-INNER JOIN Tags AS T ON TR.Tag_Id = T.Id AND @SelectedTags like '%' + CONVERT(VARCHAR(10), TR.Tag_Id) + '%' 
+INNER JOIN Tags AS T ON TR.Tag_Id = T.Id AND ',' + @SelectedTags + ',' like '%,' + CONVERT(VARCHAR(10), TR.Tag_Id) + ',%' 
 INNER JOIN ScenarioRobots AS SR ON R.Id = SR.Robot_Id 
 INNER JOIN Scenarios AS S ON SR.Scenario_Id = S.Id
 
@@ -2018,7 +2019,7 @@ SELECT T.Name AS EtiketAdi
         ,(CASE WHEN R.IsActive = 1 THEN 'Aktif' ELSE 'Pasif' END) as RobotAktifMi
 FROM Robots AS R WITH(NOLOCK) 
 INNER JOIN TagRobots TR ON TR.Robot_Id=R.Id 
-INNER JOIN Tags AS T ON TR.Tag_Id = T.Id AND @SelectedTags like '%' + CONVERT(VARCHAR(10), TR.Tag_Id) + '%'
+INNER JOIN Tags AS T ON TR.Tag_Id = T.Id AND ',' + @SelectedTags + ',' like '%,' + CONVERT(VARCHAR(10), TR.Tag_Id) + ',%'
 INNER JOIN ScenarioRobots AS SR ON R.Id = SR.Robot_Id 
 INNER JOIN Scenarios AS S ON SR.Scenario_Id = S.Id 
 AND S.Id = @ScenarioId",
@@ -2049,7 +2050,7 @@ SELECT T.Name AS EtiketAdi
         ,(CASE WHEN S.IsActive = 1 THEN 'Aktif' ELSE 'Pasif' END) as 'Senaryo Durumu'
 FROM Robots AS R WITH(NOLOCK) 
 INNER JOIN TagRobots TR ON TR.Robot_Id=R.Id 
-INNER JOIN Tags AS T ON TR.Tag_Id = T.Id AND @SelectedTags like '%' + CONVERT(VARCHAR(10), TR.Tag_Id) + '%'
+INNER JOIN Tags AS T ON TR.Tag_Id = T.Id AND ',' + @SelectedTags + ',' like '%,' + CONVERT(VARCHAR(10), TR.Tag_Id) + ',%'
 INNER JOIN ScenarioRobots AS SR ON R.Id = SR.Robot_Id 
 INNER JOIN Scenarios AS S ON SR.Scenario_Id = S.Id
 
@@ -2063,7 +2064,7 @@ SELECT T.Name AS EtiketAdi
         ,(CASE WHEN S.IsActive = 1 THEN 'Aktif' ELSE 'Pasif' END) as 'Senaryo Durumu'
 FROM Robots AS R WITH(NOLOCK) 
 INNER JOIN TagRobots TR ON TR.Robot_Id=R.Id 
-INNER JOIN Tags AS T ON TR.Tag_Id = T.Id AND @SelectedTags like '%' + CONVERT(VARCHAR(10), TR.Tag_Id) + '%'
+INNER JOIN Tags AS T ON TR.Tag_Id = T.Id AND ',' + @SelectedTags + ',' like '%,' + CONVERT(VARCHAR(10), TR.Tag_Id) + ',%'
 INNER JOIN ScenarioRobots AS SR ON R.Id = SR.Robot_Id 
 INNER JOIN Scenarios AS S ON SR.Scenario_Id = S.Id
 WHERE R.Id = @RobotId",
@@ -2330,11 +2331,11 @@ END
 SELECT RST.Robot_Id,sum(SuccessProcessCount) as total
 INTO #TEMP
 FROM [RobotScenarioTransactions] RST 
-INNER JOIN TagRobots TR WITH(NOLOCK) 
-ON TR.Robot_Id = RST.Robot_Id AND RST.InsertedDate Between
+WHERE RST.InsertedDate Between
 @StartDate AND @EndDate
+AND EXISTS (SELECT 1 FROM TagRobots TR WITH(NOLOCK) 
 INNER JOIN Tags T WITH(NOLOCK) 
-ON T.Id = TR.Tag_Id AND TR.Tag_Id IN (SELECT * FROM #TAG_LIST)
+ON T.Id = TR.Tag_Id AND TR.Tag_Id IN (SELECT * FROM #TAG_LIST) WHERE TR.Robot_Id = RST.Robot_Id)
 group by RST.Robot_Id
 order by Robot_Id
 Select Sum(Total) SuccessProcessCount from #TEMP
@@ -2514,7 +2515,7 @@ s.ExpectedProcessTime as 'Bir İşlem İçin Geçen Süre'
 FROM     Scenarios s with (nolock)
 INNER JOIN TagScenarios TS ON TS.Scenario_Id=S.Id
 LEFT JOIN Tags t ON t.Id=TS.Tag_Id and 
-@SelectedTags like '%' + Convert(varchar(10), TS.Tag_Id) + '%'
+',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TS.Tag_Id) + ',%'
 ) AS TEMP
 WHERE TEMP.[Ana Etiket-Etiket] IS NOT NULL and TEMP.[İlk Oluşturulma Tarihi] Between @StartDate AND @EndDate
 ",
@@ -2552,7 +2553,7 @@ s.LastPublishDate as 'Senaryo Last Update',  U.UserName, U.FirstName,U.LastName,
   INNER JOIN ScenarioUsers SU ON S.Id=SU.Scenario_Id
   INNER JOIN Users U (nolock) ON U.Id= SU.[User_Id]
   INNER JOIN TagScenarios TS ON TS.Scenario_Id=S.Id 
-    LEFT JOIN  Tags T ON T.Id=TS.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), ts.Tag_Id) + '%') AS TEMP
+    LEFT JOIN  Tags T ON T.Id=TS.Tag_Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), ts.Tag_Id) + ',%') AS TEMP
 	WHERE TEMP.[AnaEtiket/Etiket] IS NOT NULL and TEMP.[SenaryoInsertedDate] Between @StartDate AND @EndDate",
                     UpdatedUserId = 1,
                     UpdatedUser = "USR00000001 (Jane Doe)",
@@ -2593,7 +2594,7 @@ SELECT R.Id as'Robot Id',R.Name as' Robot Adı',
  INNER JOIN ScenarioRobots SR (nolock) ON R.Id=SR.Robot_Id 
  INNER JOIN Scenarios S (nolock) 
  ON S.Id= SR.Scenario_Id 
- INNER JOIN  Tags T (nolock) ON T.Id = TR.Tag_Id AND @SelectedTags like '%' + Convert(varchar(10), TR.Tag_Id) + '%'
+ INNER JOIN  Tags T (nolock) ON T.Id = TR.Tag_Id AND ',' + @SelectedTags + ',' like '%,' + Convert(varchar(10), TR.Tag_Id) + ',%'
  WHERE s.InsertedDate  Between @StartDate AND @EndDate",
                     UpdatedUserId = 1,
                     UpdatedUser = "USR00000001 (Jane Doe)",
@@ -2633,10 +2634,10 @@ INNER JOIN
             sum(R.ExpectedProcessTime * SuccessProcessCount) as TotalTimeSaved 
             from RobotScenarioTransactions RST (nolock) 
       INNER JOIN Scenarios R (NOLOCK) ON R.Id = RST.Scenario_Id 
-            INNER JOIN TagRobots TR on RST.Robot_Id=TR.Robot_Id 
-            LEFT JOIN Tags T on T.Id=TR.Tag_Id 
+            AND EXISTS (SELECT 1 FROM TagRobots TR 
+            LEFT JOIN Tags T on T.Id=TR.Tag_Id WHERE RST.Robot_Id=TR.Robot_Id AND T.Id IN (SELECT * FROM #TAG_LIST)) 
    where 
- RST.InsertedDate Between @StartDate AND @EndDate AND T.Id IN (SELECT * FROM #TAG_LIST) 
+ RST.InsertedDate Between @StartDate AND @EndDate 
  GROUP BY 
  RST.Scenario_Id 
  ) AS RESULTS 
@@ -2700,10 +2701,10 @@ INNER JOIN
             sum(R.ExpectedProcessTime * SuccessProcessCount) as TotalTimeSaved 
             from RobotScenarioTransactions RST (nolock) 
       INNER JOIN Scenarios R (NOLOCK) ON R.Id = RST.Scenario_Id 
-            INNER JOIN TagRobots TR on RST.Robot_Id=TR.Robot_Id 
-            LEFT JOIN Tags T on T.Id=TR.Tag_Id 
+            AND EXISTS (SELECT 1 FROM TagRobots TR 
+            LEFT JOIN Tags T on T.Id=TR.Tag_Id WHERE RST.Robot_Id=TR.Robot_Id AND T.Id IN (SELECT * FROM #TAG_LIST)) 
    where 
- RST.InsertedDate Between @StartDate AND @EndDate AND T.Id IN (SELECT * FROM #TAG_LIST) 
+ RST.InsertedDate Between @StartDate AND @EndDate 
  GROUP BY 
  RST.Scenario_Id 
  ) AS RESULTS 
@@ -2825,7 +2826,7 @@ END CATCH",
                 // and returns the column EffortHumanGainPresent: 9 of 12 gives 75.
                 context.Reports.Add(new Report()
                 {
-                    Name = "EffortHumanGainNew",
+                    Name = "EffortHumanGainPresent",
                     DbType = DatabaseType.GhostOrganization,
                     RequiredProperties = "SelectedTags,StartDate,EndDate",
                     Query = @"BEGIN TRY 

@@ -9,7 +9,8 @@ namespace Ghost.Entity.Migrations
         {
             AddColumn("dbo.Robots", "InfoMailSendTo", c => c.String());
             AddColumn("dbo.Robots", "ErrorMailSendTo", c => c.String());
-            // Addresses in MailSendTo are not copied into the two new columns, so they are lost.
+            // Addresses in MailSendTo are copied into both new columns before it is dropped.
+            Sql("UPDATE dbo.Robots SET InfoMailSendTo = MailSendTo, ErrorMailSendTo = MailSendTo");
             DropColumn("dbo.Robots", "MailSendTo");
         }
         

@@ -70,9 +70,9 @@ namespace Ghost.Entity.Migrations
                 .ForeignKey("dbo.Methods", t => t.Method_Id, cascadeDelete: true)
                 .Index(t => t.Method_Id);
             
-            // Every existing Users row must end up with a Method_Id that exists in Methods, or
-            // adding the foreign key below fails.
-            AddColumn("dbo.Users", "Method_Id", c => c.Int(nullable: false));
+            // Nullable, so existing Users rows get no Method_Id and the foreign key below accepts
+            // them while Methods is still empty.
+            AddColumn("dbo.Users", "Method_Id", c => c.Int());
             // This index lets lookups and cascades by method avoid scanning Users.
             CreateIndex("dbo.Users", "Method_Id");
             // With cascade delete, deleting a Method also deletes its users, its archive settings

@@ -12,7 +12,7 @@ namespace Ghost.Entity.Migrations
                 c => new
                     {
                         Id = c.Int(nullable: false, identity: true),
-                        ClientIpAddress = c.String(maxLength: 16),
+                        ClientIpAddress = c.String(maxLength: 45),
                         API = c.String(maxLength: 50),
                         RequestMethod = c.String(maxLength: 100),
                         RequestUri = c.String(maxLength: 100),

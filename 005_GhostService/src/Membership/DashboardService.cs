@@ -102,7 +102,7 @@ namespace Ghost.Service.Membership
                     if (model.SelectedTags != null && model.SelectedTags.Count > 0)
                     {
                         // Robots need at least one of the selected tags, not all of them.
-                        robotsQuery = robotsQuery.Where(p => p.IsActive.Equals(true) && p.Tags.Where(x => model.SelectedTags.Contains(x.Id)).Any());
+                        robotsQuery = robotsQuery.Where(p => p.Tags.Where(x => model.SelectedTags.Contains(x.Id)).Any());
                         robotsScenarioTransactionQuery = robotsScenarioTransactionQuery.Where(p => p.Robot.Tags.Where(x => model.SelectedTags.Contains(x.Id)).Any());
                     }
                 }

@@ -30,6 +30,7 @@ namespace Ghost.Tests.Data
                     Assert.Equal(2, context.Configurations.Count());
                     Assert.Equal(5, context.NotificationCategories.Count());
                     Assert.Equal(54, context.Reports.Count());
+                    Assert.Equal(54, context.Reports.Select(r => r.Name).Distinct().Count());
                 }
             }
         }

@@ -90,7 +90,7 @@ namespace Ghost.Tests.Robotic
                 // 2.5 × 45 × 2 min + 1 × 20 × 1 min; (120 × 45 + 60 × 20) s in hours; 45 run minutes / 60 as integers; over 8 days the
                 // goal is the average of 45 / (10 × 8) and 20 / 8, in percent; 6600 s / 32400 as integers; one of the two scenarios is new.
                 Assert.Equal((245m, 1.83m, 0m, 2m, 2m, 153.125m, 65m, 2m), (data.TotalMoneySave, Math.Round(data.TotalTimeSaved, 2), data.Producitivity, data.ScenerioCount, data.RobotCount, data.GoalOfYear, data.SuccessProcessCount, data.TagCount));
-                Assert.Equal((0m, 0m, 50m), (data.EffortDayGain, data.EffortHumanGain, data.EffortHumanGainNew));
+                Assert.Equal((0m, 0m, 50m, 50m), (data.EffortDayGain, data.EffortHumanGain, data.EffortHumanGainNew, data.EffortHumanGainPresent));
                 Assert.Equal(new[] { Monday(Today.AddDays(-2)), Monday(Today.AddDays(-3)) }.Distinct(), data.ReportHoursSavedGraphics.labels);
                 Assert.Equal(new[] { ("Invoices", 1.5m), ("Payroll", 0.33m) }, data.ReportHoursSavedGraphics.datasets.Select(d => (d.label, d.data.Sum())));
                 Assert.Equal(new[] { ("Invoices", 225m), ("Payroll", 20m) }, data.ReportMoneySavedGraphics.labels.Zip(data.ReportMoneySavedGraphics.datasets.Single().data, (l, d) => (l, d)));
@@ -159,6 +159,46 @@ namespace Ghost.Tests.Robotic
                 Assert.Equal("OpsBot", Rows("Bir Senaryoya Ait Robotlar", 0, payroll.Id).Single()["RobotAdi"]);
                 Assert.Equal(2, Rows("Bir Robota Ait Senaryolar", 0, 0).Count);
                 Assert.Equal("Invoices (Aktif)", Rows("Bir Robota Ait Senaryolar", fin.Id, 0).Single()["SenaryoAdi"]);
+            }
+        }
+
+        /// <summary>
+        /// DuoBot carries two tags, both selected, and runs Ledger (3240 s, 1 a minute) once sixty days ago: 10 items in 90 minutes,
+        /// with two "boom" errors and one "other" that day. Each run and error counts once, and once for each of its tags.
+        /// </summary>
+        [Fact]
+        public void Reports_CountTheRunsOfARobotWithTwoSelectedTagsOnce()
+        {
+            using (var scope = _fixture.BeginScope())
+            {
+                var duo = RoboticData.AddRobot(scope, "DuoBot");
+                var ledger = new Scenario { Name = "Ledger", IsActive = true, ExpectedProcessTime = 3240, ExpectedProcessCost = 1 };
+                (duo.Tags, duo.Scenarios) = (new List<Tag> { new Tag { Name = "North", IsActive = true }, new Tag { Name = "South", IsActive = true } }, new List<Scenario> { ledger });
+                duo.Owners.Add(RoboticData.AddUser(scope, "duoowner"));
+                var day = Today.AddDays(-60).AddHours(9);
+                scope.Resolve<IRobotScenarioTransactionRepository>().Add(new RobotScenarioTransaction { Robot = duo, Scenario = ledger, StartDate = day, InsertedDate = day, EndDate = day.AddMinutes(90), SuccessProcessCount = 10 });
+                scope.Resolve<IUnitOfWork>().Commit();
+                foreach (var text in new[] { "boom", "boom", "other" })
+                {
+                    scope.Resolve<IRobotActionRepository>().Add(new RobotAction { Robot = duo, ScenarioId = ledger.Id, Type = "Error", Title = "Error", Description = text, InsertedDate = day, IsActive = true });
+                }
+                scope.Resolve<IUnitOfWork>().Commit();
+                var reports = scope.Resolve<IReportService>();
+                var tags = duo.Tags.Select(t => t.Id).ToList();
+
+                // 1 × 10 × 54 min; 32400 s in hours; 90 run minutes / 60; 10 items over 2 days in percent; 32400 s / 32400; Ledger is not new.
+                var data = reports.GetFinancialReportData(new FinancialReportModel { SelectedTags = tags, StartDate = day.Date.AddDays(-1), EndDate = day.Date }).Data;
+                Assert.Equal((540m, 9m, 1m, 10m, 500m, 1m, 100m), (data.TotalMoneySave, data.TotalTimeSaved, data.Producitivity, data.SuccessProcessCount, data.GoalOfYear, data.EffortDayGain, data.EffortHumanGainPresent));
+
+                var model = new ReportIndexModel { SelectedTags = tags, StartDate = day.Date, EndDate = day.Date.AddDays(1), RobotId = duo.Id, ScenarioId = ledger.Id };
+                List<DataRow> Rows(string name)
+                {
+                    model.ReportId = scope.Resolve<IReportRepository>().First(r => r.Name == name).Id;
+                    return reports.CreateReport(model).Data.Rows.Cast<DataRow>().ToList();
+                }
+                Assert.Equal(new[] { ("North", "boom", "2", "66"), ("North", "other", "1", "33"), ("South", "boom", "2", "66"), ("South", "other", "1", "33") },
+                    Rows("Bir Senaryonun Hata Raporu").Select(r => ((string)r["Etiket Adı"], (string)r["Hata Detayı"], r["İlgili Hata Sayısı"].ToString(), r["Hata Oranı(%)"].ToString())).OrderBy(r => r));
+                Assert.Equal("duoowner", Rows("Robot Kullanıcı Raporu").Single()["SICIL"]);
             }
         }
     }

@@ -93,8 +93,9 @@ namespace Ghost.Tests.Robotic
                 var today = DateTime.Today;
                 var robot = RoboticData.AddRobot(scope, "SumBot");
                 robot.LastRunTime = today.AddHours(10.5);
-                var tag = new Tag { Name = "Sum", IsActive = true };
+                var (tag, second) = (new Tag { Name = "Sum", IsActive = true }, new Tag { Name = "Sum2", IsActive = true });
                 robot.Tags.Add(tag);
+                robot.Tags.Add(second);
                 var scenario = new Scenario { Name = "SumFlow", IsActive = true };
                 var runs = scope.Resolve<IRobotScenarioTransactionRepository>();
                 runs.Add(new RobotScenarioTransaction { Robot = robot, Scenario = scenario, InsertedDate = today.AddHours(8), EndDate = today.AddHours(8).AddSeconds(135), SuccessProcessCount = 3 });
@@ -103,7 +104,8 @@ namespace Ghost.Tests.Robotic
                 scope.Resolve<IUnitOfWork>().Commit();
                 var reports = scope.Resolve<IReportService>();
                 int Id(string name) => scope.Resolve<IReportRepository>().First(r => r.Name == name).Id;
-                var model = new ReportIndexModel { SelectedTags = new List<int> { tag.Id }, StartDate = today.AddDays(-1), EndDate = today.AddDays(1) };
+                // SumBot carries both selected tags: its runs count once.
+                var model = new ReportIndexModel { SelectedTags = new List<int> { tag.Id, second.Id }, StartDate = today.AddDays(-1), EndDate = today.AddDays(1) };
                 var culture = CultureInfo.CurrentCulture;
                 // The report's dates reach the query as text in the program's culture; the query reads them day first.
                 CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
@@ -116,6 +118,12 @@ namespace Ghost.Tests.Robotic
                     model.ReportId = Id("Senaryoların Toplam Çalışma Süresi");
                     var scenarios = reports.CreateReport(model).Data.Rows.Cast<DataRow>().Single();
                     Assert.Equal(("SumFlow", "SumBot", "2", "4", "3"), (scenarios["Senaryo Adı"], scenarios["RobotAdı"], scenarios["Robot Çalışma Sayısı"].ToString(), scenarios["TaskAdedi"].ToString(), scenarios["Toplam Çalışma Süresi(dk)"].ToString()));
+
+                    // A selected tag id whose text holds SumBot's tag ids (12 against tags 1 and 2) selects no robot.
+                    model.SelectedTags = new List<int> { int.Parse($"{tag.Id}{second.Id}") };
+                    Assert.Empty(reports.CreateReport(model).Data.Rows);
+                    model.ReportId = Id("Robotlar Genel Özet");
+                    Assert.Empty(reports.CreateReport(model).Data.Rows);
 
                     (model.StartDate, model.EndDate) = (model.EndDate, model.StartDate);
                     var reversed = reports.CreateReport(model);
