@@ -222,7 +222,7 @@ namespace Ghost.Service.Common
         public Result<PageableModel<NotificationListModel>> GetNotifications(int userID, int pageNumber, int pageSize, string searchText)
         {
             var result = new Result<PageableModel<NotificationListModel>>();
-            searchText = Uri.UnescapeDataString(searchText ?? "");
+            searchText = Uri.UnescapeDataString(searchText ?? "").ToLower();
             try
             {
                 var query = _notificationRepository.GetQueryable()

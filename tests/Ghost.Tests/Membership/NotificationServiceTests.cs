@@ -58,6 +58,7 @@ namespace Ghost.Tests.Membership
 
                 Assert.Contains(notifications.GetNotifications(1, 1, 100, "").Data.Items, n => n.Id == id);
                 Assert.Contains(notifications.GetNotifications(1, 1, 100, null).Data.Items, n => n.Id == id);
+                Assert.Contains(notifications.GetNotifications(1, 1, 100, "INBOX-").Data.Items, n => n.Id == id);
                 Assert.Contains(notifications.GetUserNotifications(1, NotificationStatusType.NewNotification).Data, n => n.Id == id);
                 Assert.Empty(notifications.GetUserNotifications(1, NotificationStatusType.Unread).Data);
                 var header = notifications.GetUserHeaderNotifications(NotificationStatusType.NewNotification, 1).Data.Single();
