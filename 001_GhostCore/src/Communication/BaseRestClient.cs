@@ -61,5 +61,15 @@ namespace Ghost.Core.Communication
                 return null;
             }
         }
+
+        /// <summary>
+        /// The site root of an API address: "/api" is removed from its path, not its host, so
+        /// "http://api.example/api/" gives "http://api.example/".
+        /// </summary>
+        protected static string SiteRoot(string apiUrl)
+        {
+            var apiUri = new Uri(apiUrl);
+            return apiUri.GetLeftPart(UriPartial.Authority) + apiUri.AbsolutePath.Replace("/api", "");
+        }
     }
 }

@@ -41,8 +41,7 @@ namespace Ghost.Service.Api.Robotic
             {
                 // Removes "/api" from the utility URL's path (not its host) so files are fetched from
                 // the site root plus pathApiFolder, for example ".../api" becomes ".../Documents/".
-                var utilityApiUri = new Uri(Assets.UtilityApiUrl);
-                var apiUrl = Path.Combine(utilityApiUri.GetLeftPart(UriPartial.Authority) + utilityApiUri.AbsolutePath.Replace("/api", ""), pathApiFolder);
+                var apiUrl = Path.Combine(SiteRoot(Assets.UtilityApiUrl), pathApiFolder);
                 using (var client = new WebClient())
                 {
                     client.Headers.Add("Content-Type", "text");

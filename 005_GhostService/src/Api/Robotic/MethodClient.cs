@@ -171,8 +171,7 @@ namespace Ghost.Service.Api.Robotic
                 // The stored API address, or the default URL as in the constructor; "/api" is
                 // removed from its path, not its host.
                 var configuration = _clientConfigurations.FindOne(p => p.ApiAddress != "");
-                var apiUri = new Uri(configuration != null ? configuration.ApiAddress : Assets.DefaultApiUrl);
-                var remotePath = System.IO.Path.Combine(apiUri.GetLeftPart(UriPartial.Authority) + apiUri.AbsolutePath.Replace("/api", ""), "Captures/");
+                var remotePath = System.IO.Path.Combine(SiteRoot(configuration != null ? configuration.ApiAddress : Assets.DefaultApiUrl), "Captures/");
                 var localPath = Assets.LocalMethodCapturePath + "/";
 
                 using (var client = new WebClient())

@@ -173,8 +173,7 @@ namespace Ghost.Service.Api.Robotic
                 // The stored API address, or the default URL as in the constructor; "/api" is
                 // removed from its path, not its host.
                 var clientConfiguration = _clientConfigurations.FindOne(p => p.ApiAddress != "");
-                var apiUri = new Uri(clientConfiguration != null ? clientConfiguration.ApiAddress : Assets.DefaultApiUrl);
-                var apiAddress = apiUri.GetLeftPart(UriPartial.Authority) + apiUri.AbsolutePath.Replace("/api", "");
+                var apiAddress = SiteRoot(clientConfiguration != null ? clientConfiguration.ApiAddress : Assets.DefaultApiUrl);
                 var remotePath = Path.Combine(apiAddress, "Captures/");
                 var localPath = Assets.LocalCapturePath + "/";
 
