@@ -131,13 +131,13 @@ namespace Ghost.WindowsService
 
             if (rdpTime > 0)
             {
-                _watchRdp = new System.Threading.Timer(new System.Threading.TimerCallback(RunRdpWatchDog), null, _tsRdp, _tsRdp);
+                _watchRdp = new System.Threading.Timer(RunRdpWatchDog, null, _tsRdp, _tsRdp);
                 _logManager.Info("watchDogTimer başladı süre:" + _tsRdp.ToString());
             }
 
             if (processRunTime > 0)
             {
-                _processRunTimer = new System.Threading.Timer(new System.Threading.TimerCallback(ProcessRun), null, _tsProcessRun, _tsProcessRun);
+                _processRunTimer = new System.Threading.Timer(ProcessRun, null, _tsProcessRun, _tsProcessRun);
                 _logManager.Info("processRunTimer başladı süre:" + _tsProcessRun.ToString());
             }
         }
@@ -321,7 +321,7 @@ namespace Ghost.WindowsService
                 {
                     foreach (var activeUserSession in activeUserSessions)
                     {
-                        bool isActiveProcessForCurrentUser = processes.Where(x => x.SessionId == Convert.ToInt32(activeUserSession.SessionID)).Any();
+                        bool isActiveProcessForCurrentUser = processes.Where(x => x.SessionId == activeUserSession.SessionID).Any();
                         if (!isActiveProcessForCurrentUser)
                         {
                             return false;
