@@ -70,9 +70,9 @@ namespace Ghost.WindowsService
             Assets.RunningApp = "Robot";
 
             string globaLocalDbLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "JalveBex RPA", "App", Assets.RunningApp, "GhostLocal.db");
-            var _clientConfigurationLocalStorage = AutofacBootstrapper.Resolve<ILocalStorage<ClientConfigurationModel>>();
-            _clientConfigurationLocalStorage.ChangeLocalStorage(globaLocalDbLocation);
-            ClientConfigurationModel clientConfiguration = _clientConfigurationLocalStorage.FindOne(p => p.ApiAddress != "");
+            var clientConfigurationLocalStorage = AutofacBootstrapper.Resolve<ILocalStorage<ClientConfigurationModel>>();
+            clientConfigurationLocalStorage.ChangeLocalStorage(globaLocalDbLocation);
+            ClientConfigurationModel clientConfiguration = clientConfigurationLocalStorage.FindOne(p => p.ApiAddress != "");
 
             writeNotepad(clientConfiguration.Organization ?? "");
             _tenantManager.SetTenantName(clientConfiguration.Organization.GenerateUnderScoreSlug());
@@ -170,9 +170,9 @@ namespace Ghost.WindowsService
                     _logManager.Info("Service Local Version: " + version + " - File Name : " + versionInfo.FileName);
 
                     Version localVersion = new Version(version);
-                    Version curVersion = new Version(remoteVersion);
+                    Version latestVersion = new Version(remoteVersion);
 
-                    int result = localVersion.CompareTo(curVersion);
+                    int result = localVersion.CompareTo(latestVersion);
                     if (result < 0)
                     {
                         _logManager.Info("Yeni service versiyonu yüklenecek.");
@@ -290,8 +290,8 @@ namespace Ghost.WindowsService
                 string localMachine = Extensions.GetMachineName();
                 _logManager.Info("localMachine: " + localMachine);
 
-                var _clientConfigurationLocalStorage = AutofacBootstrapper.Resolve<ILocalStorage<ClientConfigurationModel>>();
-                ClientConfigurationModel clientConfiguration = _clientConfigurationLocalStorage.FindOne(p => p.ApiAddress != "");
+                var clientConfigurationLocalStorage = AutofacBootstrapper.Resolve<ILocalStorage<ClientConfigurationModel>>();
+                ClientConfigurationModel clientConfiguration = clientConfigurationLocalStorage.FindOne(p => p.ApiAddress != "");
                 _tenantManager.SetTenantName(clientConfiguration.Organization.GenerateUnderScoreSlug());
                 writeNotepad("Tenant:" + clientConfiguration.Organization);
 
@@ -464,7 +464,7 @@ namespace Ghost.WindowsService
                 try
                 {
                     if (string.IsNullOrEmpty(passiveRobot.MachineName)) passiveRobot.MachineName = string.Empty;
-                    UserEmailSend isUserEmailSend = _userEmailSendList.Where(x => x.Domain == passiveRobot.Domain
+                    UserEmailSend recentUserEmailSend = _userEmailSendList.Where(x => x.Domain == passiveRobot.Domain
                     && x.NtUser == passiveRobot.NtUser
                     && x.NtPassword == passiveRobot.NtPassword
                     && x.NtMail == passiveRobot.NtMail
@@ -472,7 +472,7 @@ namespace Ghost.WindowsService
                     && x.SendDate.AddHours(emailLastHour) >= DateTime.Now
                     ).FirstOrDefault();
 
-                    if (isUserEmailSend == null)
+                    if (recentUserEmailSend == null)
                     {
                         _logManager.Info("Email gönderilecek. "+passiveRobot.NtUser+" - "+ passiveRobot.NtMail);
                         _emailSender.Send(Assets.MailFrom, Assets.MailPassword, "RPA", Assets.SmtpAdress,
