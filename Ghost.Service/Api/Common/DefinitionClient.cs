@@ -27,15 +27,15 @@ namespace Ghost.Service.Api.Common
             _workContext = workContext;
             _clientConfigurations = clientConfigurations;
             _cryptography = cryptography;
-            var connectionString = _clientConfigurations.FindOne(p => p.ApiAddress != "");
-            if (connectionString != null)
-                BaseUrl = new Uri(connectionString.ApiAddress);
+            var clientConfiguration = _clientConfigurations.FindOne(p => p.ApiAddress != "");
+            if (clientConfiguration != null)
+                BaseUrl = new Uri(clientConfiguration.ApiAddress);
         }
 
         public Result<DefinitionClientModel> GetDefinitionByName(string name, int robotId = 0)
         {
             var result = new Result<DefinitionClientModel>();
-            var result2 = new Result<DefinitionClientModel>();
+            var definitionResult = new Result<DefinitionClientModel>();
             var restRequest = new RestRequest("definition/get_definition_by_name", Method.GET);
             restRequest.AddQueryParameter("api-version", Assets.DefaultApiVersion);
             restRequest.AddQueryParameter("name", name);
@@ -50,7 +50,7 @@ namespace Ghost.Service.Api.Common
             {
                 result = restResult;
                 // Success is the server's own, so a definition it did not find is a failure.
-                result2.Success = restResult.Success;
+                definitionResult.Success = restResult.Success;
             }
 
             if (result.Data != null && result.Data.IsEncrypted)
@@ -58,15 +58,15 @@ namespace Ghost.Service.Api.Common
                 result.Data.Value = _cryptography.Decrypt(result.Data.Value);
                 // Message reads "Encrypted" when the value was decrypted here, and "Decrypted" for
                 // values that were plain or missing.
-                result2.Message = "Encrypted";
+                definitionResult.Message = "Encrypted";
             }
             else
-                result2.Message = "Decrypted";
-            result2.Data = result.Data;
-            return result2;
+                definitionResult.Message = "Decrypted";
+            definitionResult.Data = result.Data;
+            return definitionResult;
         }
 
-        public Ghost.Core.Types.Result UpdateDefinition(DefinitionUpdateModel model, int robotId = 0)
+        public Result UpdateDefinition(DefinitionUpdateModel model, int robotId = 0)
         {
             var result = new Result();
             var restRequest = new RestRequest("definition/update_definition", Method.POST);

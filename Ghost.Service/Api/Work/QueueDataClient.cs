@@ -30,9 +30,9 @@ namespace Ghost.Service.Api.Work
             _workContext = workContext;
             // The first stored configuration with a non-empty ApiAddress replaces the default base
             // URL; with none, Assets.DefaultApiUrl from the base constructor stays in use.
-            var connectionString = _clientConfigurations.FindOne(p => p.ApiAddress != "");
-            if (connectionString != null)
-                BaseUrl = new Uri(connectionString.ApiAddress);
+            var clientConfiguration = _clientConfigurations.FindOne(p => p.ApiAddress != "");
+            if (clientConfiguration != null)
+                BaseUrl = new Uri(clientConfiguration.ApiAddress);
         }
         public Result AddDataItem(QueueDataItemCreateModel model)
         {

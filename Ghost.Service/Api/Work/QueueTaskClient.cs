@@ -25,9 +25,9 @@ namespace Ghost.Service.Api.Work
         {
 
             _clientConfigurations = clientConfigurations;
-            var connectionString = _clientConfigurations.FindOne(p => p.ApiAddress != "");
-            if (connectionString != null)
-                BaseUrl = new Uri(connectionString.ApiAddress);
+            var clientConfiguration = _clientConfigurations.FindOne(p => p.ApiAddress != "");
+            if (clientConfiguration != null)
+                BaseUrl = new Uri(clientConfiguration.ApiAddress);
         }
         public Result Create(string name, string message, int robotId)
         {
