@@ -27,9 +27,9 @@ namespace Ghost.Service.Work
         private readonly ILogManager _logManager;
         private readonly IUnitOfWork _unitOfWork;
         private readonly IWorkContext _workContext;
-        private readonly Repository.Membership.IUserRepository _userRepository;
-        private readonly Repository.Robotic.IRobotRepository _robotRepository;
-        public QueueDataItemService(IQueueDataItemRepository queueDataItemRepository, IQueueDataRepository queueDataRepository, ILogManager logManager, IUnitOfWork unitOfWork, IWorkContext workContext, Repository.Membership.IUserRepository userRepository, IRobotRepository robotRepository)
+        private readonly IUserRepository _userRepository;
+        private readonly IRobotRepository _robotRepository;
+        public QueueDataItemService(IQueueDataItemRepository queueDataItemRepository, IQueueDataRepository queueDataRepository, ILogManager logManager, IUnitOfWork unitOfWork, IWorkContext workContext, IUserRepository userRepository, IRobotRepository robotRepository)
         {
             _queueDataItemRepository = queueDataItemRepository;
             _queueDataRepository = queueDataRepository;
@@ -61,8 +61,8 @@ namespace Ghost.Service.Work
                     ProcessingRobot = x.ProcessingRobot,
                     Priority = x.Priority,
                     ProcessTime = x.InsertedDate,
-                    LastWorkStart = x.UpdatedDate ?? null,
-                    LastWorkEnd = x.UpdatedDate ?? null,
+                    LastWorkStart = x.UpdatedDate,
+                    LastWorkEnd = x.UpdatedDate,
                     Status = x.Status,
                     InsertedUserProfile = x.InsertedUserProfile,
                     QueueID = id,
@@ -108,12 +108,12 @@ namespace Ghost.Service.Work
                                                         .FirstOrDefault().Id;
 
                 result.Data = update;
-                result.Message = ("Kuyruk öğe bilgisi başarıyla alındı.");
+                result.Message = "Kuyruk öğe bilgisi başarıyla alındı.";
                 result.Success = true;
             }
             catch (Exception e)
             {
-                result.Message = (e.Message);
+                result.Message = e.Message;
                 _logManager.Fatal("Kuyruk öğe bilgisi alınamadı!!!", e);
 
             }
@@ -140,12 +140,12 @@ namespace Ghost.Service.Work
                 update.ErrorMessage = queueDataItem.ErrorMessage;
 
                 result.Data = update;
-                result.Message = ("Kuyruk öğe bilgisi başarıyla alındı.");
+                result.Message = "Kuyruk öğe bilgisi başarıyla alındı.";
                 result.Success = true;
             }
             catch (Exception e)
             {
-                result.Message = (e.Message);
+                result.Message = e.Message;
                 _logManager.Fatal("Kuyruk öğe bilgisi alınamadı!!!", e);
 
             }
@@ -190,7 +190,7 @@ namespace Ghost.Service.Work
             }
             catch (Exception e)
             {
-                result.Message = (e.Message);
+                result.Message = e.Message;
                 _logManager.Error("Kuyruk öğe bilgileri güncellenemedi!", e);
 
             }
@@ -239,7 +239,7 @@ namespace Ghost.Service.Work
 
             catch (Exception e)
             {
-                result.Message = (e.Message);
+                result.Message = e.Message;
                 _logManager.Error("Kuyruk öğesi silinemedi!", e);
             }
             return result;
@@ -282,7 +282,7 @@ namespace Ghost.Service.Work
                         Status = QueueDataStatus.New,
                         ProcessingRobot = "Orchestrator-" + user.UserName,
                         RowNumber = rowNumber,
-                        Reference = item.Reference == null ? null : item.Reference,
+                        Reference = item.Reference,
                         ErrorCount=0
                     };
                     queueData.QueueDataItems.Add(queueDataItem);
@@ -305,7 +305,7 @@ namespace Ghost.Service.Work
             catch (Exception e)
             {
                 result.Success = false;
-                result.Message = (e.Message);
+                result.Message = e.Message;
                 _logManager.Error("Kuyruk eklenirken bir hata alındı.", e);
             }
 
@@ -407,7 +407,7 @@ namespace Ghost.Service.Work
             catch (Exception e)
             {
                 result.Success = false;
-                result.Message = (e.Message);
+                result.Message = e.Message;
                 _logManager.Error("Kuyruk eklenirken bir hata alındı.", e);
             }
 
@@ -461,7 +461,7 @@ namespace Ghost.Service.Work
             }
             catch (Exception e)
             {
-                result.Message = (e.Message);
+                result.Message = e.Message;
                 _logManager.Error("Kuyruk öğesi silinemedi!", e);
             }
             return result;
@@ -524,7 +524,7 @@ namespace Ghost.Service.Work
                     }
                 }
                 result.Data = queueDataItemList.OrderByDescending(x => x.Priority).ToList();
-                result.Message = ("Kuyruk öğe verilerinin tümü başarıyla alındı");
+                result.Message = "Kuyruk öğe verilerinin tümü başarıyla alındı";
                 result.Success = true;
             }
             catch (Exception e)
@@ -551,24 +551,24 @@ namespace Ghost.Service.Work
                 var queueData = _queueDataRepository.GetAll().Where(x => x.Name == queueName && x.IsActive && !x.IsDeleted).FirstOrDefault();
                 // The highest-priority New item is handed out. Among equal priorities, the
                 // collection's order decides which one is picked.
-                var queueDataItems = queueData.QueueDataItems.Where(x => x.Status == QueueDataStatus.New).OrderByDescending(x => x.Priority).FirstOrDefault();
+                var queueDataItem = queueData.QueueDataItems.Where(x => x.Status == QueueDataStatus.New).OrderByDescending(x => x.Priority).FirstOrDefault();
                 var data = new QueueDataItemListModel();
-                if (queueDataItems != null)
+                if (queueDataItem != null)
                 {
                     data = new QueueDataItemListModel
                     {
-                        Id = queueDataItems.Id,
+                        Id = queueDataItem.Id,
                         Column = queueData.ColumnName,
-                        Row = queueDataItems.ColumnValues,
-                        RowNumber = queueDataItems.RowNumber,
-                        Priority = queueDataItems.Priority,
-                        Status = queueDataItems.Status
+                        Row = queueDataItem.ColumnValues,
+                        RowNumber = queueDataItem.RowNumber,
+                        Priority = queueDataItem.Priority,
+                        Status = queueDataItem.Status
                     };
                     // The item is marked Inprocess and committed before it is returned, so the
                     // next call hands out a different item. The returned model still shows the
                     // item's earlier New status.
-                    queueDataItems.Status = QueueDataStatus.Inprocess;
-                    _queueDataItemRepository.Update(queueDataItems);
+                    queueDataItem.Status = QueueDataStatus.Inprocess;
+                    _queueDataItemRepository.Update(queueDataItem);
                     _unitOfWork.Commit();
                 }
                 else
@@ -578,12 +578,12 @@ namespace Ghost.Service.Work
                     data = null;
                 }
                 result.Data = data;
-                result.Message = ("Kuyruk öğe bilgisi başarıyla alındı.");
+                result.Message = "Kuyruk öğe bilgisi başarıyla alındı.";
                 result.Success = true;
             }
             catch (Exception e)
             {
-                result.Message = (e.Message);
+                result.Message = e.Message;
                 _logManager.Fatal("Kuyruk öğe bilgisi alınamadı!!!", e);
 
             }
@@ -658,7 +658,7 @@ namespace Ghost.Service.Work
             catch (Exception e)
             {
                 result.Success = false;
-                result.Message = (e.Message);
+                result.Message = e.Message;
                 _logManager.Error("Kuyruk eklenirken bir hata alındı.", e);
             }
             return result;
@@ -761,7 +761,7 @@ namespace Ghost.Service.Work
                 }
 
                 result.Success = false;
-                result.Message = (e.Message);
+                result.Message = e.Message;
                 _logManager.Error("Kuyruk eklenirken bir hata alındı.", e);
             }
 
@@ -802,7 +802,7 @@ namespace Ghost.Service.Work
             }
             catch (Exception e)
             {
-                result.Message = (e.Message);
+                result.Message = e.Message;
                 _logManager.Error("Kuyruk öğeleri silinemedi!", e);
             }
             return result;
@@ -814,8 +814,7 @@ namespace Ghost.Service.Work
         /// </summary>
         public string GetRobotInfo (int id)
         {
-            Robot robot = new Robot();
-            robot = _robotRepository.GetQueryable().Where(x => x.Id == id && !x.IsDeleted && x.IsActive).FirstOrDefault();
+            Robot robot = _robotRepository.GetQueryable().Where(x => x.Id == id && !x.IsDeleted && x.IsActive).FirstOrDefault();
 
             return "Robot-"+robot.Id.ToString()+"-"+robot.Name;
         }
