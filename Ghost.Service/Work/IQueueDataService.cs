@@ -28,7 +28,7 @@ namespace Ghost.Service.Work
         
 
         Result<QueueDataUpdateModel> Get(int queueId);
-        Result<QueueDataRobotModel> GetRobotList(int queueDataItemId);
+        Result<QueueDataRobotModel> GetRobotList(int queueId);
         /// <summary>
         /// Replaces the robots related to the queue with the given ids.
         /// </summary>

@@ -57,9 +57,9 @@ namespace Ghost.Service.Work
 
                 var user = _workContext.CurrentUser;
 
-                foreach (var tags in _userRepository.GetAll().FirstOrDefault(x => x.Id == user.UserId).Tags.ToList())
+                foreach (var tag in _userRepository.GetAll().FirstOrDefault(x => x.Id == user.UserId).Tags.ToList())
                 {
-                    var queues = _tagRepository.GetAll().Where(x => x.Id == tags.Id).FirstOrDefault().QueueDatas
+                    var queues = _tagRepository.GetAll().Where(x => x.Id == tag.Id).FirstOrDefault().QueueDatas
                         .Where(x => !x.IsDeleted && x.IsActive).ToList();
                     if (queues != null && queues.Count != 0)
                     {
@@ -78,7 +78,7 @@ namespace Ghost.Service.Work
                     ErrorItems = x.QueueDataItems.Where(y => y.Status == QueueDataStatus.Fail).Count()
                 });
                 result.Data = data.ToList();
-                result.Message = $"Kuyruk verilerinin tümü başarıyla alındı";
+                result.Message = "Kuyruk verilerinin tümü başarıyla alındı";
                 result.Success = true;
             }
             catch (Exception e)
@@ -101,9 +101,9 @@ namespace Ghost.Service.Work
                 var user = _workContext.CurrentUser;
 
 
-                foreach (var tags in _userRepository.GetAll().FirstOrDefault(x => x.Id == user.UserId).Tags.ToList())
+                foreach (var tag in _userRepository.GetAll().FirstOrDefault(x => x.Id == user.UserId).Tags.ToList())
                 {
-                    var queues = _tagRepository.GetAll().Where(x => x.Id == tags.Id).FirstOrDefault().QueueDatas
+                    var queues = _tagRepository.GetAll().Where(x => x.Id == tag.Id).FirstOrDefault().QueueDatas
                         .Where(x => !x.IsDeleted && x.IsActive).ToList();
                     if (queues != null && queues.Count != 0)
                     {
@@ -134,7 +134,7 @@ namespace Ghost.Service.Work
 
                 result.Data = response;
                 result.Success = true;
-                result.Message = $"Kuyruk verilerinin tümü başarıyla alındı";
+                result.Message = "Kuyruk verilerinin tümü başarıyla alındı";
             }
             catch (Exception e)
             {
@@ -360,9 +360,9 @@ namespace Ghost.Service.Work
                 })
                 .ToList();
 
-                foreach (var relatedRobots1 in relatedRobots)
+                foreach (var relatedRobot in relatedRobots)
                 {
-                    robots.Remove(robots.Single(p => p.Id == relatedRobots1.Id));
+                    robots.Remove(robots.Single(p => p.Id == relatedRobot.Id));
                 }
 
                 var resultModel = new QueueDataRobotModel
@@ -419,10 +419,10 @@ namespace Ghost.Service.Work
 
             try
             {
-                var qu = _queueDataRepository.GetAll().Where(x => x.Id == id && x.IsActive && !x.IsDeleted).FirstOrDefault().Tags
+                var tag = _queueDataRepository.GetAll().Where(x => x.Id == id && x.IsActive && !x.IsDeleted).FirstOrDefault().Tags
                     .Where(x => !x.IsDeleted).FirstOrDefault();
 
-                var owners = qu.Users
+                var owners = tag.Users
                     .Where(x => !x.IsDeleted && x.IsActive)
                     .ToList()
                     .Select(p => new UserListModel { Id = p.Id, EmailAddress = p.EmailAddress, UserName = p.UserName, FirstName = p.FirstName, LastName = p.LastName })
