@@ -38,7 +38,7 @@ namespace Ghost.Service.Cognitive
                 {
                     var response = service.Normalize(new Zemberek.Normalization.NormalizationRequest { Input = item });
 
-                    result.Data.Add(new Ghost.Model.Cognitive.NormalizationModel
+                    result.Data.Add(new NormalizationModel
                     {
                         Sentence = item,
                         NormalizedSentence = response.NormalizedInput

@@ -19,7 +19,7 @@ namespace Ghost.Service.Common
         /// An optional selectAllTag value can be passed; it defaults to null.
         /// </summary>
         Result<IEnumerable<TagListModel>> GetTags(int pageNumber, string selectAllTag = null);
-        Result<Ghost.Model.Common.Tag.TagUpdateModel> GetTag(int id);
+        Result<TagUpdateModel> GetTag(int id);
         /// <summary>
         /// The pairs are returned as string keys and string values.
         /// </summary>
