@@ -248,8 +248,8 @@ namespace Ghost.Service.Common
                 }).OrderByDescending(p => p.InsertedDate).ToList();
 
                 var list = new PageableModel<NotificationListModel>();
-                var PageList = new PagedList<NotificationListModel>(notificationListModel, pageNumber - 1, pageSize);
-                list.LoadPagedList(PageList);
+                var pageList = new PagedList<NotificationListModel>(notificationListModel, pageNumber - 1, pageSize);
+                list.LoadPagedList(pageList);
 
                 result.Data = list;
                 result.Success = true;

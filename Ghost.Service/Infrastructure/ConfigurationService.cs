@@ -65,16 +65,16 @@ public class ConfigurationService : IConfigurationService
                 Label = p.Label
             }).ToList().Where(x => clientAssetsNameList.Any(clientList => clientList.Equals(x.Name))).ToList();
 
-            var ConfigurationList = new List<ConfigurationClientModel>();
+            var configurationList = new List<ConfigurationClientModel>();
             configurations.ForEach(x =>
             {
-                ConfigurationList.Add(new ConfigurationClientModel
+                configurationList.Add(new ConfigurationClientModel
                 {
                     Name = x.Name,
                     Value = x.Value
                 });
             });
-            result.Data = ConfigurationList;
+            result.Data = configurationList;
             result.Message = "Ayarların tümü başarıyla alındı.";
             result.Success = true;
         }
