@@ -33,7 +33,7 @@ public class AnnouncementService : IAnnouncementService
         var result = new Result();
         try
         {
-            if (CheckAnnouncementTitle(model.Title) && _workContext.CurrentUser.IsInRole("Admin"))
+            if (IsAnnouncementTitleFree(model.Title) && _workContext.CurrentUser.IsInRole("Admin"))
             {
                 var announcement = new Announcement
                 {
@@ -66,7 +66,7 @@ public class AnnouncementService : IAnnouncementService
         var result = new Result();
         try
         {
-            if (!CheckAnnouncementTitleForUpdate(model.Id, model.Title))
+            if (!IsAnnouncementTitleTaken(model.Id, model.Title))
             {
                 var announcement = _announcementRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Id == model.Id).FirstOrDefault();
                 if (announcement != null)
@@ -263,7 +263,7 @@ public class AnnouncementService : IAnnouncementService
         return result;
     }
 
-    private bool CheckAnnouncementTitle(string title)
+    private bool IsAnnouncementTitleFree(string title)
     {
         if (_announcementRepository.GetAll().Where(p => p.Title == title && p.IsDeleted == false).Count() == 0)
         {
@@ -272,7 +272,7 @@ public class AnnouncementService : IAnnouncementService
         return false;
     }
 
-    private bool CheckAnnouncementTitleForUpdate(int id, string title)
+    private bool IsAnnouncementTitleTaken(int id, string title)
     {
         if (_announcementRepository.GetAll().Where(p => p.Title == title && p.Id != id && p.IsDeleted == false).Count() == 0)
         {
