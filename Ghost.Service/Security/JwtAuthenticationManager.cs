@@ -92,8 +92,7 @@ namespace Ghost.Service.Security
             _identity.Roles = _user.Roles.Select(p => p.Name).ToArray();
             int[] userRoleIds = _user.Roles.Select(t => t.Id).ToArray();
 
-            // The token lifetime argument is 43200, which is 30 days if the unit is minutes;
-            // rememberMe has no effect on it.
+            // The token lives 43200 minutes (30 days); rememberMe has no effect on it.
             string token = JwtManager.GenerateToken(_identity, 43200);
 
             // Login audit fields are saved only after verification succeeds, so failed attempts
