@@ -373,9 +373,9 @@ namespace Ghost.Core.Data
             {
                 // Value names and their values are gathered into two arrays kept index-aligned,
                 // which ParseForODBCDSN relies on.
-                dsnSubkeys = (string[])representativeSubKey.GetValueNames();
+                dsnSubkeys = representativeSubKey.GetValueNames();
 
-                dsnElementValues = new string[dsnSubkeys.Length]; ;
+                dsnElementValues = new string[dsnSubkeys.Length];
 
                 foreach (string element in dsnSubkeys)
                 {
