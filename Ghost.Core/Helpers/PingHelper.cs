@@ -13,11 +13,11 @@ namespace Ghost.Core.Helpers
         private static int timeout = 10000;
         public static bool Ping(string ip)
         {
-            Ping x = new Ping();
+            Ping ping = new Ping();
 
             PingOptions options = new PingOptions(64, true);
 
-            PingReply reply = x.Send(ip, timeout, buffer, options);
+            PingReply reply = ping.Send(ip, timeout, buffer, options);
 
             // Any reply status other than Success counts as unreachable; failures that Send raises
             // as exceptions reach the caller.
