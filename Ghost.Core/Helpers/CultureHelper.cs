@@ -56,15 +56,13 @@ namespace Ghost.Core.Helpers
         public static string GetCurrentCultureResourceValueByName(string name)
         {
             string languageMode = "tr";
+            if (HttpContext.Current != null) // Null control for bypass of constructor ReferenceException
             {
-                if (HttpContext.Current != null) // Null control for bypass of constructor ReferenceException
-                {
-                    var cookie = HttpContext.Current.Request.Cookies.Get("language-mode");
+                var cookie = HttpContext.Current.Request.Cookies.Get("language-mode");
 
-                    languageMode = "tr";
-                    if (cookie != null && cookie.Value != null)
-                        languageMode = cookie.Value;
-                }
+                languageMode = "tr";
+                if (cookie != null && cookie.Value != null)
+                    languageMode = cookie.Value;
             }
 
             CultureInfo culture;
@@ -78,8 +76,7 @@ namespace Ghost.Core.Helpers
                 culture = CultureInfo.GetCultureInfo("tr");
             }
 
-            var returnValue = Resources.Resources.ResourceManager.GetString(name, culture);
-            return returnValue;
+            return Resources.Resources.ResourceManager.GetString(name, culture);
         }
 
         public static string GetCurrentLanguageMode(HttpCookie cookie)
