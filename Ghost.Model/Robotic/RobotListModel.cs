@@ -45,8 +45,7 @@ namespace Ghost.Model.Robotic
         #region Filter
 
         /// <summary>
-        /// Filter input, not robot data; null and empty both leave the list unfiltered only if the
-        /// caller treats them so.
+        /// The names of the robot's tags.
         /// </summary>
         public List<string> TagNamesList { get; set; }
         #endregion Filter

@@ -4,7 +4,7 @@ namespace Ghost.Model.Robotic
 {
     /// <summary>
     /// StartDate and EndDate are nullable, so a transaction may still be unfinished. HourCount and
-    /// Hour are counters used for grouping.
+    /// Hour serve the grouping by hour: Hour is an hour of the day and HourCount the runs in it.
     /// </summary>
     public class RobotScenarioTransactionListModel
     {

@@ -3,7 +3,7 @@ using System;
 namespace Ghost.Model.Robotic
 {
     /// <summary>
-    /// Same credential fields, stamped with the time they were sent.
+    /// The credentials of a WindowsServiceRobotModel that was mailed, and when the mail was sent.
     /// </summary>
     public class UserEmailSend
     {

@@ -1,7 +1,7 @@
 namespace Ghost.Model.Robotic
 {
     /// <summary>
-    /// Credentials that passed LDAP, stamped with the time they were checked.
+    /// Credentials that failed LDAP, stamped with the time they were checked.
     /// </summary>
     public class UserLdapAuthentication
     {

@@ -5,8 +5,8 @@ using System.Collections.Generic;
 namespace Ghost.Model.Common.Message.Bip
 {
     /// <summary>
-    /// This is the outgoing message body; Txnid goes through ParseStringConverter like the other
-    /// transaction ids.
+    /// This is the outgoing message body; Txnid goes through ParseStringConverter, as in the
+    /// response model.
     /// </summary>
     public class BipSendMessageModel
     {
