@@ -3,7 +3,7 @@ using System;
 namespace Ghost.Model.Job
 {
     /// <summary>
-    /// Status and last run times reported for a robot.
+    /// A trigger's status and last run times as a robot reports them; Id is the trigger's.
     /// </summary>
     public class TriggerRobotUpdateModel
     {
