@@ -14,7 +14,7 @@ namespace Ghost.Model.Robotic
         /// The name must start with a Latin or Turkish letter; "1Robot" or "_bot" is rejected.
         /// </summary>
         [System.ComponentModel.DataAnnotations.Required(ErrorMessage = "Robot ismi alanı zorunludur.")]
-        [System.ComponentModel.DisplayName("Robot İsmi")]
+        [DisplayName("Robot İsmi")]
         [System.ComponentModel.DataAnnotations.RegularExpression("^[şŞüÜçÇöÖıİa-zA-Z].*", ErrorMessage = "Robot ismi özel karakter ile başlayamaz!")]
         public string Name { get; set; }
 
