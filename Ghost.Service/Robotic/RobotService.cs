@@ -1039,20 +1039,20 @@ namespace Ghost.Service.Robotic
                 for (int i = 0; i < robotTable.Rows.Count; i++)
                 {
                     string jobId = robotTable.Rows[i]["Id"].ToString();
-                    string tempJob1 = robotTable.Rows[i]["InvocationData"].ToString();
-                    string tempJob2 = robotTable.Rows[i]["Arguments"].ToString();
-                    string tempJob3 = robotTable.Rows[i]["Data"].ToString();
+                    string invocationData = robotTable.Rows[i]["InvocationData"].ToString();
+                    string arguments = robotTable.Rows[i]["Arguments"].ToString();
+                    string data = robotTable.Rows[i]["Data"].ToString();
 
-                    if (tempJob1.Contains("Trigger"))
+                    if (invocationData.Contains("Trigger"))
                     {
-                        string[] tempJobs = tempJob2.Split(',');
-                        string[] tempJobs2 = tempJob3.Split(',');
+                        string[] argumentParts = arguments.Split(',');
+                        string[] dataParts = data.Split(',');
 
                         NameValueModel tempJobResult = new NameValueModel()
                         {
                             Id = Convert.ToInt32(jobId),
-                            Name = tempJobs[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", ""),
-                            Value = Convert.ToDateTime(tempJobs2[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).ToString("dd.MM.yyyy HH:mm"),
+                            Name = argumentParts[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", ""),
+                            Value = Convert.ToDateTime(dataParts[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).ToString("dd.MM.yyyy HH:mm"),
                         };
 
                         result.Data.Add(tempJobResult);
@@ -1588,28 +1588,28 @@ namespace Ghost.Service.Robotic
 
                 for (int i = 0; i < jobTable.Rows.Count; i++)
                 {
-                    string tempJob1 = jobTable.Rows[i]["InvocationData"].ToString();
-                    string tempJob2 = jobTable.Rows[i]["Arguments"].ToString();
-                    string tempJob3 = jobTable.Rows[i]["Data"].ToString();
+                    string invocationData = jobTable.Rows[i]["InvocationData"].ToString();
+                    string arguments = jobTable.Rows[i]["Arguments"].ToString();
+                    string data = jobTable.Rows[i]["Data"].ToString();
 
-                    if (tempJob1.Contains("Trigger"))
+                    if (invocationData.Contains("Trigger"))
                     {
-                        string[] tempJobs = tempJob3.Split(',');
-                        string[] tempJobs2 = tempJob2.Split(',');
+                        string[] dataParts = data.Split(',');
+                        string[] argumentParts = arguments.Split(',');
 
                         var job = new JobCalendarModel()
                         {
-                            start = Convert.ToDateTime(tempJobs[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).ToString("yyyy-MM-ddTHH:mm:ss"),
-                            end = Convert.ToDateTime(tempJobs[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).AddDays(1).ToString("yyyy-MM-dd"),
+                            start = Convert.ToDateTime(dataParts[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).ToString("yyyy-MM-ddTHH:mm:ss"),
+                            end = Convert.ToDateTime(dataParts[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).AddDays(1).ToString("yyyy-MM-dd"),
                         };
 
                         if (robotId != -1)
                         {
-                            job.title = tempJobs2[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", "");
+                            job.title = argumentParts[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", "");
                         }
                         else
                         {
-                            job.title = tempJobs2[1].Replace("RobotId\\\":", "RobotId:-").Replace("[\"{\\\"", "") + " " + tempJobs2[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", "");
+                            job.title = argumentParts[1].Replace("RobotId\\\":", "RobotId:-").Replace("[\"{\\\"", "") + " " + argumentParts[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", "");
                         }
 
                         jobCalendarList.Add(job);
