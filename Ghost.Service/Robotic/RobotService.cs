@@ -1219,7 +1219,7 @@ namespace Ghost.Service.Robotic
 
             try
             {
-                var otherOwners = _robotRepository.Single(x => x.Id == id && !x.IsDeleted).Owners.Where(p => p.IsDeleted.Equals(false) && p.IsActive.Equals(true)).Select(p => new UserListModel
+                var owners = _robotRepository.Single(x => x.Id == id && !x.IsDeleted).Owners.Where(p => p.IsDeleted.Equals(false) && p.IsActive.Equals(true)).Select(p => new UserListModel
                 {
                     Id = p.Id,
                     EmailAddress = p.EmailAddress,
@@ -1237,7 +1237,7 @@ namespace Ghost.Service.Robotic
                     LastName = p.LastName
                 }).ToList();
 
-                foreach (UserListModel owner in otherOwners)
+                foreach (UserListModel owner in owners)
                 {
                     users.Remove(users.Single(p => p.Id == owner.Id));
                 }
@@ -1245,7 +1245,7 @@ namespace Ghost.Service.Robotic
                 var response = new RobotOwnerModel()
                 {
                     Users = users,
-                    Owners = otherOwners
+                    Owners = owners
                 };
 
                 result.Data = response;
@@ -1284,7 +1284,7 @@ namespace Ghost.Service.Robotic
                         updateEntity.Owners.Add(user);
 
                     }
-                    string userListAsHtml = $" {updateEntity.Name} robotunun kullanıcıları aşağıdaki gibi güncellendi {Environment.NewLine} {string.Join(Environment.NewLine, ownerList)}";
+                    string notificationText = $" {updateEntity.Name} robotunun kullanıcıları aşağıdaki gibi güncellendi {Environment.NewLine} {string.Join(Environment.NewLine, ownerList)}";
 
                     var owners = updateEntity.Owners.ToList();
                     foreach (var owner in owners)
@@ -1293,7 +1293,7 @@ namespace Ghost.Service.Robotic
                         {
                             Type = NotifyType.Warning,
                             Title = "Robotlar",
-                            Description = userListAsHtml,
+                            Description = notificationText,
                             Status = NotificationStatusType.Unopened,
                             UserId = owner.Id,
                             RobotId = updateEntity.Id,
@@ -1326,7 +1326,7 @@ namespace Ghost.Service.Robotic
 
             try
             {
-                var otherScenarios = _robotRepository.Single(x => x.Id == id && !x.IsDeleted).Scenarios.Where(p => p.IsDeleted.Equals(false)).Select(p => new ScenarioListModel
+                var ownerScenarios = _robotRepository.Single(x => x.Id == id && !x.IsDeleted).Scenarios.Where(p => p.IsDeleted.Equals(false)).Select(p => new ScenarioListModel
                 {
                     Id = p.Id,
                     Name = p.Name
@@ -1338,7 +1338,7 @@ namespace Ghost.Service.Robotic
                     Name = p.Name
                 }).ToList();
 
-                foreach (ScenarioListModel owner in otherScenarios)
+                foreach (ScenarioListModel owner in ownerScenarios)
                 {
                     scenarios.Remove(scenarios.Single(p => p.Id == owner.Id));
                 }
@@ -1346,7 +1346,7 @@ namespace Ghost.Service.Robotic
                 var response = new RobotScenarioRelationModel()
                 {
                     Scenarios = scenarios,
-                    OwnerScenarios = otherScenarios
+                    OwnerScenarios = ownerScenarios
                 };
 
                 result.Data = response;
@@ -1419,7 +1419,7 @@ namespace Ghost.Service.Robotic
                 _unitOfWork.Commit();
 
                 var scenarioList = updateEntity.Scenarios.ToList();
-                string userListAsHtml = $" {updateEntity.Name} robotunun senaryoları aşağıdaki gibi güncellendi {Environment.NewLine} {string.Join(Environment.NewLine, scenarioList.Select(s => s.Name))}";
+                string notificationText = $" {updateEntity.Name} robotunun senaryoları aşağıdaki gibi güncellendi {Environment.NewLine} {string.Join(Environment.NewLine, scenarioList.Select(s => s.Name))}";
 
                 var owners = updateEntity.Owners.ToList();
                 foreach (var owner in owners)
@@ -1428,7 +1428,7 @@ namespace Ghost.Service.Robotic
                     {
                         Type = NotifyType.Warning,
                         Title = "Robotlar",
-                        Description = userListAsHtml,
+                        Description = notificationText,
                         Status = NotificationStatusType.Unopened,
                         UserId = owner.Id,
                         RobotId = updateEntity.Id,
