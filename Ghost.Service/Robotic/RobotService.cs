@@ -1105,7 +1105,7 @@ namespace Ghost.Service.Robotic
                             new SqlParameter("@InsertedUser", insertedUser),
                             new SqlParameter("@InsertedDate", DateTime.Now)
                         };
-                var robotActionResp = _robotActionRepository.ExecuteQuery(@"INSERT INTO RobotActions (Type, Title, Description, ScenarioId, Robot_Id, IsActive, IsDeleted, InsertedUserId, InsertedUser, InsertedDate) VALUES (@Type, @Title, @Description, @ScenarioId, @Robot_Id, @IsActive, @IsDeleted, @InsertedUserId, @InsertedUser, @InsertedDate) SELECT TOP 1 * FROM RobotActions WITH (NOLOCK)", parameters).FirstOrDefault();
+                _robotActionRepository.ExecuteQuery(@"INSERT INTO RobotActions (Type, Title, Description, ScenarioId, Robot_Id, IsActive, IsDeleted, InsertedUserId, InsertedUser, InsertedDate) VALUES (@Type, @Title, @Description, @ScenarioId, @Robot_Id, @IsActive, @IsDeleted, @InsertedUserId, @InsertedUser, @InsertedDate) SELECT TOP 1 * FROM RobotActions WITH (NOLOCK)", parameters).FirstOrDefault();
                 _unitOfWork.Commit();
 
                 var notificationResult = RobotActionNotify(model);
@@ -2074,8 +2074,8 @@ namespace Ghost.Service.Robotic
 
             try
             {
-                var userList = _rpaServiceUserRepository.GetQueryable().Where(x => x.IsActive == true && x.IsDeleted == false && x.MachineName == machineName).FirstOrDefault();
-                if (userList == null) //Servis robota, kullanıcı kaydı
+                var serviceUser = _rpaServiceUserRepository.GetQueryable().Where(x => x.IsActive == true && x.IsDeleted == false && x.MachineName == machineName).FirstOrDefault();
+                if (serviceUser == null) //Servis robota, kullanıcı kaydı
                 {
                     RpaServiceUser entityResult = new RpaServiceUser();
                     entityResult.IsActive = true;
@@ -2083,8 +2083,7 @@ namespace Ghost.Service.Robotic
                     entityResult.InsertedDate = DateTime.Now;
                     entityResult.InsertedUser = _workContext.CurrentUser.Name;
                     entityResult.InsertedUserId = _workContext.CurrentUser.UserId;
-                    var serviceUserEntity = entityResult;
-                    _rpaServiceUserRepository.Add(serviceUserEntity);
+                    _rpaServiceUserRepository.Add(entityResult);
                     _unitOfWork.Commit();
                 }
 
