@@ -517,7 +517,7 @@ namespace Ghost.Service.Robotic
         public Result<List<NodeModel>> GetNodeModel(int id, bool isArchived)
         {
             var result = new Result<List<NodeModel>>();
-            string method = "";
+            string content = "";
 
             try
             {
@@ -528,22 +528,22 @@ namespace Ghost.Service.Robotic
                     query = query.Where(p => p.Owners.Count(q => q.Id.Equals(_workContext.CurrentUser.UserId)) > 0);
                 }
 
-                var result1 = query.FirstOrDefault();
+                var entity = query.FirstOrDefault();
 
-                if(result1 != null)
+                if(entity != null)
                 {
                     result.Data = new List<NodeModel>();
                     if (isArchived)
                     {
-                        method = _cryptography.Decrypt(_archivedMethodRepository.Single(p => p.Id.Equals(id) && p.IsDeleted == false).Content);
+                        content = _cryptography.Decrypt(_archivedMethodRepository.Single(p => p.Id.Equals(id) && p.IsDeleted == false).Content);
                     }
                     else
                     {
-                        method = _cryptography.Decrypt(_methodRepository.Single(p => p.Id.Equals(id) && p.IsDeleted == false).Content);
+                        content = _cryptography.Decrypt(_methodRepository.Single(p => p.Id.Equals(id) && p.IsDeleted == false).Content);
                     }
                     XmlDocument doc = new XmlDocument();
                     doc.XmlResolver = null;
-                    doc.LoadXml(method);
+                    doc.LoadXml(content);
                     XmlNodeList nodes = doc.SelectNodes("Page/Nodes/Node");
 
                     foreach (XmlNode node in nodes)
