@@ -69,9 +69,8 @@ namespace Ghost.Service.Robotic
             var response = new Result();
             try
             {
-                var robot = new Robot();
                 // Single throws if the robot is missing, which ends in the failure result.
-                robot = _robotRepository.Single(p => p.Id == robotId);
+                var robot = _robotRepository.Single(p => p.Id == robotId);
                 var isRobotStatusNull = robot.RobotStatus == null;
                 // This must be worked out before the status is assigned below. The else branch
                 // overwrites the old value, so comparing afterwards would always find it
