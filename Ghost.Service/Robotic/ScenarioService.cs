@@ -226,8 +226,8 @@ namespace Ghost.Service.Robotic
                     }
                     if (!_workContext.CurrentUser.IsInRole("Admin"))
                     {
-                        var query2 = query.Where(p => p.Owners.Count(q => q.Id.Equals(_workContext.CurrentUser.UserId)) > 0);
-                        query = query.Where(p => p.Tags.Count(x => x.Users.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId))) > 0).Union(query2);
+                        var ownerScenarios = query.Where(p => p.Owners.Count(q => q.Id.Equals(_workContext.CurrentUser.UserId)) > 0);
+                        query = query.Where(p => p.Tags.Count(x => x.Users.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId))) > 0).Union(ownerScenarios);
                     }
                     var scenario = query.FirstOrDefault();
 
