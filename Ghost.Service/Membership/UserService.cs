@@ -340,9 +340,7 @@ namespace Ghost.Service.Membership
 
                 if (model.SendInvitation)
                 {
-                    string password = model.EmailAddress;
-
-                    var userName = model.UserName.Contains("@") ? password.Split('@')[0] : model.UserName;
+                    var userName = model.UserName.Contains("@") ? model.EmailAddress.Split('@')[0] : model.UserName;
 
                     var tenantName = _tenantManager.GetTenantName();
                     var url = "<br />" + CultureHelper.GetCurrentCultureResourceValueByName("OrganizationNewPassword");
