@@ -46,7 +46,7 @@ namespace Ghost.Service.Membership
                 // them.
                 var list = _permissionRepository.GetQueryable().Include(p => p.Roles).Where(p => p.IsDeleted.Equals(false));
 
-                var list2 = list.Select(permission => new PermissionListByOwnershipOfRoleIdModel()
+                var permissions = list.Select(permission => new PermissionListByOwnershipOfRoleIdModel()
                 {
                     Id = permission.Id,
                     Name = permission.Name,
@@ -58,7 +58,7 @@ namespace Ghost.Service.Membership
                 // Collapses rows that share a Name, keeping the first one per name in query order.
                 // If one role holds only a later duplicate, that name can still show
                 // HasGivenRoleId false.
-                result.Data = list2.GroupBy(p => p.Name).Select(p => p.First()).ToList();
+                result.Data = permissions.GroupBy(p => p.Name).Select(p => p.First()).ToList();
 
                 result.Message = string.Format(CultureHelper.GetCurrentCultureResourceValueByName("GetSuccessAll"), CultureHelper.GetCurrentCultureResourceValueByName("Permission"));
                 result.Success = true;
@@ -147,16 +147,16 @@ namespace Ghost.Service.Membership
                 // Deleted roles and deleted or inactive permissions grant nothing.
                 var list = _roleRepository.GetQueryable().Include(p => p.Permissions).Where(p => p.IsDeleted.Equals(false) && roleIds.Contains(p.Id)).Select(p => p.Permissions).ToList();
 
-                var list1 = new List<string>();
+                var permissionNames = new List<string>();
 
                 foreach (var permissions in list)
                 {
-                    list1.AddRange(permissions.Where(permission => !permission.IsDeleted && permission.IsActive).Select(permission => permission.Name));
+                    permissionNames.AddRange(permissions.Where(permission => !permission.IsDeleted && permission.IsActive).Select(permission => permission.Name));
                 }
 
                 // Names are not deduplicated. A permission held by two of the roles appears twice,
                 // and an empty or unmatched roleIds gives an empty array.
-                result.Data = list1.ToArray();
+                result.Data = permissionNames.ToArray();
 
                 result.Message = string.Format(CultureHelper.GetCurrentCultureResourceValueByName("CreateSuccess"), CultureHelper.GetCurrentCultureResourceValueByName("Permission"));
                 result.Success = true;
