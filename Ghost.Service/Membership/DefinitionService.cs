@@ -273,9 +273,9 @@ namespace Ghost.Service.Membership
 
                 PageableModel<DefinitionListModel> model = 
                     new PageableModel<DefinitionListModel>();
-                var usersPaginated = 
+                var definitionsPaginated = 
                     new PagedList<DefinitionListModel>(definitionModel, pageNumber - 1, pageSize);
-                model.LoadPagedList(usersPaginated);
+                model.LoadPagedList(definitionsPaginated);
                 result.Data = model;
 
                 result.Success = true;
@@ -299,8 +299,8 @@ namespace Ghost.Service.Membership
                 var query = _definitionRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Id == id);
                 if (!_workContext.CurrentUser.IsInRole("Admin"))
                 {
-                    var wPerms = query.Where(p => p.Users.Where(q => q.Id.Equals(_workContext.CurrentUser.UserId)).Count() > 0);
-                    query = query.Where(p => p.Tags.Where(x => x.Users.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId))).Count() > 0).Union(wPerms);
+                    var ownerDefinitions = query.Where(p => p.Users.Where(q => q.Id.Equals(_workContext.CurrentUser.UserId)).Count() > 0);
+                    query = query.Where(p => p.Tags.Where(x => x.Users.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId))).Count() > 0).Union(ownerDefinitions);
                 }
                 var entity = query.FirstOrDefault();
                 if (entity != null)
