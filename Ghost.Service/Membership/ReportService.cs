@@ -54,15 +54,15 @@ namespace Ghost.Service.Membership
             {
                 ReportUpdateModel model = new ReportUpdateModel();
 
-                Report Report = _reportRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Id == id).FirstOrDefault();
+                Report report = _reportRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Id == id).FirstOrDefault();
 
-                model.Id = Report.Id;
-                model.Name = Report.Name;
-                model.Query = Report.Query;
-                model.DbType = Report.DbType;
-                model.Path = Report.Path;
-                model.RequiredProperties = Report.RequiredProperties;
-                model.IsActive = Report.IsActive;
+                model.Id = report.Id;
+                model.Name = report.Name;
+                model.Query = report.Query;
+                model.DbType = report.DbType;
+                model.Path = report.Path;
+                model.RequiredProperties = report.RequiredProperties;
+                model.IsActive = report.IsActive;
 
                 result.Data = model;
                 result.Success = true;
@@ -82,7 +82,7 @@ namespace Ghost.Service.Membership
             Result result = new Result();
             try
             {
-                Report newRol = new Report
+                Report entity = new Report
                 {
                     Name = model.Name,
                     Query = model.Query,
@@ -91,9 +91,6 @@ namespace Ghost.Service.Membership
                     Path = model.Path,
                     RequiredProperties = model.RequiredProperties,
                 };
-
-
-                Report entity = newRol;
 
                 _reportRepository.Add(entity);
                 _unitOfWork.Commit();
