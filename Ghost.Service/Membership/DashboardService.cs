@@ -449,10 +449,10 @@ namespace Ghost.Service.Membership
                 {
                     TotalRobots = robotsQuery.Count(),
                     ActiveRobots = robots.Count(),
-                    ReadyRobots = robots.Where(p => p.Status != null && p.Status.ToString().Contains("Ready")).Count(),
-                    BusyRobots = robots.Where(p => p.Status != null && p.Status.ToString().Contains("Running:")).Count(),
+                    ReadyRobots = robots.Where(p => p.Status != null && p.Status.Contains("Ready")).Count(),
+                    BusyRobots = robots.Where(p => p.Status != null && p.Status.Contains("Running:")).Count(),
                     CrashedRobots =
-                        robots.Where(p => p.Status != null && p.Status.ToString().Contains("Paused")).Count(),
+                        robots.Where(p => p.Status != null && p.Status.Contains("Paused")).Count(),
                     TotalRunCount = !sumRuns.Equals("")
                         ? int.Parse(sumRuns)
                         : 0,
