@@ -1778,7 +1778,7 @@ namespace Ghost.Service.Robotic
 
             try
             {
-                var robots = _robotRepository.GetQueryable().Where(p => p.IsActive && p.IsDeleted.Equals(false) && (int)p.RobotType == (int)RobotType.Rpa);
+                var robots = _robotRepository.GetQueryable().Where(p => p.IsActive && p.IsDeleted.Equals(false) && p.RobotType == RobotType.Rpa);
 
                 if (!_workContext.CurrentUser.IsInRole("Admin") && _workContext.CurrentUser.Name != "Service User")
                 {
