@@ -1513,7 +1513,7 @@ namespace Ghost.Service.Robotic
         public Result<ScenarioDashboardModel> GetAllScenarioDashboardMetrics()
         {
             Result<ScenarioDashboardModel> result = new();
-            Dictionary<string, int> keyValuePairs = new();
+            Dictionary<string, int> usageOfActivities = new();
             try
             {
                 var query = _scenarioRepository.GetQueryable()
@@ -1547,20 +1547,20 @@ namespace Ghost.Service.Robotic
                         foreach (XmlNode node in xd.SelectNodes(queryStr))
                         {
                             string key = node.SelectSingleNode("Activity").Attributes[0].Value;
-                            if (keyValuePairs.Keys.Contains(key))
+                            if (usageOfActivities.Keys.Contains(key))
                             {
-                                keyValuePairs[key] = keyValuePairs[key] + 1;
+                                usageOfActivities[key] = usageOfActivities[key] + 1;
                             }
                             else
                             {
-                                keyValuePairs.Add(key, 1);
+                                usageOfActivities.Add(key, 1);
                             }
                         }
                     }
                 }
 
 
-                result.Data = new ScenarioDashboardModel() { UsageOfActivities = keyValuePairs };
+                result.Data = new ScenarioDashboardModel() { UsageOfActivities = usageOfActivities };
                 result.Success = true;
             }
             catch (Exception ex)
