@@ -1039,20 +1039,20 @@ namespace Ghost.Service.Robotic
                 for (int i = 0; i < robotTable.Rows.Count; i++)
                 {
                     string jobId = robotTable.Rows[i]["Id"].ToString();
-                    string tempJob1 = robotTable.Rows[i]["InvocationData"].ToString();
-                    string tempJob2 = robotTable.Rows[i]["Arguments"].ToString();
-                    string tempJob3 = robotTable.Rows[i]["Data"].ToString();
+                    string invocationData = robotTable.Rows[i]["InvocationData"].ToString();
+                    string arguments = robotTable.Rows[i]["Arguments"].ToString();
+                    string data = robotTable.Rows[i]["Data"].ToString();
 
-                    if (tempJob1.Contains("Trigger"))
+                    if (invocationData.Contains("Trigger"))
                     {
-                        string[] tempJobs = tempJob2.Split(',');
-                        string[] tempJobs2 = tempJob3.Split(',');
+                        string[] argumentParts = arguments.Split(',');
+                        string[] dataParts = data.Split(',');
 
                         NameValueModel tempJobResult = new NameValueModel()
                         {
                             Id = Convert.ToInt32(jobId),
-                            Name = tempJobs[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", ""),
-                            Value = Convert.ToDateTime(tempJobs2[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).ToString("dd.MM.yyyy HH:mm"),
+                            Name = argumentParts[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", ""),
+                            Value = Convert.ToDateTime(dataParts[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).ToString("dd.MM.yyyy HH:mm"),
                         };
 
                         result.Data.Add(tempJobResult);
@@ -1105,7 +1105,7 @@ namespace Ghost.Service.Robotic
                             new SqlParameter("@InsertedUser", insertedUser),
                             new SqlParameter("@InsertedDate", DateTime.Now)
                         };
-                var robotActionResp = _robotActionRepository.ExecuteQuery(@"INSERT INTO RobotActions (Type, Title, Description, ScenarioId, Robot_Id, IsActive, IsDeleted, InsertedUserId, InsertedUser, InsertedDate) VALUES (@Type, @Title, @Description, @ScenarioId, @Robot_Id, @IsActive, @IsDeleted, @InsertedUserId, @InsertedUser, @InsertedDate) SELECT TOP 1 * FROM RobotActions WITH (NOLOCK)", parameters).FirstOrDefault();
+                _robotActionRepository.ExecuteQuery(@"INSERT INTO RobotActions (Type, Title, Description, ScenarioId, Robot_Id, IsActive, IsDeleted, InsertedUserId, InsertedUser, InsertedDate) VALUES (@Type, @Title, @Description, @ScenarioId, @Robot_Id, @IsActive, @IsDeleted, @InsertedUserId, @InsertedUser, @InsertedDate) SELECT TOP 1 * FROM RobotActions WITH (NOLOCK)", parameters).FirstOrDefault();
                 _unitOfWork.Commit();
 
                 var notificationResult = RobotActionNotify(model);
@@ -1219,7 +1219,7 @@ namespace Ghost.Service.Robotic
 
             try
             {
-                var otherOwners = _robotRepository.Single(x => x.Id == id && !x.IsDeleted).Owners.Where(p => p.IsDeleted.Equals(false) && p.IsActive.Equals(true)).Select(p => new UserListModel
+                var owners = _robotRepository.Single(x => x.Id == id && !x.IsDeleted).Owners.Where(p => p.IsDeleted.Equals(false) && p.IsActive.Equals(true)).Select(p => new UserListModel
                 {
                     Id = p.Id,
                     EmailAddress = p.EmailAddress,
@@ -1237,7 +1237,7 @@ namespace Ghost.Service.Robotic
                     LastName = p.LastName
                 }).ToList();
 
-                foreach (UserListModel owner in otherOwners)
+                foreach (UserListModel owner in owners)
                 {
                     users.Remove(users.Single(p => p.Id == owner.Id));
                 }
@@ -1245,7 +1245,7 @@ namespace Ghost.Service.Robotic
                 var response = new RobotOwnerModel()
                 {
                     Users = users,
-                    Owners = otherOwners
+                    Owners = owners
                 };
 
                 result.Data = response;
@@ -1284,7 +1284,7 @@ namespace Ghost.Service.Robotic
                         updateEntity.Owners.Add(user);
 
                     }
-                    string userListAsHtml = $" {updateEntity.Name} robotunun kullanıcıları aşağıdaki gibi güncellendi {Environment.NewLine} {string.Join(Environment.NewLine, ownerList)}";
+                    string notificationText = $" {updateEntity.Name} robotunun kullanıcıları aşağıdaki gibi güncellendi {Environment.NewLine} {string.Join(Environment.NewLine, ownerList)}";
 
                     var owners = updateEntity.Owners.ToList();
                     foreach (var owner in owners)
@@ -1293,7 +1293,7 @@ namespace Ghost.Service.Robotic
                         {
                             Type = NotifyType.Warning,
                             Title = "Robotlar",
-                            Description = userListAsHtml,
+                            Description = notificationText,
                             Status = NotificationStatusType.Unopened,
                             UserId = owner.Id,
                             RobotId = updateEntity.Id,
@@ -1326,7 +1326,7 @@ namespace Ghost.Service.Robotic
 
             try
             {
-                var otherScenarios = _robotRepository.Single(x => x.Id == id && !x.IsDeleted).Scenarios.Where(p => p.IsDeleted.Equals(false)).Select(p => new ScenarioListModel
+                var ownerScenarios = _robotRepository.Single(x => x.Id == id && !x.IsDeleted).Scenarios.Where(p => p.IsDeleted.Equals(false)).Select(p => new ScenarioListModel
                 {
                     Id = p.Id,
                     Name = p.Name
@@ -1338,7 +1338,7 @@ namespace Ghost.Service.Robotic
                     Name = p.Name
                 }).ToList();
 
-                foreach (ScenarioListModel owner in otherScenarios)
+                foreach (ScenarioListModel owner in ownerScenarios)
                 {
                     scenarios.Remove(scenarios.Single(p => p.Id == owner.Id));
                 }
@@ -1346,7 +1346,7 @@ namespace Ghost.Service.Robotic
                 var response = new RobotScenarioRelationModel()
                 {
                     Scenarios = scenarios,
-                    OwnerScenarios = otherScenarios
+                    OwnerScenarios = ownerScenarios
                 };
 
                 result.Data = response;
@@ -1419,7 +1419,7 @@ namespace Ghost.Service.Robotic
                 _unitOfWork.Commit();
 
                 var scenarioList = updateEntity.Scenarios.ToList();
-                string userListAsHtml = $" {updateEntity.Name} robotunun senaryoları aşağıdaki gibi güncellendi {Environment.NewLine} {string.Join(Environment.NewLine, scenarioList.Select(s => s.Name))}";
+                string notificationText = $" {updateEntity.Name} robotunun senaryoları aşağıdaki gibi güncellendi {Environment.NewLine} {string.Join(Environment.NewLine, scenarioList.Select(s => s.Name))}";
 
                 var owners = updateEntity.Owners.ToList();
                 foreach (var owner in owners)
@@ -1428,7 +1428,7 @@ namespace Ghost.Service.Robotic
                     {
                         Type = NotifyType.Warning,
                         Title = "Robotlar",
-                        Description = userListAsHtml,
+                        Description = notificationText,
                         Status = NotificationStatusType.Unopened,
                         UserId = owner.Id,
                         RobotId = updateEntity.Id,
@@ -1588,28 +1588,28 @@ namespace Ghost.Service.Robotic
 
                 for (int i = 0; i < jobTable.Rows.Count; i++)
                 {
-                    string tempJob1 = jobTable.Rows[i]["InvocationData"].ToString();
-                    string tempJob2 = jobTable.Rows[i]["Arguments"].ToString();
-                    string tempJob3 = jobTable.Rows[i]["Data"].ToString();
+                    string invocationData = jobTable.Rows[i]["InvocationData"].ToString();
+                    string arguments = jobTable.Rows[i]["Arguments"].ToString();
+                    string data = jobTable.Rows[i]["Data"].ToString();
 
-                    if (tempJob1.Contains("Trigger"))
+                    if (invocationData.Contains("Trigger"))
                     {
-                        string[] tempJobs = tempJob3.Split(',');
-                        string[] tempJobs2 = tempJob2.Split(',');
+                        string[] dataParts = data.Split(',');
+                        string[] argumentParts = arguments.Split(',');
 
                         var job = new JobCalendarModel()
                         {
-                            start = Convert.ToDateTime(tempJobs[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).ToString("yyyy-MM-ddTHH:mm:ss"),
-                            end = Convert.ToDateTime(tempJobs[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).AddDays(1).ToString("yyyy-MM-dd"),
+                            start = Convert.ToDateTime(dataParts[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).ToString("yyyy-MM-ddTHH:mm:ss"),
+                            end = Convert.ToDateTime(dataParts[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).AddDays(1).ToString("yyyy-MM-dd"),
                         };
 
                         if (robotId != -1)
                         {
-                            job.title = tempJobs2[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", "");
+                            job.title = argumentParts[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", "");
                         }
                         else
                         {
-                            job.title = tempJobs2[1].Replace("RobotId\\\":", "RobotId:-").Replace("[\"{\\\"", "") + " " + tempJobs2[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", "");
+                            job.title = argumentParts[1].Replace("RobotId\\\":", "RobotId:-").Replace("[\"{\\\"", "") + " " + argumentParts[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", "");
                         }
 
                         jobCalendarList.Add(job);
@@ -1778,7 +1778,7 @@ namespace Ghost.Service.Robotic
 
             try
             {
-                var robots = _robotRepository.GetQueryable().Where(p => p.IsActive && p.IsDeleted.Equals(false) && (int)p.RobotType == (int)RobotType.Rpa);
+                var robots = _robotRepository.GetQueryable().Where(p => p.IsActive && p.IsDeleted.Equals(false) && p.RobotType == RobotType.Rpa);
 
                 if (!_workContext.CurrentUser.IsInRole("Admin") && _workContext.CurrentUser.Name != "Service User")
                 {
@@ -2074,8 +2074,8 @@ namespace Ghost.Service.Robotic
 
             try
             {
-                var userList = _rpaServiceUserRepository.GetQueryable().Where(x => x.IsActive == true && x.IsDeleted == false && x.MachineName == machineName).FirstOrDefault();
-                if (userList == null) //Servis robota, kullanıcı kaydı
+                var serviceUser = _rpaServiceUserRepository.GetQueryable().Where(x => x.IsActive == true && x.IsDeleted == false && x.MachineName == machineName).FirstOrDefault();
+                if (serviceUser == null) //Servis robota, kullanıcı kaydı
                 {
                     RpaServiceUser entityResult = new RpaServiceUser();
                     entityResult.IsActive = true;
@@ -2083,8 +2083,7 @@ namespace Ghost.Service.Robotic
                     entityResult.InsertedDate = DateTime.Now;
                     entityResult.InsertedUser = _workContext.CurrentUser.Name;
                     entityResult.InsertedUserId = _workContext.CurrentUser.UserId;
-                    var serviceUserEntity = entityResult;
-                    _rpaServiceUserRepository.Add(serviceUserEntity);
+                    _rpaServiceUserRepository.Add(entityResult);
                     _unitOfWork.Commit();
                 }
 
