@@ -9,8 +9,9 @@ using System.Collections.Generic;
 namespace Ghost.Core.Communication
 {
     /// <summary>
-    /// Sends through the cloud email client rather than SMTP. The sender address, recipients,
-    /// subject, body and attachments decide the message.
+    /// Sends through the cloud email client rather than SMTP, from a fixed sender address. The
+    /// recipients, subject, body and attachments decide the message; from, password, displayName,
+    /// the SMTP settings and priority are not used.
     /// </summary>
     public class EmailSender : IEmailSender
     {

@@ -134,8 +134,7 @@ namespace Ghost.Core.Data
         }
 
         /// <summary>
-        /// Creates a SQLiteCommand and returns the data reader of the command. The command is
-        /// disposed with the reader.
+        /// Creates a SQLiteCommand and returns the data reader of the command.
         /// </summary>
         /// <param name="qry">The query string.</param>
         /// <param name="args">Variable number of parameters in Name=>Value format.</param>

@@ -50,7 +50,7 @@ namespace Ghost.Core.Data
         #region Constructors, Destructors
 
         /// <summary>
-        /// Creates a new DataAccess helper instance using the supplied connection string.
+        /// Creates a new DataAccess helper instance using the static ConnectionString.
         /// Also initializes and opens a connection to the database.
         /// </summary>
         public ODBCHelper()

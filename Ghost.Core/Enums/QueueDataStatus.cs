@@ -1,7 +1,7 @@
 namespace Ghost.Core.Enums
 {
     /// <summary>
-    /// Robots send these names as strings (Enum.Parse), so the names are a wire format. Delete and Deleted, Error and Fail are both used by the code.
+    /// Robots send these names as strings (Enum.Parse), so the names are a wire format. Of Delete and Deleted, Error and Fail, the code itself sets and tests Deleted and Fail.
     /// </summary>
     public enum QueueDataStatus
     {

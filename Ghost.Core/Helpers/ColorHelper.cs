@@ -17,7 +17,7 @@ namespace Ghost.Core.Helpers
             Vector3 currentColor = new Vector3(color.R, color.G, color.B);
             return GetNearestColorName(currentColor);
         }
-        private static string GetNearestColorName(Vector3 vect) // argb values in range 0-255
+        private static string GetNearestColorName(Vector3 vect) // RGB values in range 0-255
         {
             ColorReference color = GetClosestColor(GetColorReferences(), vect);
             // Null comes back only when the table is empty. With the 140 entries below, a name is

@@ -89,7 +89,7 @@ namespace Ghost.Core.Helpers
                 cipher.Init(false, parameters);
                 var decryptedBytes = new byte[cipher.GetOutputSize(cipherText.Length)];
                 var length = cipher.ProcessBytes(cipherText, 0, cipherText.Length, decryptedBytes, 0);
-                cipher.DoFinal(decryptedBytes, length); // because stream returns 16 byte which is GMAC code at the end
+                cipher.DoFinal(decryptedBytes, length); // verifies the GMAC code at the end
 
                 return System.Text.Encoding.UTF8.GetString(decryptedBytes);
             }

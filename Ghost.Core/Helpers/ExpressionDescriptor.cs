@@ -115,7 +115,7 @@ namespace Ghost.Core.Helpers
                     if (dash >= 0)
                         item.To = ParseValue(range.Substring(dash + 1), unit);
                     else if (item.Step == 0)
-                        item.To = item.From; // "5/10" runs from 5 to the end of the field
+                        item.To = item.From; // a single value; "5/10" keeps To at the end of the field
                 }
 
                 if (item.All && item.Step == 1)
