@@ -60,7 +60,6 @@ namespace Ghost.Core.Helpers
             {
                 var cookie = HttpContext.Current.Request.Cookies.Get("language-mode");
 
-                languageMode = "tr";
                 if (cookie != null && cookie.Value != null)
                     languageMode = cookie.Value;
             }
