@@ -261,9 +261,9 @@ namespace Ghost.WindowsService
         {
             try
             {
-                var process = Process.GetProcessesByName("Ghost.WindowsService.tmp");
-                if (process.Length != 0)
-                    process
+                var processes = Process.GetProcessesByName("Ghost.WindowsService.tmp");
+                if (processes.Length != 0)
+                    processes
                         .ToList()
                         .OrderByDescending(p => p.StartTime)
                         .ToList()
