@@ -90,9 +90,9 @@ namespace Ghost.Core.Security
                                 {
                                     // A property the entry does not carry yields an empty
                                     // collection, so it is skipped rather than failing.
-                                    foreach (object attributes in hit.Properties[propertyName])
+                                    foreach (object value in hit.Properties[propertyName])
                                     {
-                                        returnValue.Append(propertyName).Append('=').Append(attributes).Append(lineFeed);
+                                        returnValue.Append(propertyName).Append('=').Append(value).Append(lineFeed);
                                     }
                                 }
                             }
