@@ -173,9 +173,9 @@ namespace Ghost.Core.Helpers
             });
         }
 
-        public static void ChangeDirectory(string v)
+        public static void ChangeDirectory(string path)
         {
-            _ftpClient.ChangeDirectory(v);
+            _ftpClient.ChangeDirectory(path);
         }
 
         public static void Dispose()
