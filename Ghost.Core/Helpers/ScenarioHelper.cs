@@ -12,7 +12,7 @@ namespace Ghost.Core.Helpers
         /// namespace is not prefixed twice. No replacement value contains its own key, so running
         /// the rename again on converted content changes nothing.
         /// </summary>
-        private static Dictionary<string, string> _nameArray = new Dictionary<string, string>
+        private static Dictionary<string, string> _newNames = new Dictionary<string, string>
         {
             {"RaplaceValue","ReplaceValues"},
             {"RefreshPivotSort","PivotSort"},
@@ -46,7 +46,7 @@ namespace Ghost.Core.Helpers
         /// </summary>
         public static string RenameActivityAndNamespaceNames(this string content)
         {
-            foreach (var item in _nameArray)
+            foreach (var item in _newNames)
             {
                 content = content.Replace(item.Key, item.Value);
             }
