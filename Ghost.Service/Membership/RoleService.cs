@@ -66,8 +66,8 @@ namespace Ghost.Service.Membership
             var result = new Result();
             try
             {
-                // A missing id makes First throw, which is reported as a failure with the
-                // exception message.
+                // A missing id makes First return null; the null access below is reported as a
+                // failure with the exception message.
                 var entity = _roleRepository.First(p => p.Id.Equals(model.Id));
                 entity.Name = model.Name;
                 entity.IsActive = model.IsActive;
@@ -167,10 +167,9 @@ namespace Ghost.Service.Membership
             var result = new Result<Dictionary<string, string>>();
             try
             {
-                // AsEnumerable moves key building into memory, because Id.ToString() inside
-                // ToDictionary runs there and not in the database query. Keys are role ids as
-                // strings and values are role names, limited to roles that are active and not
-                // deleted.
+                // GetAll has already loaded every role, so the filter and the key building run in
+                // memory. Keys are role ids as strings and values are role names, limited to roles
+                // that are active and not deleted.
                 var dictionary = _roleRepository.GetAll().Where(p => !p.IsDeleted && p.IsActive).AsEnumerable()
                     .ToDictionary(p => p.Id.ToString(), p => p.Name);
                 // Ordinary users get a second query that drops any role whose name contains
@@ -201,8 +200,8 @@ namespace Ghost.Service.Membership
             var result = new Result();
             try
             {
-                // First throws when no role has this id, and the catch turns that into a failed
-                // Result.
+                // First returns null when no role has this id; the null access below throws, and
+                // the catch turns that into a failed Result.
                 var role = _roleRepository.First(x => x.Id == rolePermissionModel.RoleId);
                 // The existing assignments are cleared and committed before the new set is added,
                 // so the call replaces the permissions rather than merging them. When
