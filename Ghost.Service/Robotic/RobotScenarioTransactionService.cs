@@ -229,8 +229,8 @@ namespace Ghost.Service.Robotic
                 }
                 catch (Exception exception)
                 {
-                    // Not finding the run is only logged here. The outer result still reports
-                    // success, so a missing run never surfaces to the caller as a failure.
+                    // An error here is only logged, and a run that is not found is skipped above.
+                    // The outer result still reports success, so neither surfaces as a failure.
                     _logManager.Error($"{model.RobotId} idli robot ve {model.ScenarioId} idli senaryo için tamamlanmamış transaction bulunamadı.", exception,"update_transaction_success");
                 }
                 result.Success = true;
