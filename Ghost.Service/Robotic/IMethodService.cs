@@ -22,7 +22,7 @@ namespace Ghost.Service.Robotic
         [AuditLog]
         Result Delete(int id);
         /// <summary>
-        /// Lists past versions of one method, page by page.
+        /// Lists all past versions of one method; pageNumber is not used.
         /// </summary>
         Result<IEnumerable<MethodListModel>> GetArchivedMethods(int pageNumber, int methodId);
         [AuditLog]

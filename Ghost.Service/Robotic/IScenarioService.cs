@@ -31,7 +31,7 @@ namespace Ghost.Service.Robotic
         [AuditLog]
         Result Delete(int id);
         /// <summary>
-        /// Archived versions are listed per scenario and paged by page number.
+        /// Lists all archived versions of one scenario; pageNumber is not used.
         /// </summary>
         Result<IEnumerable<ScenarioListModel>> GetArchivedScenarios(int pageNumber, int scenarioId);
         [AuditLog]
