@@ -32,7 +32,7 @@ namespace Ghost.Service.Membership
         Result<Model.Common.Report.FinancialReportModel> GetFinancialReportData(Model.Common.Report.FinancialReportModel model);
 
         /// <summary>
-        /// Returns the same financial data as a table, chosen by report type.
+        /// Runs the one portal report named by model.ReportType and returns its rows.
         /// </summary>
         Result<DataTable> GetFinancialReportDataByReportType(Model.Common.Report.FinancialReportModel model);
 

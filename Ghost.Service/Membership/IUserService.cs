@@ -23,7 +23,7 @@ namespace Ghost.Service.Membership
         /// </summary>
         Result CheckUser(String userName, string password);
         /// <summary>
-        /// Returns a string for the given email address.
+        /// Gives the user name of the active user with the given email address.
         /// </summary>
         Result<string> CheckUserByEmail(String emailAddress);
         [AuditLog]
