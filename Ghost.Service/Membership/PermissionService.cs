@@ -42,8 +42,6 @@ namespace Ghost.Service.Membership
             var result = new Result<IEnumerable<PermissionListByOwnershipOfRoleIdModel>>();
             try
             {
-                // Include loads each permission's Roles so the Any check below can run against
-                // them.
                 var list = _permissionRepository.GetQueryable().Include(p => p.Roles).Where(p => p.IsDeleted.Equals(false));
 
                 var permissions = list.Select(permission => new PermissionListByOwnershipOfRoleIdModel()
