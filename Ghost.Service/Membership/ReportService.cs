@@ -219,7 +219,7 @@ namespace Ghost.Service.Membership
                     robots = _robotRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false));
                     scenario = _scenarioRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false));
 
-                    //Remove actıon report for non-admin-user
+                    //Remove action and scenario error reports for report users
                     report.Remove(report.Where(p => p.Name == "Studio Kullanıcı Aksiyonları Raporu").FirstOrDefault());
                     report.Remove(report.Where(p => p.Name == "Bir Senaryonun Hata Raporu").FirstOrDefault());
                 }
@@ -719,7 +719,6 @@ namespace Ghost.Service.Membership
                     effortHumanGainPresent = decimal.Parse(string.IsNullOrEmpty(effortHumanGainPresentReportData) ? "0" : effortHumanGainPresentReportData);
                 }
 
-                //return result
                 result.Data = new FinancialReportModel
                 {
                     TotalMoneySave = totalMoneySave,
