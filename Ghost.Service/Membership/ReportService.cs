@@ -196,8 +196,8 @@ namespace Ghost.Service.Membership
             try
             {
                 var robots = _robotRepository.GetQueryable().Where(p => p.IsDeleted == false);
-                var scenario = _scenarioRepository.GetQueryable().Where(p => p.IsDeleted == false);
-                var report = _reportRepository.GetQueryable().Where(p => p.IsDeleted == false && p.Path == PathType.Api).Select(p => new ReportListModel
+                var scenarios = _scenarioRepository.GetQueryable().Where(p => p.IsDeleted == false);
+                var reports = _reportRepository.GetQueryable().Where(p => p.IsDeleted == false && p.Path == PathType.Api).Select(p => new ReportListModel
                 {
                     Id = p.Id,
                     Name = p.Name,
@@ -208,20 +208,20 @@ namespace Ghost.Service.Membership
                 if (!_workContext.CurrentUser.IsInRole("Admin"))
                 {
                     robots = robots.Where(p => p.Owners.Count(q => q.Id.Equals(_workContext.CurrentUser.UserId)) > 0);
-                    scenario = scenario.Where(p => p.Owners.Count(q => q.Id.Equals(_workContext.CurrentUser.UserId)) > 0);
+                    scenarios = scenarios.Where(p => p.Owners.Count(q => q.Id.Equals(_workContext.CurrentUser.UserId)) > 0);
 
                     //Remove actıon report for non-admin-user
-                    report.Remove(report.Where(p => p.Name == "Studio Kullanıcı Aksiyonları Raporu").FirstOrDefault());
+                    reports.Remove(reports.Where(p => p.Name == "Studio Kullanıcı Aksiyonları Raporu").FirstOrDefault());
                 }
 
                 if (_workContext.CurrentUser.IsInRole("Report"))
                 {
                     robots = _robotRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false));
-                    scenario = _scenarioRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false));
+                    scenarios = _scenarioRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false));
 
                     //Remove action and scenario error reports for report users
-                    report.Remove(report.Where(p => p.Name == "Studio Kullanıcı Aksiyonları Raporu").FirstOrDefault());
-                    report.Remove(report.Where(p => p.Name == "Bir Senaryonun Hata Raporu").FirstOrDefault());
+                    reports.Remove(reports.Where(p => p.Name == "Studio Kullanıcı Aksiyonları Raporu").FirstOrDefault());
+                    reports.Remove(reports.Where(p => p.Name == "Bir Senaryonun Hata Raporu").FirstOrDefault());
                 }
 
                 var robotFormat = robots.Select(p => new RobotListModel
@@ -231,7 +231,7 @@ namespace Ghost.Service.Membership
 
                 }).ToList();
 
-                var scenarioFormat = scenario.Select(p => new ScenarioListModel
+                var scenarioFormat = scenarios.Select(p => new ScenarioListModel
                 {
                     Id = p.Id,
                     Name = p.Id + "- " + p.Name
@@ -242,7 +242,7 @@ namespace Ghost.Service.Membership
                 {
                     RobotListModel = robotFormat,
                     ScenarioListModel = scenarioFormat,
-                    ReportListModel = report
+                    ReportListModel = reports
                 };
 
                 result.Data = reportIndexModel;
@@ -350,7 +350,7 @@ namespace Ghost.Service.Membership
 
             try
             {
-                List<ReportListModel> report = _reportRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Path == PathType.Portal).Select((report) => new ReportListModel
+                List<ReportListModel> reports = _reportRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Path == PathType.Portal).Select((report) => new ReportListModel
                 {
                     Id = report.Id,
                     Name = report.Name,
@@ -361,7 +361,7 @@ namespace Ghost.Service.Membership
                     RequiredProperties = report.RequiredProperties
                 }).ToList();
 
-                var reportListModel = report.Where(p => p.Name == "MoneySavedDashboard").Single();
+                var reportListModel = reports.Where(p => p.Name == "MoneySavedDashboard").Single();
 
                 List<string> requiredProperties = reportListModel.RequiredProperties.Split(',').ToList();
 
@@ -403,7 +403,7 @@ namespace Ghost.Service.Membership
                     }
                 }
                 //Toplam Zaman Tasarrufu (Para)
-                var tMoneySaved = report.Single(p => p.Name == "MoneySavedDashboard");
+                var tMoneySaved = reports.Single(p => p.Name == "MoneySavedDashboard");
 
                 dataTable = GenericQueryHelper.ExecDataset(tMoneySaved.DbType, tMoneySaved.Query, queryList, _tenantManager.GetTenantName()).Tables[0];
 
@@ -412,7 +412,7 @@ namespace Ghost.Service.Membership
                 totalMoneySave = decimal.Parse(string.IsNullOrEmpty(totalMoneySaveForModel) ? "0" : totalMoneySaveForModel);
 
                 //Toplam Zaman Tasarrufu Süre (Saat)
-                var tTimeSaved = report.Single(p => p.Name == "TimeSaved");
+                var tTimeSaved = reports.Single(p => p.Name == "TimeSaved");
 
                 DataTable dtTotalTimeSaved = GenericQueryHelper.ExecDataset(tTimeSaved.DbType, tTimeSaved.Query, queryList, _tenantManager.GetTenantName()).Tables[0];
 
@@ -421,7 +421,7 @@ namespace Ghost.Service.Membership
                 totalTimeSaved = decimal.Parse(string.IsNullOrEmpty(totalTimeSavedForModel) ? "0" : totalTimeSavedForModel);
 
                 //Verimlilik Oranı (1-100)
-                var productivityReport = report.Single(p => p.Name == "Producitivity");
+                var productivityReport = reports.Single(p => p.Name == "Producitivity");
 
                 DataTable dtProductivity = GenericQueryHelper.ExecDataset(productivityReport.DbType, productivityReport.Query, queryList, _tenantManager.GetTenantName()).Tables[0];
 
@@ -430,7 +430,7 @@ namespace Ghost.Service.Membership
                 productivity = decimal.Parse(string.IsNullOrEmpty(productivityForModel) ? "0" : productivityForModel);
 
                 //Seçili Taglere Ait Senaryo Sayıları
-                var tScenarioCount = report.Single(p => p.Name == "ScenerioCount");
+                var tScenarioCount = reports.Single(p => p.Name == "ScenerioCount");
 
                 DataTable dtScenarioCount = GenericQueryHelper.ExecDataset(tScenarioCount.DbType, tScenarioCount.Query, queryList, _tenantManager.GetTenantName()).Tables[0];
 
@@ -439,7 +439,7 @@ namespace Ghost.Service.Membership
                 scenarioCount = decimal.Parse(string.IsNullOrEmpty(scenarioCountFormModel) ? "0" : scenarioCountFormModel);
 
                 //Seçili Taglere Ait Robot Sayıları
-                var tRobotCount = report.Single(p => p.Name == "RobotCount");
+                var tRobotCount = reports.Single(p => p.Name == "RobotCount");
 
                 DataTable dtRobotCount = GenericQueryHelper.ExecDataset(tRobotCount.DbType, tRobotCount.Query, queryList, _tenantManager.GetTenantName()).Tables[0];
 
@@ -448,7 +448,7 @@ namespace Ghost.Service.Membership
                 robotCount = decimal.Parse(string.IsNullOrEmpty(robotCountForModel) ? "0" : robotCountForModel);
 
                 //Yıllık Hedef
-                var goalYear = report.Single(p => p.Name == "GoalOfYear");
+                var goalYear = reports.Single(p => p.Name == "GoalOfYear");
 
                 DataTable dtGoalOfYear = GenericQueryHelper.ExecDataset(goalYear.DbType, goalYear.Query, new object[] { "@SelectedTags", string.Join(",", model.SelectedTags), "StartDate", model.StartDate, "EndDate", model.EndDate, "@DateDiff", dateDiff != 0 ? dateDiff : 1 }, _tenantManager.GetTenantName()).Tables[0];
 
@@ -457,7 +457,7 @@ namespace Ghost.Service.Membership
                 goalOfYear = decimal.Parse(string.IsNullOrEmpty(goalOfYearForModel) ? "0" : goalOfYearForModel);
 
                 //Başarılı Senaryo Sayısı
-                var successProcess = report.Single(p => p.Name == "SuccessProcessCount");
+                var successProcess = reports.Single(p => p.Name == "SuccessProcessCount");
 
                 DataTable dtSuccessProcessCount = GenericQueryHelper.ExecDataset(successProcess.DbType, successProcess.Query, queryList, _tenantManager.GetTenantName()).Tables[0];
 
@@ -466,7 +466,7 @@ namespace Ghost.Service.Membership
                 successProcessCount = decimal.Parse(string.IsNullOrEmpty(successProcessForModel) ? "0" : successProcessForModel);
 
                 //Tag Sayısı
-                var tagCountReport = report.Single(p => p.Name == "TagCount");
+                var tagCountReport = reports.Single(p => p.Name == "TagCount");
 
                 DataTable dtTagCount = GenericQueryHelper.ExecDataset(tagCountReport.DbType, tagCountReport.Query, queryList, _tenantManager.GetTenantName()).Tables[0];
 
@@ -475,14 +475,14 @@ namespace Ghost.Service.Membership
                 tagCount = decimal.Parse(string.IsNullOrEmpty(tagCountForModel) ? "0" : tagCountForModel);
 
                 //Senaryo adım süresi
-                var tHourPerProcess = report.Single(p => p.Name == "HourPerProcess");
+                var tHourPerProcess = reports.Single(p => p.Name == "HourPerProcess");
 
                 DataTable dtHourPerProcess = GenericQueryHelper.ExecDataset(tHourPerProcess.DbType, tHourPerProcess.Query, queryList, _tenantManager.GetTenantName()).Tables[0];
 
                 scenarioHourPerProcess = CollectionHelper.ConvertDataTable<PerProcessModel>(dtHourPerProcess);
 
                 //Tag Adım süresi
-                List<string> requiredPropertiesTag = report.Single(p => p.Name == "TagHourPerProcess").RequiredProperties.Split(',').ToList();
+                List<string> requiredPropertiesTag = reports.Single(p => p.Name == "TagHourPerProcess").RequiredProperties.Split(',').ToList();
 
                 object[] queryListTag = new object[requiredPropertiesTag.Count * 2];
 
@@ -496,21 +496,21 @@ namespace Ghost.Service.Membership
                     continue;
                 }
 
-                var tTagHourPerProcess = report.Single(p => p.Name == "TagHourPerProcess");
+                var tTagHourPerProcess = reports.Single(p => p.Name == "TagHourPerProcess");
 
                 DataTable dtTagPerProcess = GenericQueryHelper.ExecDataset(tTagHourPerProcess.DbType, tTagHourPerProcess.Query, queryListTag, _tenantManager.GetTenantName()).Tables[0];
 
                 tagHourPerProcess = CollectionHelper.ConvertDataTable<TagPerProcessModel>(dtTagPerProcess);
 
                 //Senaryo para tasarrufu
-                var moneyPerProcess = report.Single(p => p.Name == "MoneyPerProcess");
+                var moneyPerProcess = reports.Single(p => p.Name == "MoneyPerProcess");
 
                 DataTable dtMoneyPerProcess = GenericQueryHelper.ExecDataset(moneyPerProcess.DbType, moneyPerProcess.Query, queryList, _tenantManager.GetTenantName()).Tables[0];
 
                 scenarioCostPerProcess = CollectionHelper.ConvertDataTable<PerProcessModel>(dtMoneyPerProcess);
 
                 //Tag para tasarrufu
-                var requiredMoneyPropertiesTag = report.Single(p => p.Name == "TagMoneyPerProcess").RequiredProperties.Split(',').ToList();
+                var requiredMoneyPropertiesTag = reports.Single(p => p.Name == "TagMoneyPerProcess").RequiredProperties.Split(',').ToList();
 
                 object[] queryMoneyListTag = new object[requiredMoneyPropertiesTag.Count * 2];
 
@@ -524,7 +524,7 @@ namespace Ghost.Service.Membership
                     continue;
                 }
 
-                var tTagMoneyPerProcess = report.Single(p => p.Name == "TagMoneyPerProcess");
+                var tTagMoneyPerProcess = reports.Single(p => p.Name == "TagMoneyPerProcess");
 
                 DataTable dtTagMoneyPerProcess = GenericQueryHelper.ExecDataset(tTagMoneyPerProcess.DbType, tTagMoneyPerProcess.Query, queryMoneyListTag, _tenantManager.GetTenantName()).Tables[0];
 
@@ -683,7 +683,7 @@ namespace Ghost.Service.Membership
 
                 decimal effortDayGain = 0, effortHumanGain = 0, effortHumanGainNew = 0, effortHumanGainPresent = 0;
 
-                var effortDayGainReport = report.FirstOrDefault(p => p.Name == "EffortDayGain");
+                var effortDayGainReport = reports.FirstOrDefault(p => p.Name == "EffortDayGain");
 
                 if (effortDayGainReport != null)
                 {
@@ -692,7 +692,7 @@ namespace Ghost.Service.Membership
                     effortDayGain = decimal.Parse(string.IsNullOrEmpty(effortDayGainReportData) ? "0" : effortDayGainReportData);
                 }
 
-                var effortHumanGainReport = report.FirstOrDefault(p => p.Name == "EffortHumanGain");
+                var effortHumanGainReport = reports.FirstOrDefault(p => p.Name == "EffortHumanGain");
 
                 if (effortHumanGainReport != null)
                 {
@@ -701,7 +701,7 @@ namespace Ghost.Service.Membership
                     effortHumanGain = decimal.Parse(string.IsNullOrEmpty(effortHumanGainReportData) ? "0" : effortHumanGainReportData);
                 }
 
-                var effortHumanGainReportNew = report.FirstOrDefault(p => p.Name == "EffortHumanGainNew");
+                var effortHumanGainReportNew = reports.FirstOrDefault(p => p.Name == "EffortHumanGainNew");
 
                 if (effortHumanGainReportNew != null)
                 {
@@ -710,7 +710,7 @@ namespace Ghost.Service.Membership
                     effortHumanGainNew = decimal.Parse(string.IsNullOrEmpty(effortHumanGainReportDataNew) ? "0" : effortHumanGainReportDataNew);
                 }
 
-                var effortHumanGainPresentReport = report.FirstOrDefault(p => p.Name == "EffortHumanGainPresent");
+                var effortHumanGainPresentReport = reports.FirstOrDefault(p => p.Name == "EffortHumanGainPresent");
 
                 if (effortHumanGainPresentReport != null)
                 {
@@ -780,7 +780,7 @@ namespace Ghost.Service.Membership
             model.EndDate = enddate.Value.AddDays(1);
             model.StartDate = startdate;
 
-            List<ReportListModel> report = reportList.Select((report) => new ReportListModel
+            List<ReportListModel> reports = reportList.Select((report) => new ReportListModel
             {
                 Id = report.Id,
                 Name = report.Name,
@@ -797,7 +797,7 @@ namespace Ghost.Service.Membership
 
             try
             {
-                var currentReport = report.Single(p => p.Name == model.ReportType);
+                var currentReport = reports.Single(p => p.Name == model.ReportType);
 
                 List<string> requiredProperties = currentReport.RequiredProperties.Split(',').ToList();
 
