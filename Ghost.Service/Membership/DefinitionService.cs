@@ -56,10 +56,10 @@ namespace Ghost.Service.Membership
             Result result = new Result();
             try
             {
-                var res = CheckDefinitionName(model.Name);
+                var isNameFree = IsDefinitionNameFree(model.Name);
 
                 var tags = _tagRepository.GetAll().Where(x => model.TagIds != null && model.TagIds.Count() > 0 && model.TagIds.Contains(x.Id)).ToList();
-                if (res == true)
+                if (isNameFree == true)
                 {
                     Definition definition = new Definition()
                     {
@@ -97,8 +97,8 @@ namespace Ghost.Service.Membership
             Result result = new Result();
             try
             {
-                var res = CheckDefinitionNameForUpdate(model.Id, model.Name);
-                if (res != true)
+                var isNameTaken = IsDefinitionNameTaken(model.Id, model.Name);
+                if (isNameTaken != true)
                 {
                     var query = _definitionRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Id == model.Id);
                     if (!_workContext.CurrentUser.IsInRole("Admin"))
@@ -259,14 +259,14 @@ namespace Ghost.Service.Membership
                             || p.Name.ToLower().Contains(searchText.ToLower())
                             || p.IsActive.ToString().ToLower().Contains(searchText.ToLower()));
                 }
-                var definitionModel = query.Select(definition => new DefinitionListModel()
+                var definitions = query.Select(definition => new DefinitionListModel()
                 {
                     Id = definition.Id,
                     Name = definition.Name,
                     IsActive = definition.IsActive,
                 }).OrderBy(p => p.Id);
 
-                if (definitionModel.Count().Equals(0))
+                if (definitions.Count().Equals(0))
                 {
                     result.Message = string.Format(CultureHelper.GetCurrentCultureResourceValueByName("ErrorAuthAny"), CultureHelper.GetCurrentCultureResourceValueByName("Definition"));
                 }
@@ -274,7 +274,7 @@ namespace Ghost.Service.Membership
                 PageableModel<DefinitionListModel> model = 
                     new PageableModel<DefinitionListModel>();
                 var definitionsPaginated = 
-                    new PagedList<DefinitionListModel>(definitionModel, pageNumber - 1, pageSize);
+                    new PagedList<DefinitionListModel>(definitions, pageNumber - 1, pageSize);
                 model.LoadPagedList(definitionsPaginated);
                 result.Data = model;
 
@@ -378,13 +378,13 @@ namespace Ghost.Service.Membership
 
             return result;
         }
-        private bool CheckDefinitionName(string name)
+        private bool IsDefinitionNameFree(string name)
         {
             if (_definitionRepository.GetAll().Where(p => p.Name == name && !p.IsDeleted).Count() == 0)
                 return true;
             return false;
         }
-        private bool CheckDefinitionNameForUpdate(int id, string name)
+        private bool IsDefinitionNameTaken(int id, string name)
         {
             if (_definitionRepository.GetAll().Where(p => p.Name == name && p.Id != id && !p.IsDeleted).Count() == 0)
             {
@@ -449,13 +449,13 @@ namespace Ghost.Service.Membership
                 // leaves the previous owners.
                 entity.Users.Clear();
 
-                List<string> userFullName = new List<string>();
+                List<string> userFullNames = new List<string>();
                 foreach (int ownerId in selectedIds)
                 {
                     var user = _userRepository.First(p => p.Id == ownerId);
                     if (user != null)
                     {
-                        userFullName.Add(user.FirstName + " " + user.LastName);
+                        userFullNames.Add(user.FirstName + " " + user.LastName);
                     }
                     entity.Users.Add(user);
                 }
@@ -463,7 +463,7 @@ namespace Ghost.Service.Membership
                 _unitOfWork.Commit();
 
                 string message = entity.Name + " tanımının kullanıcıları aşağıdaki gibi güncellendi " +
-                Environment.NewLine + " " + string.Join(Environment.NewLine, userFullName);
+                Environment.NewLine + " " + string.Join(Environment.NewLine, userFullNames);
 
                 foreach (var userId in selectedIds)
                 {
