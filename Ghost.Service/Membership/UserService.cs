@@ -164,8 +164,8 @@ namespace Ghost.Service.Membership
                     .OrderBy(p => p.Id);
 
                 var response = new PageableModel<UserListModel>();
-                var userModel = new PagedList<UserListModel>(userModels, pageNumber - 1, pageSize);
-                response.LoadPagedList(userModel);
+                var usersPaginated = new PagedList<UserListModel>(userModels, pageNumber - 1, pageSize);
+                response.LoadPagedList(usersPaginated);
 
                 dataModel.Data = response;
                 dataModel.Success = true;
@@ -343,11 +343,11 @@ namespace Ghost.Service.Membership
                     var userName = model.UserName.Contains("@") ? model.EmailAddress.Split('@')[0] : model.UserName;
 
                     var tenantName = _tenantManager.GetTenantName();
-                    var url = "<br />" + CultureHelper.GetCurrentCultureResourceValueByName("OrganizationNewPassword");
+                    var mailBody = "<br />" + CultureHelper.GetCurrentCultureResourceValueByName("OrganizationNewPassword");
 
-                    url += "<br /><br /><a href = '" + string.Format("{0}://{1}/Security/NewPassword?tenantName={2}", model.Schema, model.UrlAuthority, tenantName) + "'>" + CultureHelper.GetCurrentCultureResourceValueByName("LinkText") + "</a>";
-                    url += "<br /><br /> " + CultureHelper.GetCurrentCultureResourceValueByName("YourUserName") + " " + userName;
-                    url += "<br /><br />" + CultureHelper.GetCurrentCultureResourceValueByName("ThanksParticipation") + ".";
+                    mailBody += "<br /><br /><a href = '" + string.Format("{0}://{1}/Security/NewPassword?tenantName={2}", model.Schema, model.UrlAuthority, tenantName) + "'>" + CultureHelper.GetCurrentCultureResourceValueByName("LinkText") + "</a>";
+                    mailBody += "<br /><br /> " + CultureHelper.GetCurrentCultureResourceValueByName("YourUserName") + " " + userName;
+                    mailBody += "<br /><br />" + CultureHelper.GetCurrentCultureResourceValueByName("ThanksParticipation") + ".";
 
                     _emailSender.Send(
                             Assets.MailFrom,
@@ -359,7 +359,7 @@ namespace Ghost.Service.Membership
                             model.EmailAddress,
                             "",
                             CultureHelper.GetCurrentCultureResourceValueByName("UserInvitation") ?? "",
-                            url,
+                            mailBody,
                             Priority.None
                         );
                 }
