@@ -39,12 +39,12 @@ namespace Ghost.Service.Robotic
             Result<List<RpaServiceUserListModel>> result = new Result<List<RpaServiceUserListModel>>();
             try
             {
-                IEnumerable<RpaServiceUser> rpaServiceUser = _rpaServiceUserRepository.GetAll()
+                IEnumerable<RpaServiceUser> rpaServiceUsers = _rpaServiceUserRepository.GetAll()
                                                                  .Where(x => x.IsDeleted == false && x.IsActive == true);
                 List<RpaServiceUserListModel> rpaServiceUserListModel = new List<RpaServiceUserListModel>();
                 if (_workContext.CurrentUser.Roles.Contains("Admin"))
                 {
-                    rpaServiceUserListModel = rpaServiceUser.Select(x => new RpaServiceUserListModel
+                    rpaServiceUserListModel = rpaServiceUsers.Select(x => new RpaServiceUserListModel
                     {
                         Id = x.Id,
                         MachineName = x.MachineName
@@ -53,19 +53,19 @@ namespace Ghost.Service.Robotic
                 }
                 else
                 {
-                    List<RpaServiceUser> query = new List<RpaServiceUser>();
+                    List<RpaServiceUser> visibleServiceUsers = new List<RpaServiceUser>();
 
 
-                    foreach (var machine in rpaServiceUser)
+                    foreach (var machine in rpaServiceUsers)
                     {
 
                         if (_robotRepository.GetQueryable().Where(x => x.Machine == machine.MachineName && x.NtUser == _workContext.CurrentUser.Name).FirstOrDefault() is not null)
                         {
-                            query.Add(rpaServiceUser.Where(x => x.MachineName == machine.MachineName).FirstOrDefault());
+                            visibleServiceUsers.Add(rpaServiceUsers.Where(x => x.MachineName == machine.MachineName).FirstOrDefault());
                         }
 
                     }
-                    rpaServiceUserListModel = query.Select(x => new RpaServiceUserListModel()
+                    rpaServiceUserListModel = visibleServiceUsers.Select(x => new RpaServiceUserListModel()
                     {
                         Id = x.Id,
                         MachineName = x.MachineName
@@ -89,20 +89,20 @@ namespace Ghost.Service.Robotic
             Result<PageableModel<RpaServiceUserListModel>> result = new Result<PageableModel<RpaServiceUserListModel>>();
             try
             {
-                IEnumerable<RpaServiceUser> rpaServiceUser = _rpaServiceUserRepository.GetAll()
+                IEnumerable<RpaServiceUser> rpaServiceUsers = _rpaServiceUserRepository.GetAll()
                                                                  .Where(x => x.IsDeleted == false && x.IsActive == true);
 
                 List<RpaServiceUserListModel> rpaServiceUserListModel = new List<RpaServiceUserListModel>();
                 if (!string.IsNullOrEmpty(searchText))
                 {
-                    rpaServiceUser = rpaServiceUser.Where(p => p.Id.ToString().ToLower().Contains(searchText.ToLower())
+                    rpaServiceUsers = rpaServiceUsers.Where(p => p.Id.ToString().ToLower().Contains(searchText.ToLower())
                                                      || p.MachineName.ToLower().Contains(searchText.ToLower())
                                                      || p.IsActive.ToString().ToLower().Contains(searchText.ToLower())
                                                               );
                 }
                 if (_workContext.CurrentUser.Roles.Contains("Admin"))
                 {
-                    rpaServiceUserListModel = rpaServiceUser.Select(x => new RpaServiceUserListModel
+                    rpaServiceUserListModel = rpaServiceUsers.Select(x => new RpaServiceUserListModel
                     {
                         Id = x.Id,
                         MachineName = x.MachineName
@@ -111,19 +111,19 @@ namespace Ghost.Service.Robotic
                 }
                 else
                 {
-                    List<RpaServiceUser> query = new List<RpaServiceUser>();
+                    List<RpaServiceUser> visibleServiceUsers = new List<RpaServiceUser>();
 
 
-                    foreach (var machine in rpaServiceUser)
+                    foreach (var machine in rpaServiceUsers)
                     {
 
                         if (_robotRepository.GetQueryable().Where(x => x.Machine == machine.MachineName && x.NtUser == _workContext.CurrentUser.Name).FirstOrDefault() is not null)
                         {
-                            query.Add(rpaServiceUser.Where(x => x.MachineName == machine.MachineName).FirstOrDefault());
+                            visibleServiceUsers.Add(rpaServiceUsers.Where(x => x.MachineName == machine.MachineName).FirstOrDefault());
                         }
 
                     }
-                    rpaServiceUserListModel = query.Select(x => new RpaServiceUserListModel()
+                    rpaServiceUserListModel = visibleServiceUsers.Select(x => new RpaServiceUserListModel()
                     {
                         Id = x.Id,
                         MachineName = x.MachineName
