@@ -983,7 +983,7 @@ namespace Ghost.Service.Robotic
                         LastName = p.LastName,
                     }).ToList();
 
-                var NotOwner = _userRepository.GetQueryable()
+                var notOwners = _userRepository.GetQueryable()
                     .Where(p => p.IsDeleted.Equals(false))
                     .Select(p => new UserListModel()
                     {
@@ -996,12 +996,12 @@ namespace Ghost.Service.Robotic
 
                 foreach (var owner in ownerList)
                 {
-                    NotOwner.Remove(NotOwner.Single(p => p.Id == owner.Id));
+                    notOwners.Remove(notOwners.Single(p => p.Id == owner.Id));
                 }
 
                 ScenarioOwnerModel responseModel = new()
                 {
-                    Users = NotOwner,
+                    Users = notOwners,
                     Owners = ownerList
                 };
 
@@ -1033,7 +1033,7 @@ namespace Ghost.Service.Robotic
                         LastName = p.LastName,
                     }).ToList();
 
-                var NotOwner = _userRepository.GetQueryable()
+                var notOwners = _userRepository.GetQueryable()
                     .Where(p => p.IsDeleted.Equals(false))
                     .Select(p => new UserListModel()
                     {
@@ -1044,12 +1044,12 @@ namespace Ghost.Service.Robotic
                         LastName = p.LastName,
                     }).ToList();
 
-                var tagOwnerList = _scenarioRepository.Single(x => x.Id == id && !x.IsDeleted).Tags
+                var tagIds = _scenarioRepository.Single(x => x.Id == id && !x.IsDeleted).Tags
                     .Where(p => p.IsDeleted.Equals(false) && p.IsActive.Equals(true))
                     .Select(x => x.Id)
                     .ToList();
 
-                var tagOwnerDataList = _userRepository.GetQueryable().Where(x => x.IsDeleted.Equals(false) && x.Tags.Any(p => tagOwnerList.Contains(p.Id))).Select(p => new UserListModel()
+                var tagOwnerDataList = _userRepository.GetQueryable().Where(x => x.IsDeleted.Equals(false) && x.Tags.Any(p => tagIds.Contains(p.Id))).Select(p => new UserListModel()
                 {
                     Id = p.Id,
                     EmailAddress = p.EmailAddress,
@@ -1064,17 +1064,17 @@ namespace Ghost.Service.Robotic
                     {
                         ownerList.Remove(ownerList.Single(p => p.Id == tagOwner.Id));
                     }
-                    NotOwner.Remove(NotOwner.Single(p => p.Id == tagOwner.Id));
+                    notOwners.Remove(notOwners.Single(p => p.Id == tagOwner.Id));
                 }
 
                 foreach (var owner in ownerList)
                 {
-                    NotOwner.Remove(NotOwner.Single(p => p.Id == owner.Id));
+                    notOwners.Remove(notOwners.Single(p => p.Id == owner.Id));
                 }
 
                 ScenarioOwnerModel responseModel = new()
                 {
-                    Users = NotOwner,
+                    Users = notOwners,
                     Owners = ownerList,
                     TagOwners = tagOwnerDataList
                 };
@@ -1255,7 +1255,7 @@ namespace Ghost.Service.Robotic
                         Machine = p.Machine
                     }).ToList();
 
-                var NotOwner = _robotRepository.GetQueryable()
+                var notOwners = _robotRepository.GetQueryable()
                     .Where(p => p.IsDeleted.Equals(false) && p.IsActive.Equals(true))
                     .Select(p => new RobotListModel()
                     {
@@ -1267,12 +1267,12 @@ namespace Ghost.Service.Robotic
 
                 foreach (var owner in ownerList)
                 {
-                    NotOwner.Remove(NotOwner.SingleOrDefault(p => p.Id == owner.Id));
+                    notOwners.Remove(notOwners.SingleOrDefault(p => p.Id == owner.Id));
                 }
 
                 RobotScenarioRelationModel responseModel = new()
                 {
-                    Robots = NotOwner,
+                    Robots = notOwners,
                     OwnerRobots = ownerList
                 };
 
