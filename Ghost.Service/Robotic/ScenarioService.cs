@@ -1373,16 +1373,16 @@ namespace Ghost.Service.Robotic
                     {
                         if (!string.IsNullOrEmpty(item))
                         {
-                            int parsed = int.Parse(item);
-                            var robotEntity = _robotRepository.First(p => p.Id == parsed);
+                            int robotId = int.Parse(item);
+                            var robotEntity = _robotRepository.First(p => p.Id == robotId);
                             if (robotEntity.Tags.Any() == false)
                             {
-                                query = query.Where(p => p.Robots.Count(q => q.Id.Equals(parsed)) > 0);
+                                query = query.Where(p => p.Robots.Count(q => q.Id.Equals(robotId)) > 0);
                             }
                             else
                             {
                                 List<int> robotTagIdList = robotEntity.Tags.Select(p => p.Id).ToList();
-                                query = query.Where(p => p.Robots.Count(q => q.Id.Equals(parsed)) > 0 || p.Tags.Count(x => robotTagIdList.Contains(x.Id)) > 0);
+                                query = query.Where(p => p.Robots.Count(q => q.Id.Equals(robotId)) > 0 || p.Tags.Count(x => robotTagIdList.Contains(x.Id)) > 0);
                             }
                         }
                     }
