@@ -473,16 +473,16 @@ namespace Ghost.Service.Robotic
                 if (searchText.ToLower().Contains("aktif"))
                 {
                     searchText = "true";
-                };
+                }
                 if (searchText.ToLower().Contains("pasif"))
                 {
                     searchText = "false";
-                };
+                }
 
                 if (searchText.ToLower().Contains("dakika"))
                 {
                     searchText = "minute";
-                };
+                }
 
                 if (!string.IsNullOrEmpty(searchText))
                     query = query.Where(p =>
@@ -1170,7 +1170,7 @@ namespace Ghost.Service.Robotic
             Result result = new Result();
             try
             {
-                Scenario scenario = _scenarioRepository.Single(p => p.Id == scenarioId && p.IsDeleted.Equals(false)); ;
+                Scenario scenario = _scenarioRepository.Single(p => p.Id == scenarioId && p.IsDeleted.Equals(false));
                 foreach (ScenarioFileListModel item in fileDetails)
                 {
                     scenario.Files.Add(new ScenarioFile()
