@@ -1343,7 +1343,6 @@ namespace Ghost.Service.Robotic
                 if (result.Data.Count().Equals(0))
                 {
                     result.Message = "Hiçbir senaryo için yetkiniz bulunmamaktadır.";
-                    result.Success = false;
                 }
 
 
@@ -1410,7 +1409,6 @@ namespace Ghost.Service.Robotic
                 if (result.Data.Count().Equals(0))
                 {
                     result.Message = "Hiçbir senaryo için yetkiniz bulunmamaktadır.";
-                    result.Success = false;
                 }
 
                 result.Success = true;
