@@ -55,7 +55,7 @@ namespace Ghost.Service.Robotic
 
             try
             {
-                var methodEntity = new Method();
+                Method methodEntity;
                 if (model.IsNewMethod)
                 {
                     if (!CheckMethodName(model.Name))

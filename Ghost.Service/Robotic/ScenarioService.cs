@@ -92,7 +92,7 @@ namespace Ghost.Service.Robotic
             Result result = new();
             try
             {
-                Scenario scenario = new();
+                Scenario scenario;
 
                 if (model.IsLocalScenario)
                 {
