@@ -136,15 +136,15 @@ namespace Ghost.Service.Robotic
             {
                 if (model.WorkingThreshold < 0) model.WorkingThreshold = 0;
 
-                var updateEntity = _robotRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Id == model.Id);
+                var robots = _robotRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Id == model.Id);
 
                 if (!_workContext.CurrentUser.IsInRole("Admin"))
                 {
-                    var ownerEntity = updateEntity.Where(p => p.Owners.Count(q => q.Id.Equals(_workContext.CurrentUser.UserId)) > 0);
-                    updateEntity = updateEntity.Where(p => p.Tags.Count(x => x.Users.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId))) > 0).Union(ownerEntity);
+                    var ownerRobots = robots.Where(p => p.Owners.Count(q => q.Id.Equals(_workContext.CurrentUser.UserId)) > 0);
+                    robots = robots.Where(p => p.Tags.Count(x => x.Users.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId))) > 0).Union(ownerRobots);
                 }
 
-                var robot = updateEntity.Include(x => x.Tags).FirstOrDefault();
+                var robot = robots.Include(x => x.Tags).FirstOrDefault();
 
                 if (robot is not null)
                 {
