@@ -939,7 +939,7 @@ namespace Ghost.Service.Robotic
                     List<NameValueModel> scheduledJobs = new List<NameValueModel>();
                     List<NameValueModel> periodicJobs = new List<NameValueModel>();
 
-                    List<RobotActionListModel> robotAction = new List<RobotActionListModel>();
+                    List<RobotActionListModel> robotActionModels = new List<RobotActionListModel>();
                     List<RobotScenarioTransactionListModel> robotScenarioTransactionListModel = new List<RobotScenarioTransactionListModel>();
 
                     try
@@ -969,7 +969,7 @@ namespace Ghost.Service.Robotic
                         var robotScenarioTransactions = robots.Select(p => p.Transactions).ToList();
 
 
-                        robotAction = robotActions.FirstOrDefault().Select(p => new RobotActionListModel { Title = p.Title, Description = p.Description, Type = p.Type, CreateDate = p.InsertedDate }).ToList();
+                        robotActionModels = robotActions.FirstOrDefault().Select(p => new RobotActionListModel { Title = p.Title, Description = p.Description, Type = p.Type, CreateDate = p.InsertedDate }).ToList();
                         robotScenarioTransactionListModel = robotScenarioTransactions.FirstOrDefault().Select(transaction => new RobotScenarioTransactionListModel { Id = transaction.Id, StartDate = transaction.StartDate }).ToList();
 
                     }
@@ -997,7 +997,7 @@ namespace Ghost.Service.Robotic
                         IsActive = robot.IsActive,
                         Domain = robot.Domain,
                         MacAddress = robot.MacAddress,
-                        RobotActions = robotAction,
+                        RobotActions = robotActionModels,
                         ScheduledJobs = scheduledJobs,
                         PeriodicJobs = periodicJobs,
                         RobotScenarioTransactionListModel = robotScenarioTransactionListModel,
@@ -1048,14 +1048,14 @@ namespace Ghost.Service.Robotic
                         string[] argumentParts = arguments.Split(',');
                         string[] dataParts = data.Split(',');
 
-                        NameValueModel tempJobResult = new NameValueModel()
+                        NameValueModel scheduledJob = new NameValueModel()
                         {
                             Id = Convert.ToInt32(jobId),
                             Name = argumentParts[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", ""),
                             Value = Convert.ToDateTime(dataParts[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).ToString("dd.MM.yyyy HH:mm"),
                         };
 
-                        result.Data.Add(tempJobResult);
+                        result.Data.Add(scheduledJob);
                         
                     }
                 }
@@ -1513,13 +1513,13 @@ namespace Ghost.Service.Robotic
                     {
                         var jobName = rowData["Value"].ToString().Split('-')[1];
 
-                        var tempJob = new NameValueModel()
+                        var periodicJob = new NameValueModel()
                         {
                             Id = robotId,
                             Name = jobName,
                             Value = ExpressionDescriptor.GetDescription(rowData["Cron"].ToString(), new Ghost.Core.Helpers.Options() { Locale = "tr" })
                         };
-                        result.Data.Add(tempJob);
+                        result.Data.Add(periodicJob);
                     }
                     
                 }
