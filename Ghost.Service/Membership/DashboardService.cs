@@ -110,7 +110,7 @@ namespace Ghost.Service.Membership
                 // Groups by the hour of day only, so the same hour on different dates is merged.
                 // For example, runs at 09:15 on two days give Hour 9 with HourCount 2. StartDate
                 // is read through Value, so it is expected to be set.
-                var startDateList = robotsScenarioTransactionQuery
+                var runCountsByHour = robotsScenarioTransactionQuery
                     .Select(p => p.StartDate)
                     .GroupBy(p => p.Value.Hour)
                     .Select(y => new RobotScenarioTransactionListModel()
@@ -464,7 +464,7 @@ namespace Ghost.Service.Membership
                         : 0,
                     RobotListModel = activeRobots,
                     ScenarioListModel = scenarios,
-                    RobotScenarioTransactionListModel = startDateList,
+                    RobotScenarioTransactionListModel = runCountsByHour,
                     ScenarioSolvedTaskListModel = scenarioSolvedTaskList,
                     RobotScenarioTransactionHourModel = last7DaysList,
                     DashboardRobotSavingModel = robotSavingModels,
