@@ -1707,16 +1707,16 @@ namespace Ghost.Service.Robotic
 
                 foreach (var robotId in robotIds)
                 {
-                    var robot = new RobotStatusModel();
+                    var robotStatus = new RobotStatusModel();
 
-                    robot.RobotId = robotId;
-                    robot.Status = _redisStore.GetDatabase().StringGet($"robot_status_{robotId}_{_tenantManager.GetTenantName()}").HasValue ? _redisStore.GetDatabase().StringGet($"robot_status_{robotId}_{_tenantManager.GetTenantName()}").ToString() : "";
-                    if (robot.Status.Contains("Running:"))
+                    robotStatus.RobotId = robotId;
+                    robotStatus.Status = _redisStore.GetDatabase().StringGet($"robot_status_{robotId}_{_tenantManager.GetTenantName()}").HasValue ? _redisStore.GetDatabase().StringGet($"robot_status_{robotId}_{_tenantManager.GetTenantName()}").ToString() : "";
+                    if (robotStatus.Status.Contains("Running:"))
                     {
-                        robot.CurrentActivityName = _redisStore.GetDatabase().StringGet($"robot_activity_{robotId}_{_tenantManager.GetTenantName()}").HasValue ? _redisStore.GetDatabase().StringGet($"robot_activity_{robotId}_{_tenantManager.GetTenantName()}").ToString() : "";
+                        robotStatus.CurrentActivityName = _redisStore.GetDatabase().StringGet($"robot_activity_{robotId}_{_tenantManager.GetTenantName()}").HasValue ? _redisStore.GetDatabase().StringGet($"robot_activity_{robotId}_{_tenantManager.GetTenantName()}").ToString() : "";
                     }
-                    robot.RunningScenarioId = _redisStore.GetDatabase().StringGet($"robot_scenario_{robotId}_{_tenantManager.GetTenantName()}").HasValue ? Int32.Parse(_redisStore.GetDatabase().StringGet($"robot_scenario_{robotId}_{_tenantManager.GetTenantName()}")) : 0;
-                    robotStatusModelList.Add(robot);
+                    robotStatus.RunningScenarioId = _redisStore.GetDatabase().StringGet($"robot_scenario_{robotId}_{_tenantManager.GetTenantName()}").HasValue ? Int32.Parse(_redisStore.GetDatabase().StringGet($"robot_scenario_{robotId}_{_tenantManager.GetTenantName()}")) : 0;
+                    robotStatusModelList.Add(robotStatus);
                 }
                 result.Data = robotStatusModelList;
                 result.Success = true;
