@@ -3,7 +3,7 @@ using Ghost.Entity.Base;
 namespace Ghost.Entity.Messaging
 {
     /// <summary>
-    /// A Bip message that was sent; MessageID is the id the Bip API answered with.
+    /// A message received through the Bip callback; MessageID is the callback's msgid.
     /// </summary>
     public class Message : BaseEntity
     {

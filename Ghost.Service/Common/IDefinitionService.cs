@@ -15,8 +15,7 @@ namespace Ghost.Service.Common
         [AuditLog]
         Result Delete(int id);
         /// <summary>
-        /// Paged by number with a page size set on the server; see the method with pagination for
-        /// an explicit size.
+        /// pageNumber is not used; every definition the user may see is returned.
         /// </summary>
         Result<IEnumerable<DefinitionListModel>> GetDefinitions(int pageNumber);
         Result<PageableModel<DefinitionListModel>> GetDefinitionsWithPagination(int pageNumber, int pageSize, string searchText);
@@ -24,7 +23,7 @@ namespace Ghost.Service.Common
         Result<DefinitionClientModel> GetDefinitionByName(string name, int robotId);
         Result<DefinitionOwnerModel> GetOwnerList(int id);
         /// <summary>
-        /// The description is saved together with the owner change.
+        /// The description is not used.
         /// </summary>
         [AuditLog]
         Result UpdateOwners(int id, int[] selectedIds, string description);

@@ -12,7 +12,7 @@ namespace Ghost.Service.Infrastructure
     {
         Result<List<ConfigurationListModel>> GetAll();
         /// <summary>
-        /// Returns only the settings for the given client type.
+        /// Returns the fixed list of settings that clients read; the client type is not used.
         /// </summary>
         Result<List<ConfigurationClientModel>> GetAllForClients(ClientType client);
         /// <summary>
@@ -22,7 +22,7 @@ namespace Ghost.Service.Infrastructure
         Result<ConfigurationListModel> Get(int id);
         Result Set(NameValueModel model);
         /// <summary>
-        /// Returns the configuration as saved.
+        /// Saves Value and IsActive; no Data is returned.
         /// </summary>
         Result<ConfigurationListModel> Update(ConfigurationListModel model);
     }

@@ -83,8 +83,7 @@ namespace Ghost.Service.Messaging
             Result<List<MessageListModel>> r = new Result<List<MessageListModel>>();
             try
             {
-                // Decrypt runs on each row as the list is built, so a query provider that cannot
-                // translate the call throws and the error surfaces through the catch block.
+                // GetAll loads every message, so the filter and Decrypt run in memory.
                 IEnumerable<MessageListModel> data = _messageRepository.GetAll()
                     .Where(p => p.IsActive).Select(p => new MessageListModel()
                 {

@@ -40,7 +40,7 @@ namespace Ghost.Service.Work
         Result UpdateOwners(int id, int[] selectedIds);
 
         /// <summary>
-        /// Returns an int looked up by queue name and column name.
+        /// Returns the id of the named queue if its columns are columnName.
         /// </summary>
         Result<int> GetQueueInfo(string name, string columnName);
         Result<List<QueueDataFileListModel>> GetQueueDataFiles(int id);

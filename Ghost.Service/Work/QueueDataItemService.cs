@@ -155,7 +155,7 @@ namespace Ghost.Service.Work
         /// Kuyruk öğesini günceller.
         /// </summary>
         /// <param name="model">Kuyruk öğe bilgileri</param>
-        /// <returns>Da Kuyruk öğe bilgileri güncellenmiş olarak döndürür.</returns>
+        /// <returns>Döndürmez</returns>
 
         public Result Update(QueueDataItemUpdateModel model)
         {
@@ -469,7 +469,7 @@ namespace Ghost.Service.Work
         /// <summary>
         /// Kuyruk öğelerini filtreli listeler.
         /// </summary>
-        /// <param name="queueName">Kuyruk öğesi ismi</param>
+        /// <param name="queueName">Kuyruk ismi</param>
         /// <param name="status">Kuyruk öğesi statüsü</param>
         /// <param name="priority">Kuyruk önceliği</param>
         /// <returns>Kuyruk öğelerinin filtreli listesi döndürülür</returns>
@@ -536,9 +536,9 @@ namespace Ghost.Service.Work
             return result;
         }
         /// <summary>
-        /// Kuyruk öğeleri var ise en üstteki listenin ilk veri getirir ve statüsünü dataOperation yapar.
+        /// Kuyruk öğeleri var ise en üstteki listenin ilk veri getirir ve statüsünü Inprocess yapar.
         /// </summary>
-        /// <param name="queueName">Kuyruk öğesi ismi</param>
+        /// <param name="queueName">Kuyruk ismi</param>
         /// <returns>Kuyruk öğelerinde ilk getirilen qeueuItem getirilir.</returns>
 
         public Result<QueueDataItemListModel> GetTransactionItem(string queueName)

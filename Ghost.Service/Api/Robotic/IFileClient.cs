@@ -11,7 +11,8 @@ namespace Ghost.Service.Api.Robotic
     {
         Result UploadFiles(List<string> fileNames);
         /// <summary>
-        /// Paths are relative to the API folder, which defaults to "Documents/".
+        /// Each path is a local destination; its file name is fetched from the API folder,
+        /// "Documents/" by default.
         /// </summary>
         Result DownloadFiles(List<string> fileNames, string pathApiFolder = "Documents/");
         Result DeleteFiles(List<string> fileNames, string pathApiFolder = "Documents/");

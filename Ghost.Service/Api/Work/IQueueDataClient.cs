@@ -10,7 +10,7 @@ namespace Ghost.Service.Api.Work
     {
         Result AddDataItem(QueueDataItemCreateModel model);
         /// <summary>
-        /// Returns a number for one column of the named queue.
+        /// Returns the id of the named queue if its columns are columnName.
         /// </summary>
         Result<int> GetQueueInfo(string queueName, string columnName);
         Result DeleteDataItem(QueueDataItemDeleteModel model);

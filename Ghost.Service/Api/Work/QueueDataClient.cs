@@ -71,7 +71,7 @@ namespace Ghost.Service.Api.Work
 
             var restResult = Get<Result<int>>(restRequest);
             // When the call returns nothing, the new Result keeps Data at 0 and Success false, so
-            // callers should check Success rather than read a zero count.
+            // callers should check Success rather than read a zero id.
             if (restResult != null)
             {
                 result.Data = restResult.Data;
