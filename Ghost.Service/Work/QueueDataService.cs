@@ -250,9 +250,9 @@ namespace Ghost.Service.Work
             {
                 var queueData = _queueDataRepository.Single(p => p.Id.Equals(model.ID) && p.IsDeleted == false && p.IsActive == true);
                 // As in Create, the queue goes only to a tag of the current user.
-                var tag = _userRepository.GetAll().FirstOrDefault(x => x.Id == _workContext.CurrentUser.UserId).Tags.Where(x => x.Id == model.TagId && !x.IsDeleted && x.IsActive);
+                var tags = _userRepository.GetAll().FirstOrDefault(x => x.Id == _workContext.CurrentUser.UserId).Tags.Where(x => x.Id == model.TagId && !x.IsDeleted && x.IsActive);
 
-                if (!tag.Any())
+                if (!tags.Any())
                 {
                     result.Success = false;
                     result.Message = string.Format(CultureHelper.GetCurrentCultureResourceValueByName("TagPermissionError"));
@@ -265,7 +265,7 @@ namespace Ghost.Service.Work
                 queueData.MaxAttemptNumber = model.MaxAttemptNumber;
                 queueData.ColumnName = queueData.ColumnName != null ? queueData.ColumnName : model.ColumnName;
                 queueData.Tags.Clear();
-                queueData.Tags.Add(tag.FirstOrDefault());
+                queueData.Tags.Add(tags.FirstOrDefault());
 
                 _queueDataRepository.Update(queueData);
                 _unitOfWork.Commit();
