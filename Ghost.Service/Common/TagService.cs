@@ -602,9 +602,9 @@ namespace Ghost.Service.Common
 
                             if (removedUsers.Count > 0)
                             {
-                                foreach (var users in removedUsers)
+                                foreach (var removedUser in removedUsers)
                                 {
-                                    robot.Owners.Remove(users);
+                                    robot.Owners.Remove(removedUser);
                                 }
                             }
                         }
@@ -615,9 +615,9 @@ namespace Ghost.Service.Common
                         {
                             if (removedUsers.Count > 0)
                             {
-                                foreach (var users in removedUsers)
+                                foreach (var removedUser in removedUsers)
                                 {
-                                    scenario.Owners.Remove(users);
+                                    scenario.Owners.Remove(removedUser);
                                 }
                             }
 
@@ -631,12 +631,12 @@ namespace Ghost.Service.Common
                 {
                     foreach (var robot in robotsOfTag)
                     {
-                        removedUsers.ForEach(users => robot.Owners.Remove(users));
+                        removedUsers.ForEach(removedUser => robot.Owners.Remove(removedUser));
                     }
 
                     foreach (var scenario in scenarioOfTag)
                     {
-                        removedUsers.ForEach(users => scenario.Owners.Remove(users));
+                        removedUsers.ForEach(removedUser => scenario.Owners.Remove(removedUser));
                     }
                 }
                 _unitOfWork.Commit();
