@@ -172,11 +172,11 @@ namespace Ghost.Service.Api.Work
                         // Row values fill columns by position, so "a;b" over columns "X;Y" puts
                         // "a" in X and "b" in Y; a row with more values than there are columns
                         // raises an exception.
-                        string[] rows = item.Row.Split(';');
+                        string[] values = item.Row.Split(';');
                         var rowDataTable = matrix.NewRow();
-                        for (int i = 0; i < rows.Length; i++)
+                        for (int i = 0; i < values.Length; i++)
                         {
-                            rowDataTable[i] = rows[i];
+                            rowDataTable[i] = values[i];
                         }
                         rowDataTable["ID"] = item.Id;
                         rowDataTable["RowNumber"] = item.RowNumber;
@@ -226,11 +226,11 @@ namespace Ghost.Service.Api.Work
                 matrix.Columns.Add("Priority");
                 matrix.Columns.Add("Status");
 
-                string[] rows = restResult.Data.Row.Split(';');
+                string[] values = restResult.Data.Row.Split(';');
                 DataRow rowDataTable = matrix.NewRow();
-                for (int i = 0; i < rows.Length; i++)
+                for (int i = 0; i < values.Length; i++)
                 {
-                    rowDataTable[i] = rows[i];
+                    rowDataTable[i] = values[i];
                 }
                 rowDataTable["ID"] = restResult.Data.Id;
                 rowDataTable["RowNumber"] = restResult.Data.RowNumber;
