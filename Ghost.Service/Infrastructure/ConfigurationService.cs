@@ -63,7 +63,7 @@ public class ConfigurationService : IConfigurationService
                 Name = p.Name,
                 Value = p.Value,
                 Label = p.Label
-            }).ToList().Where(x => clientAssetsNameList.Any(clientList => clientList.Equals(x.Name))).ToList();
+            }).ToList().Where(x => clientAssetsNameList.Any(name => name.Equals(x.Name))).ToList();
 
             var configurationList = new List<ConfigurationClientModel>();
             configurations.ForEach(x =>
