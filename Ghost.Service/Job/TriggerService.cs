@@ -329,10 +329,10 @@ namespace Ghost.Service.Job
                                              || p.Robots.Any(q => q.Name.ToLower().Contains(searchText.ToLower()))
                                              || p.InsertedUser.ToLower().Contains(searchText.ToLower())
                                              || p.IsActive.ToString().ToLower().Contains(searchText.ToLower())
-                                             || p.LastStatus.ToString().ToLower().Contains(searchText.ToLower()));
+                                             || p.LastStatus.ToLower().Contains(searchText.ToLower()));
                     }
                 }
-                var ulist = triggers
+                var triggerList = triggers
                     .Select(trigger => new TriggerListModel
                     {
                         Id = trigger.Id,
@@ -364,13 +364,13 @@ namespace Ghost.Service.Job
                     }).OrderBy(p=>p.Id);
 
                 PageableModel<TriggerListModel> pageable = new PageableModel<TriggerListModel>();
-                var _pagedlist = new PagedList<TriggerListModel>(ulist, pageNumber - 1, pageSize);
+                var _pagedlist = new PagedList<TriggerListModel>(triggerList, pageNumber - 1, pageSize);
 
                 foreach (TriggerListModel t in _pagedlist)
                 {
                     t.RobotIds = String.Join(",", t.RobotIdList.Select(p=>p.ToString()));
 
-                    t.RobotNames = String.Join(",", t.RobotNameList.Select(p=>p));
+                    t.RobotNames = String.Join(",", t.RobotNameList);
 
                     t.CronDetail = !String.IsNullOrEmpty(t.Cron) ? ExpressionDescriptor.GetDescription(t.Cron, new Options
                     {
@@ -416,7 +416,7 @@ namespace Ghost.Service.Job
                     CronTime = trigger.Cron,
 
                     ExcludedDays=trigger.ExcludedDays != null ? String.Join(",",
-                    trigger.ExcludedDays.Select(p=>p.Date.ToShortDateString()).ToList().ToArray()):"",
+                    trigger.ExcludedDays.Select(p=>p.Date.ToShortDateString()).ToArray()):"",
 
                     HangfireInformations = trigger.HangfireInformations,
 
@@ -496,7 +496,7 @@ namespace Ghost.Service.Job
                         CronTime = trigger.Cron,
 
                         ExcludedDays = trigger.ExcludedDays != null ? String.Join(",",
-                        trigger.ExcludedDays.Select(p => p.Date.ToShortDateString()).ToList().ToArray()) : "",
+                        trigger.ExcludedDays.Select(p => p.Date.ToShortDateString()).ToArray()) : "",
 
                         HangfireInformations = trigger.HangfireInformations,
 
