@@ -29,7 +29,7 @@ namespace Ghost.Service.Work
         /// </summary>
         Result SetTransactionStatus(string queueName, string queueNameRowNumber, string status, string errorMessage, string processingRobotId);
         /// <summary>
-        /// Removes every item of the queue.
+        /// Soft-deletes every item of the queue that is not Deleted or Fail.
         /// </summary>
         Result DeleteAllQueueItem(int queueId);
     }

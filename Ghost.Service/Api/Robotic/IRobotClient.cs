@@ -28,7 +28,7 @@ namespace Ghost.Service.Api.Robotic
         Result<bool> CheckOwnersByGivenUserAndRobotId(int userId, int gonnaComminucateRobotId);
         Result<List<RobotActionListModel>> GetRobotActionListModel(RobotActionsLogModel model);
         /// <summary>
-        /// The robot password is sent as plain text with the machine name.
+        /// The robot's name and password are used to get the token for this call.
         /// </summary>
         Result<List<WindowsServiceRobotModel>> GetWindowsServiceRobotList(string machineName, string robotName, string robotPass);
     }
