@@ -136,15 +136,15 @@ namespace Ghost.Service.Robotic
             {
                 if (model.WorkingThreshold < 0) model.WorkingThreshold = 0;
 
-                var updateEntity = _robotRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Id == model.Id);
+                var robots = _robotRepository.GetQueryable().Where(p => p.IsDeleted.Equals(false) && p.Id == model.Id);
 
                 if (!_workContext.CurrentUser.IsInRole("Admin"))
                 {
-                    var ownerEntity = updateEntity.Where(p => p.Owners.Count(q => q.Id.Equals(_workContext.CurrentUser.UserId)) > 0);
-                    updateEntity = updateEntity.Where(p => p.Tags.Count(x => x.Users.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId))) > 0).Union(ownerEntity);
+                    var ownerRobots = robots.Where(p => p.Owners.Count(q => q.Id.Equals(_workContext.CurrentUser.UserId)) > 0);
+                    robots = robots.Where(p => p.Tags.Count(x => x.Users.Any(q => q.Id.Equals(_workContext.CurrentUser.UserId))) > 0).Union(ownerRobots);
                 }
 
-                var robot = updateEntity.Include(x => x.Tags).FirstOrDefault();
+                var robot = robots.Include(x => x.Tags).FirstOrDefault();
 
                 if (robot is not null)
                 {
@@ -939,7 +939,7 @@ namespace Ghost.Service.Robotic
                     List<NameValueModel> scheduledJobs = new List<NameValueModel>();
                     List<NameValueModel> periodicJobs = new List<NameValueModel>();
 
-                    List<RobotActionListModel> robotAction = new List<RobotActionListModel>();
+                    List<RobotActionListModel> robotActionModels = new List<RobotActionListModel>();
                     List<RobotScenarioTransactionListModel> robotScenarioTransactionListModel = new List<RobotScenarioTransactionListModel>();
 
                     try
@@ -969,7 +969,7 @@ namespace Ghost.Service.Robotic
                         var robotScenarioTransactions = robots.Select(p => p.Transactions).ToList();
 
 
-                        robotAction = robotActions.FirstOrDefault().Select(p => new RobotActionListModel { Title = p.Title, Description = p.Description, Type = p.Type, CreateDate = p.InsertedDate }).ToList();
+                        robotActionModels = robotActions.FirstOrDefault().Select(p => new RobotActionListModel { Title = p.Title, Description = p.Description, Type = p.Type, CreateDate = p.InsertedDate }).ToList();
                         robotScenarioTransactionListModel = robotScenarioTransactions.FirstOrDefault().Select(transaction => new RobotScenarioTransactionListModel { Id = transaction.Id, StartDate = transaction.StartDate }).ToList();
 
                     }
@@ -997,7 +997,7 @@ namespace Ghost.Service.Robotic
                         IsActive = robot.IsActive,
                         Domain = robot.Domain,
                         MacAddress = robot.MacAddress,
-                        RobotActions = robotAction,
+                        RobotActions = robotActionModels,
                         ScheduledJobs = scheduledJobs,
                         PeriodicJobs = periodicJobs,
                         RobotScenarioTransactionListModel = robotScenarioTransactionListModel,
@@ -1048,14 +1048,14 @@ namespace Ghost.Service.Robotic
                         string[] argumentParts = arguments.Split(',');
                         string[] dataParts = data.Split(',');
 
-                        NameValueModel tempJobResult = new NameValueModel()
+                        NameValueModel scheduledJob = new NameValueModel()
                         {
                             Id = Convert.ToInt32(jobId),
                             Name = argumentParts[2].Replace("\\\"Scenario\\\":\\\"", "").Replace("\\", "").Replace("\"", ""),
                             Value = Convert.ToDateTime(dataParts[0].Replace("{\"EnqueueAt\":\"", "").Replace("Z\"", "").Replace("T", " ")).AddHours(3).ToString("dd.MM.yyyy HH:mm"),
                         };
 
-                        result.Data.Add(tempJobResult);
+                        result.Data.Add(scheduledJob);
                         
                     }
                 }
@@ -1513,13 +1513,13 @@ namespace Ghost.Service.Robotic
                     {
                         var jobName = rowData["Value"].ToString().Split('-')[1];
 
-                        var tempJob = new NameValueModel()
+                        var periodicJob = new NameValueModel()
                         {
                             Id = robotId,
                             Name = jobName,
                             Value = ExpressionDescriptor.GetDescription(rowData["Cron"].ToString(), new Ghost.Core.Helpers.Options() { Locale = "tr" })
                         };
-                        result.Data.Add(tempJob);
+                        result.Data.Add(periodicJob);
                     }
                     
                 }
@@ -1707,16 +1707,16 @@ namespace Ghost.Service.Robotic
 
                 foreach (var robotId in robotIds)
                 {
-                    var robot = new RobotStatusModel();
+                    var robotStatus = new RobotStatusModel();
 
-                    robot.RobotId = robotId;
-                    robot.Status = _redisStore.GetDatabase().StringGet($"robot_status_{robotId}_{_tenantManager.GetTenantName()}").HasValue ? _redisStore.GetDatabase().StringGet($"robot_status_{robotId}_{_tenantManager.GetTenantName()}").ToString() : "";
-                    if (robot.Status.Contains("Running:"))
+                    robotStatus.RobotId = robotId;
+                    robotStatus.Status = _redisStore.GetDatabase().StringGet($"robot_status_{robotId}_{_tenantManager.GetTenantName()}").HasValue ? _redisStore.GetDatabase().StringGet($"robot_status_{robotId}_{_tenantManager.GetTenantName()}").ToString() : "";
+                    if (robotStatus.Status.Contains("Running:"))
                     {
-                        robot.CurrentActivityName = _redisStore.GetDatabase().StringGet($"robot_activity_{robotId}_{_tenantManager.GetTenantName()}").HasValue ? _redisStore.GetDatabase().StringGet($"robot_activity_{robotId}_{_tenantManager.GetTenantName()}").ToString() : "";
+                        robotStatus.CurrentActivityName = _redisStore.GetDatabase().StringGet($"robot_activity_{robotId}_{_tenantManager.GetTenantName()}").HasValue ? _redisStore.GetDatabase().StringGet($"robot_activity_{robotId}_{_tenantManager.GetTenantName()}").ToString() : "";
                     }
-                    robot.RunningScenarioId = _redisStore.GetDatabase().StringGet($"robot_scenario_{robotId}_{_tenantManager.GetTenantName()}").HasValue ? Int32.Parse(_redisStore.GetDatabase().StringGet($"robot_scenario_{robotId}_{_tenantManager.GetTenantName()}")) : 0;
-                    robotStatusModelList.Add(robot);
+                    robotStatus.RunningScenarioId = _redisStore.GetDatabase().StringGet($"robot_scenario_{robotId}_{_tenantManager.GetTenantName()}").HasValue ? Int32.Parse(_redisStore.GetDatabase().StringGet($"robot_scenario_{robotId}_{_tenantManager.GetTenantName()}")) : 0;
+                    robotStatusModelList.Add(robotStatus);
                 }
                 result.Data = robotStatusModelList;
                 result.Success = true;

@@ -92,7 +92,7 @@ namespace Ghost.Service.Robotic
             Result result = new();
             try
             {
-                Scenario scenario = new();
+                Scenario scenario;
 
                 if (model.IsLocalScenario)
                 {
@@ -473,16 +473,16 @@ namespace Ghost.Service.Robotic
                 if (searchText.ToLower().Contains("aktif"))
                 {
                     searchText = "true";
-                };
+                }
                 if (searchText.ToLower().Contains("pasif"))
                 {
                     searchText = "false";
-                };
+                }
 
                 if (searchText.ToLower().Contains("dakika"))
                 {
                     searchText = "minute";
-                };
+                }
 
                 if (!string.IsNullOrEmpty(searchText))
                     query = query.Where(p =>
@@ -983,7 +983,7 @@ namespace Ghost.Service.Robotic
                         LastName = p.LastName,
                     }).ToList();
 
-                var NotOwner = _userRepository.GetQueryable()
+                var notOwners = _userRepository.GetQueryable()
                     .Where(p => p.IsDeleted.Equals(false))
                     .Select(p => new UserListModel()
                     {
@@ -996,12 +996,12 @@ namespace Ghost.Service.Robotic
 
                 foreach (var owner in ownerList)
                 {
-                    NotOwner.Remove(NotOwner.Single(p => p.Id == owner.Id));
+                    notOwners.Remove(notOwners.Single(p => p.Id == owner.Id));
                 }
 
                 ScenarioOwnerModel responseModel = new()
                 {
-                    Users = NotOwner,
+                    Users = notOwners,
                     Owners = ownerList
                 };
 
@@ -1033,7 +1033,7 @@ namespace Ghost.Service.Robotic
                         LastName = p.LastName,
                     }).ToList();
 
-                var NotOwner = _userRepository.GetQueryable()
+                var notOwners = _userRepository.GetQueryable()
                     .Where(p => p.IsDeleted.Equals(false))
                     .Select(p => new UserListModel()
                     {
@@ -1044,12 +1044,12 @@ namespace Ghost.Service.Robotic
                         LastName = p.LastName,
                     }).ToList();
 
-                var tagOwnerList = _scenarioRepository.Single(x => x.Id == id && !x.IsDeleted).Tags
+                var tagIds = _scenarioRepository.Single(x => x.Id == id && !x.IsDeleted).Tags
                     .Where(p => p.IsDeleted.Equals(false) && p.IsActive.Equals(true))
                     .Select(x => x.Id)
                     .ToList();
 
-                var tagOwnerDataList = _userRepository.GetQueryable().Where(x => x.IsDeleted.Equals(false) && x.Tags.Any(p => tagOwnerList.Contains(p.Id))).Select(p => new UserListModel()
+                var tagOwnerDataList = _userRepository.GetQueryable().Where(x => x.IsDeleted.Equals(false) && x.Tags.Any(p => tagIds.Contains(p.Id))).Select(p => new UserListModel()
                 {
                     Id = p.Id,
                     EmailAddress = p.EmailAddress,
@@ -1064,17 +1064,17 @@ namespace Ghost.Service.Robotic
                     {
                         ownerList.Remove(ownerList.Single(p => p.Id == tagOwner.Id));
                     }
-                    NotOwner.Remove(NotOwner.Single(p => p.Id == tagOwner.Id));
+                    notOwners.Remove(notOwners.Single(p => p.Id == tagOwner.Id));
                 }
 
                 foreach (var owner in ownerList)
                 {
-                    NotOwner.Remove(NotOwner.Single(p => p.Id == owner.Id));
+                    notOwners.Remove(notOwners.Single(p => p.Id == owner.Id));
                 }
 
                 ScenarioOwnerModel responseModel = new()
                 {
-                    Users = NotOwner,
+                    Users = notOwners,
                     Owners = ownerList,
                     TagOwners = tagOwnerDataList
                 };
@@ -1170,7 +1170,7 @@ namespace Ghost.Service.Robotic
             Result result = new Result();
             try
             {
-                Scenario scenario = _scenarioRepository.Single(p => p.Id == scenarioId && p.IsDeleted.Equals(false)); ;
+                Scenario scenario = _scenarioRepository.Single(p => p.Id == scenarioId && p.IsDeleted.Equals(false));
                 foreach (ScenarioFileListModel item in fileDetails)
                 {
                     scenario.Files.Add(new ScenarioFile()
@@ -1255,7 +1255,7 @@ namespace Ghost.Service.Robotic
                         Machine = p.Machine
                     }).ToList();
 
-                var NotOwner = _robotRepository.GetQueryable()
+                var notOwners = _robotRepository.GetQueryable()
                     .Where(p => p.IsDeleted.Equals(false) && p.IsActive.Equals(true))
                     .Select(p => new RobotListModel()
                     {
@@ -1267,12 +1267,12 @@ namespace Ghost.Service.Robotic
 
                 foreach (var owner in ownerList)
                 {
-                    NotOwner.Remove(NotOwner.SingleOrDefault(p => p.Id == owner.Id));
+                    notOwners.Remove(notOwners.SingleOrDefault(p => p.Id == owner.Id));
                 }
 
                 RobotScenarioRelationModel responseModel = new()
                 {
-                    Robots = NotOwner,
+                    Robots = notOwners,
                     OwnerRobots = ownerList
                 };
 
@@ -1343,7 +1343,6 @@ namespace Ghost.Service.Robotic
                 if (result.Data.Count().Equals(0))
                 {
                     result.Message = "Hiçbir senaryo için yetkiniz bulunmamaktadır.";
-                    result.Success = false;
                 }
 
 
@@ -1373,16 +1372,16 @@ namespace Ghost.Service.Robotic
                     {
                         if (!string.IsNullOrEmpty(item))
                         {
-                            int parsed = int.Parse(item);
-                            var robotEntity = _robotRepository.First(p => p.Id == parsed);
+                            int robotId = int.Parse(item);
+                            var robotEntity = _robotRepository.First(p => p.Id == robotId);
                             if (robotEntity.Tags.Any() == false)
                             {
-                                query = query.Where(p => p.Robots.Count(q => q.Id.Equals(parsed)) > 0);
+                                query = query.Where(p => p.Robots.Count(q => q.Id.Equals(robotId)) > 0);
                             }
                             else
                             {
                                 List<int> robotTagIdList = robotEntity.Tags.Select(p => p.Id).ToList();
-                                query = query.Where(p => p.Robots.Count(q => q.Id.Equals(parsed)) > 0 || p.Tags.Count(x => robotTagIdList.Contains(x.Id)) > 0);
+                                query = query.Where(p => p.Robots.Count(q => q.Id.Equals(robotId)) > 0 || p.Tags.Count(x => robotTagIdList.Contains(x.Id)) > 0);
                             }
                         }
                     }
@@ -1410,7 +1409,6 @@ namespace Ghost.Service.Robotic
                 if (result.Data.Count().Equals(0))
                 {
                     result.Message = "Hiçbir senaryo için yetkiniz bulunmamaktadır.";
-                    result.Success = false;
                 }
 
                 result.Success = true;
