@@ -1343,6 +1343,7 @@ namespace Ghost.Service.Robotic
                 if (result.Data.Count().Equals(0))
                 {
                     result.Message = "Hiçbir senaryo için yetkiniz bulunmamaktadır.";
+                    result.Success = false;
                 }
 
 
@@ -1409,6 +1410,7 @@ namespace Ghost.Service.Robotic
                 if (result.Data.Count().Equals(0))
                 {
                     result.Message = "Hiçbir senaryo için yetkiniz bulunmamaktadır.";
+                    result.Success = false;
                 }
 
                 result.Success = true;
