@@ -19,6 +19,15 @@ namespace Ghost.Core.Helpers
     /// or data transfer. Thread safety is not guaranteed for concurrent encryption or decryption operations.</remarks>
     public static class CryptographyHelper
     {
+        /// <summary>
+        /// A TripleDES key of 8 bytes or fewer is hashed with SHA-256 first: zero-padded, its second and third key
+        /// parts would be equal, a weak key.
+        /// </summary>
+        private static byte[] HashShortTripleDesKey(byte[] sourceKeyBytes)
+        {
+            return sourceKeyBytes.Length <= 8 ? new SHA256CryptoServiceProvider().ComputeHash(sourceKeyBytes) : sourceKeyBytes;
+        }
+
         public static (byte[] EncryptedBytes, byte[] Iv) EncryptText(string plainText, string key, string algorithm)
         {
             if (algorithm.ToUpper() == "AESGCM")
@@ -47,8 +56,7 @@ namespace Ghost.Core.Helpers
                 // TripleDES uses a 3-key (24-byte) key.
                 byte[] keyBytes = new byte[24];
                 byte[] sourceKeyBytes = System.Text.Encoding.UTF8.GetBytes(key);
-                if (sourceKeyBytes.Length <= 8) // zero-padded, the second and third key parts would be equal, a weak key
-                    sourceKeyBytes = new SHA256CryptoServiceProvider().ComputeHash(sourceKeyBytes);
+                sourceKeyBytes = HashShortTripleDesKey(sourceKeyBytes);
                 Array.Copy(sourceKeyBytes, keyBytes, Math.Min(sourceKeyBytes.Length, keyBytes.Length));
 
                 var plainBytes = System.Text.Encoding.UTF8.GetBytes(plainText);
@@ -98,8 +106,7 @@ namespace Ghost.Core.Helpers
                 // TripleDES uses a 3-key (24-byte) key.
                 byte[] keyBytes = new byte[24];
                 byte[] sourceKeyBytes = System.Text.Encoding.UTF8.GetBytes(key);
-                if (sourceKeyBytes.Length <= 8) // zero-padded, the second and third key parts would be equal, a weak key
-                    sourceKeyBytes = new SHA256CryptoServiceProvider().ComputeHash(sourceKeyBytes);
+                sourceKeyBytes = HashShortTripleDesKey(sourceKeyBytes);
                 Array.Copy(sourceKeyBytes, keyBytes, Math.Min(sourceKeyBytes.Length, keyBytes.Length));
 
                 var tripleDESCryptoServiceProvider = new TripleDESCryptoServiceProvider();
@@ -178,8 +185,7 @@ namespace Ghost.Core.Helpers
                 // TripleDES uses a 3-key (24-byte) key.
                 byte[] keyBytes = new byte[24];
                 byte[] sourceKeyBytes = System.Text.Encoding.UTF8.GetBytes(key);
-                if (sourceKeyBytes.Length <= 8) // zero-padded, the second and third key parts would be equal, a weak key
-                    sourceKeyBytes = new SHA256CryptoServiceProvider().ComputeHash(sourceKeyBytes);
+                sourceKeyBytes = HashShortTripleDesKey(sourceKeyBytes);
                 Array.Copy(sourceKeyBytes, keyBytes, Math.Min(sourceKeyBytes.Length, keyBytes.Length));
 
                 var tripleDESCryptoServiceProvider = new TripleDESCryptoServiceProvider();
@@ -283,8 +289,7 @@ namespace Ghost.Core.Helpers
                 // TripleDES uses a 3-key (24-byte) key.
                 byte[] keyBytes = new byte[24];
                 byte[] sourceKeyBytes = System.Text.Encoding.UTF8.GetBytes(key);
-                if (sourceKeyBytes.Length <= 8) // zero-padded, the second and third key parts would be equal, a weak key
-                    sourceKeyBytes = new SHA256CryptoServiceProvider().ComputeHash(sourceKeyBytes);
+                sourceKeyBytes = HashShortTripleDesKey(sourceKeyBytes);
                 Array.Copy(sourceKeyBytes, keyBytes, Math.Min(sourceKeyBytes.Length, keyBytes.Length));
 
                 var tripleDESCryptoServiceProvider = new TripleDESCryptoServiceProvider();
