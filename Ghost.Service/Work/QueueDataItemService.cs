@@ -326,12 +326,7 @@ namespace Ghost.Service.Work
                 robot = _robotRepository.GetQueryable().Include(x => x.Owners).Where(x => x.Id == model.ProcessingRobotId && !x.IsDeleted && x.IsActive).FirstOrDefault();
             }
             var queueData = _queueDataRepository.GetAll().Where(x => x.Name == model.QueueName && x.IsActive && !x.IsDeleted).FirstOrDefault();
-            if (queueData == null)
-            {
-                result.Success = false;
-                result.Message = String.Format(CultureHelper.GetCurrentCultureResourceValueByName("GetNotFound"), CultureHelper.GetCurrentCultureResourceValueByName("QueueData"));
-                return result;
-            }
+            if (queueData == null) return QueueDataNotFound();
             var user = _userRepository.GetAll().Where(x => x.Id == _workContext.CurrentUser.UserId).FirstOrDefault();
 
             // This method and CollectionAddQueueItem also treat a null item collection as empty
@@ -599,12 +594,7 @@ namespace Ghost.Service.Work
             Result result = new Result();
             string robotInfo = "";
             var queueData = _queueDataRepository.GetAll().Where(x => x.Name == itemModel.FirstOrDefault().QueueName && !x.IsDeleted && x.IsActive).FirstOrDefault();
-            if (queueData == null)
-            {
-                result.Success = false;
-                result.Message = String.Format(CultureHelper.GetCurrentCultureResourceValueByName("GetNotFound"), CultureHelper.GetCurrentCultureResourceValueByName("QueueData"));
-                return result;
-            }
+            if (queueData == null) return QueueDataNotFound();
 
             var user = _userRepository.GetAll().Where(x => x.Id == _workContext.CurrentUser.UserId).FirstOrDefault();
 
@@ -684,12 +674,7 @@ namespace Ghost.Service.Work
 
             }
             var queueData = _queueDataRepository.GetAll().Where(x => x.Name == queueName && !x.IsDeleted && x.IsActive).FirstOrDefault();
-            if (queueData == null)
-            {
-                result.Success = false;
-                result.Message = String.Format(CultureHelper.GetCurrentCultureResourceValueByName("GetNotFound"), CultureHelper.GetCurrentCultureResourceValueByName("QueueData"));
-                return result;
-            }
+            if (queueData == null) return QueueDataNotFound();
             // The row number is parsed as Int16, so a row number above 32767 throws before the try
             // block. If no item has that row number, queueItem is null and the first assignment in
             // the try fails.
@@ -817,6 +802,18 @@ namespace Ghost.Service.Work
             Robot robot = _robotRepository.GetQueryable().Where(x => x.Id == id && !x.IsDeleted && x.IsActive).FirstOrDefault();
 
             return "Robot-"+robot.Id.ToString()+"-"+robot.Name;
+        }
+
+        /// <summary>
+        /// The failed result for a queue name that names no active queue.
+        /// </summary>
+        private static Result QueueDataNotFound()
+        {
+            return new Result
+            {
+                Success = false,
+                Message = String.Format(CultureHelper.GetCurrentCultureResourceValueByName("GetNotFound"), CultureHelper.GetCurrentCultureResourceValueByName("QueueData"))
+            };
         }
 
     }
